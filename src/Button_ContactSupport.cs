@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Button_ContactSupport : MonoBehaviour
+{
+	public void OpenSupportEmail()
+	{
+		GameUtils.OpenSupportEmail();
+	}
+}

@@ -1,0 +1,9 @@
+using TMPro.SpriteAssetUtilities;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class ControllerSetupController : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class CoverupChannelData {
+    public bool isLocked = true;
+
+    public CoverupChannelData() { }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class SelfDestructingPlatformSpecificGO : PlatformSpecificButton
+{
+	private void Awake()
+	{
+		if (!IsAvailableOnCurrentPlatform())
+		{
+			Destroy(gameObject);
+		}
+	}
+}
