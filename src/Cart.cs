@@ -1653,7 +1653,7 @@ public class Cart : Prop, ISerializableData<CartData>
         propThatKilledMe = _propThatKilledMe;
         isDead = true;
         timeSinceDied = 0;
-        SetCamFocusType(CamFocusType.NotSet);
+        SetCamFocusType(global::CamFocusType.NotSet);
 
         GameManagers.Instance.EventManager.OnCartDied(levelRef, this);
         baseSpeed = 0;

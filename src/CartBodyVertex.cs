@@ -107,7 +107,7 @@ public class CartBodyVertex : MonoBehaviour
 			return;
 		
 		// turn lines off when unspawned or when the body is unlit
-		if ( !isSpawned || cartBodyRef.LightUpState == CartBody.LightUpStates.UNLIT )
+		if ( !isSpawned || cartBodyRef.LightUpState == LightUpStates.OFF )
 		{
 			_isActive = false;
 		}

@@ -94,11 +94,11 @@ public class ChallengeModeHUD : MonoBehaviour {
 		}
 		string controllerKey;
 		switch (GameManagers.Instance.InputManager.ControllerType) {
-			case ControllerType.Keyboard:
+			case ControllerTypes.KEYBOARD:
 				controllerKey = "Keyboard";
 				break;
-			case ControllerType.DS4:
-			case ControllerType.DS4_USB:
+			case ControllerTypes.PS4_BLUETOOTH:
+			case ControllerTypes.PS4_WIRED:
 				controllerKey = "DS4";
 				break;
 			default:

@@ -21,9 +21,9 @@ public class ChallengesMenu_BestValueText : MonoBehaviour
     /// </summary>
     float GetYTargetPosForRank(int rank)
     {
-        if (rank == (int)ChallengeRanks.Gold)
+        if (rank == (int)ChallengeRank.Gold)
         {
-            rank = (int)ChallengeRanks.Silver;
+            rank = (int)ChallengeRank.Silver;
         }
 
         return yTargetPoses[Mathf.Max(0, Mathf.Min(rank, yTargetPoses.Length - 1))];

@@ -305,6 +305,15 @@ public class DataManager
 		
 		worldIndexOnLoadGameScene = worldIndex;
 		SaveStorage.SetInt(SaveKeys.GetLastWorldPlayedIndex(currentSaveSlotIndex), worldIndexOnLoadGameScene);
+		if (!GameProperties.IsBonusWorldIndex(worldIndex))
+			SaveStorage.SetInt(SaveKeys.GetLastNonBonusWorldPlayedIndex(currentSaveSlotIndex), worldIndex);
+	}
+
+
+	public void CycleVJSensitivity()
+	{
+		int sensitivity = SaveStorage.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY);
+		SaveStorage.SetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, (sensitivity + 1) % 3);
 	}
 	#endregion
 
@@ -365,6 +374,7 @@ public class DataManager
 		currentSaveSlotIndex = slotIndex;
 		
 		SaveStorage.DeleteKey(SaveKeys.GetLastWorldPlayedIndex(slotIndex));
+		SaveStorage.DeleteKey(SaveKeys.GetLastNonBonusWorldPlayedIndex(slotIndex));
 		SaveStorage.DeleteKey(SaveKeys.HasCompletedFriendsVictorySequence(slotIndex));
 		SaveStorage.DeleteKey(SaveKeys.HasCompletedPlayerVictorySequence(slotIndex));
 		SaveStorage.DeleteKey(SaveKeys.HasFreedOneOffOtherPlayerNPC(slotIndex));

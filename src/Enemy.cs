@@ -217,7 +217,7 @@ public class Enemy : Cart, ISerializableData<CartData>
             inputForce.x = Mathf.Cos(angleToPlayer);
             inputForce.y = -Mathf.Sin(angleToPlayer);
         }
-        else if(IsObedient && Head != null && Head.Street.Body.LightUpState != LightUpState.FullyOff)
+        else if(IsObedient && Head != null && Head.Street.Body.LightUpState != LightUpStates.OFF)
         {
             inputForce = Vector2.zero;
 

@@ -806,7 +806,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return null;
 	}
 
-	public Coverup AddCoverup (Vector2 pos, int channel, int dirFacing) {
+	public Coverup AddCoverup (Vector2 pos, int channel = 0, int dirFacing = 0) {
 		CoverupData data = new CoverupData();
 		data.pos = pos;
 		data.channel = channel;
@@ -820,7 +820,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return coverup;
 	}
 
-	public CoverupLock AddCoverupLock (Vector2 pos, int channel) {
+	public CoverupLock AddCoverupLock (Vector2 pos, int channel = 0) {
 		CoverupLockData data = new CoverupLockData();
 		data.pos = pos;
 		data.channel = channel;
@@ -833,7 +833,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return coverupLock;
 	}
 
-	public Enemy AddEnemy (Vector2 headLocalPos, float speed, float length, bool doChasePlayer, bool isLockstep) {
+	public Enemy AddEnemy (Vector2 headLocalPos, float speed, float length = 100f, bool doChasePlayer = false, bool isLockstep = false) {
 		Street streetAddingTo = StreetUtils.GetStreetClosestToLocalPoint(this, headLocalPos);
 		float loc = streetAddingTo.GetLocFromPos(headLocalPos);
 		int streetIndex = streets.IndexOf(streetAddingTo);
@@ -883,7 +883,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return spot;
 	}
 
-	public IntersectionLock AddIntersectionLock (Vector2 pos, int channel) {
+	public IntersectionLock AddIntersectionLock (Vector2 pos, int channel = 0) {
 		IntersectionLockData data = new IntersectionLockData();
 		data.pos = pos;
 		data.channel = channel;
@@ -896,7 +896,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return intersectionLock;
 	}
 
-	public IntersectionSwitch AddIntersectionSwitch (Vector2 pos, int channel) {
+	public IntersectionSwitch AddIntersectionSwitch (Vector2 pos, int channel = 0) {
 		IntersectionSwitchData data = new IntersectionSwitchData();
 		data.pos = pos;
 		data.channel = channel;
@@ -909,7 +909,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return intersectionSwitch;
 	}
 
-	public Lengther AddLengther (Vector2 pos, float lengthCapacity, float lengthLeft) {
+	public Lengther AddLengther (Vector2 pos, float lengthCapacity = 100f, float lengthLeft = 100f) {
 		LengtherData data = new LengtherData();
 		data.pos = pos;
 		data.lengthCapacity = lengthCapacity;
@@ -935,7 +935,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return oneWayStreetReverser;
 	}
 
-	public Padkey AddPadkey (Vector2 pos, int channel) {
+	public Padkey AddPadkey (Vector2 pos, int channel = 0) {
 		PadkeyData data = new PadkeyData();
 		data.pos = pos;
 		data.channel = channel;
@@ -948,7 +948,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return padkey;
 	}
 
-	public Padlock AddPadlock (Vector2 pos, int channel) {
+	public Padlock AddPadlock (Vector2 pos, int channel = 0) {
 		PadlockData data = new PadlockData();
 		data.pos = pos;
 		data.channel = channel;
@@ -999,7 +999,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		return star;
 	}
 
-	public StreetFlipper AddStreetFlipper (Vector2 pos, int channel) {
+	public StreetFlipper AddStreetFlipper (Vector2 pos, int channel = 0) {
 		StreetFlipperData data = new StreetFlipperData();
 		data.pos = pos;
 		data.channel = channel;
@@ -1413,7 +1413,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 	}
 
 	public void LightUpLevel (Street sourceStreet, float sourceLoc) {
-		if (sourceStreet.Body.LightUpState == 0 || (sourceStreet.GetBestFitConnectionStart() != null && sourceStreet.GetBestFitConnectionStart().OtherStreet.Body.LightUpState == 0)) {
+		if (sourceStreet.Body.LightUpState == 0 || (sourceStreet.GetBestFitConnectionStart(null) != null && sourceStreet.GetBestFitConnectionStart(null).OtherStreet.Body.LightUpState == 0)) {
 			sfxControllerRef.PlaySound(lightUpLevelSfx, 0.08f, 0f, UnityEngine.Random.Range(0.75f, 1.3f), 0f, false);			
 		}
 		sourceStreet.LightUpWithDelay(0f, this, sourceLoc, LightUpSourceTypes.CART_ENTRY_DIRECT, false);

@@ -31,6 +31,7 @@ public class SaveKeys : MonoBehaviour  {
 	public static string QUALITY_LEVEL = "qualityLevel";
 	public static string SCREEN_BRIGHTNESS = "screenBrightness";
 	public static string STREET_OPACITY = "streetOpacity";
+	public static string VIRTUAL_JOYSTICK_SENSITIVITY = "virtualJoystickSensitivity";
 	public static string VOLUME_MUSIC = "volumeMusic";
 	public static string VOLUME_SFX = "volumeSfx";
 
@@ -64,6 +65,11 @@ public class SaveKeys : MonoBehaviour  {
 
 	public static string GetLastWorldPlayedIndex(int ssi) {
 		return GetSlotPrefix(ssi) + "lastWorldPlayedIndex";
+	}
+
+
+	public static string GetLastNonBonusWorldPlayedIndex(int ssi) {
+		return GetSlotPrefix(ssi) + "lastNonBonusWorldPlayedIndex";
 	}
 
 

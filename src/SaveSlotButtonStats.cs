@@ -32,6 +32,13 @@ public class SaveSlotButtonStats : MonoBehaviour
 
 
 
+	public void UpdateVisuals(int _saveSlotIndex)
+	{
+		saveSlotIndex = _saveSlotIndex;
+		UpdateVisuals();
+	}
+
+
 	public void UpdateVisuals()
 	{
 		int numStarsCollectedRegular = StarsStatuses.GetTotalStarsCollectedRegular( saveSlotIndex );

@@ -727,7 +727,7 @@ public class Street : Prop, ISerializableData<StreetData> {
 	/// the secret-street gate.
 	/// </summary>
 	public void OnCartHeadEnterMe(Cart cart) {
-		if (cart.Head.Street.GetLevelRef().IsCurrentLevel || cart.Head.PStreet.GetLevelRef().IsCurrentLevel || cart.Head.PStreet.Body.LightUpState == LightUpStates.FULLY_LIT) {
+		if (cart.Head.Street.GetLevelRef().IsCurrentLevel || cart.Head.PStreet.GetLevelRef().IsCurrentLevel || cart.Head.PStreet.Body.LightUpState == LightUpStates.LIT_FULL) {
 			LightUpWithDelay(0, levelRef, cart.Head.LocCenter, LightUpSourceTypes.CART_ENTRY_DIRECT, false);
 		}
 	}

@@ -290,7 +290,7 @@ public class World : MonoBehaviour
     public void OnSetAsCurrentWorld( string startingLevelKey )
     {
         UpdateWorldVisibility();
-        GetLevel( startingLevelKey ).SetVisibilityState( Level.VisibilityState.ON__VISIBLE );
+        GetLevel( startingLevelKey ).SetVisibilityState( VisibilityState.ON__VISIBLE );
     }
 
     private Level AddLevel( LevelData levelData )
@@ -367,11 +367,11 @@ public class World : MonoBehaviour
         Rect viewRectGameplay )
     {
         Rect levelBoundsRect = level.LevelDataRef.BoundsGlobal;
-        Level.VisibilityState newVisibilityState = Level.VisibilityState.OFF__INVISIBLE;
+        int newVisibilityState = VisibilityState.OFF__INVISIBLE;
 
         if ( level.LevelDataRef.isOnlyVisibleInGameplay && cachedViewAmountGameplay != 1f )
         {
-            newVisibilityState = Level.VisibilityState.OFF__INVISIBLE;
+            newVisibilityState = VisibilityState.OFF__INVISIBLE;
         }
         // if the level is our current level, or in the same world + overlaps the gameplay ViewRect...
         else if ( level == gameControllerRef.CurrentLevel ||
@@ -379,7 +379,7 @@ public class World : MonoBehaviour
                   level.NumFinaleFriendsAlive > 0 )
             // ... show the level
         {
-            newVisibilityState = Level.VisibilityState.ON__VISIBLE;
+            newVisibilityState = VisibilityState.ON__VISIBLE;
         }
         //
         // The gameplay ViewRect can be smaller than the actual ViewRect, because some of the
@@ -390,11 +390,11 @@ public class World : MonoBehaviour
         {
             if ( level.HasPlayerBeenHere )
             {
-                newVisibilityState = Level.VisibilityState.ON__BRIEFLY_PARTIALLY_VISIBLE;
+                newVisibilityState = VisibilityState.ON__BRIEFLY_PARTIALLY_VISIBLE;
             }
             else
             {
-                newVisibilityState = Level.VisibilityState.ON__BRIEFLY_VISIBLE_AND_LAZY_LOADING;
+                newVisibilityState = VisibilityState.ON__BRIEFLY_VISIBLE_AND_LAZY_LOADING;
             }
         }
 
@@ -412,11 +412,11 @@ public class World : MonoBehaviour
 
                 if ( level.IsDirectlyConnectedToCurrentLevel )
                 {
-                    level.SetVisibilityState( Level.VisibilityState.ON__VISIBLE );
+                    level.SetVisibilityState( VisibilityState.ON__VISIBLE );
                 }
                 else
                 {
-                    level.SetVisibilityState( Level.VisibilityState.OFF__INVISIBLE );
+                    level.SetVisibilityState( VisibilityState.OFF__INVISIBLE );
                 }
             }
         }
@@ -443,7 +443,7 @@ public class World : MonoBehaviour
         {
             placematsAlpha = 1;
 
-            if ( pviewState == CameraController.STATE_LOC__BETWEEN_WORLD_SELECT__AND__INSIDE_A_WORLD )
+            if ( pviewState == GameCameraController.VIEW_WORLD_SELECT )
             {
                 facadeStreetsAlpha = Mathf.InverseLerp( 1f, 0.6f, viewAmountWorldSelect );
             }
@@ -579,7 +579,7 @@ public class World : MonoBehaviour
         {
             Level level = levelEntry.Value;
 
-            if ( level.VisibilityState == Level.VisibilityState.ON__VISIBLE )
+            if ( level.VisibilityState == VisibilityState.ON__VISIBLE )
             {
                 level.UpdateNumCartTypesActive();
                 numEchoesActive += level.NumEchoesAlive;

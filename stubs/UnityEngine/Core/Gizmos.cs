@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's Gizmos: plain, editor drawing that draws nothing here.
+namespace UnityEngine
+{
+	public static class Gizmos
+	{
+		public static Color color { get; set; } = Color.white;
+
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+
+		public static void DrawSphere(Vector3 center, float radius) { }
+	}
+}

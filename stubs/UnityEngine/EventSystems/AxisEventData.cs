@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine's AxisEventData: a navigation move (its vector and direction).
+namespace UnityEngine.EventSystems
+{
+	public class AxisEventData : BaseEventData
+	{
+		public AxisEventData(EventSystem eventSystem) : base(eventSystem)
+		{
+			moveVector = Vector2.zero;
+			moveDir = MoveDirection.None;
+		}
+
+		public Vector2 moveVector { get; set; }
+
+		public MoveDirection moveDir { get; set; }
+	}
+}

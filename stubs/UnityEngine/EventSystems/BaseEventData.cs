@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine's BaseEventData: the event system that sends an event, and its selected object.
+namespace UnityEngine.EventSystems
+{
+	public class BaseEventData
+	{
+		private readonly EventSystem m_EventSystem;
+
+		public BaseEventData(EventSystem eventSystem)
+		{
+			m_EventSystem = eventSystem;
+		}
+
+		public GameObject selectedObject
+		{
+			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+			set
+			{
+				if (m_EventSystem != null)
+				{
+					m_EventSystem.SetSelectedGameObject(value, this);
+				}
+			}
+		}
+	}
+}
