@@ -800,10 +800,15 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		finishLine.Initialize(this, pos);
 	}
 	public ChallengeModeCheckpoint AddChallengeModeCheckpoint (Vector2 pos) {
-		return null;
+		ChallengeModeCheckpointData data = new ChallengeModeCheckpointData();
+		data.pos = pos;
+		return AddChallengeModeCheckpoint(data);
 	}
 	private ChallengeModeCheckpoint AddChallengeModeCheckpoint (ChallengeModeCheckpointData data) {
-		return null;
+		ChallengeModeCheckpoint checkpoint = Instantiate(propAdderRef.challengeModeCheckpointPrefab).GetComponent<ChallengeModeCheckpoint>();
+		checkpoint.Initialize(this, data);
+		challengeModeCheckpoints.Add(checkpoint);
+		return checkpoint;
 	}
 
 	public Coverup AddCoverup (Vector2 pos, int channel = 0, int dirFacing = 0) {
