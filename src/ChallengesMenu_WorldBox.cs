@@ -89,6 +89,7 @@ public class ChallengesMenu_WorldBox : MonoBehaviour
 
 	public void Initialize(WorldChallenges _worldChallenges, bool _isLocked)
 	{
+		rectTransform = GetComponent<RectTransform>(); // the menu initializes its boxes from its own Awake, which may come before theirs
 		this.isLocked = _isLocked;
 
 

@@ -54,7 +54,7 @@ public static class GameProperties
 		"0", "1", "2", "3", "4", "5", "6", "7", "A", "B", "10", "11"
 	};
 
-	private static readonly int[] HIDDEN_WORLD_INDEXES = { 0, 7, 8, 9, 10, 11 };
+	private static readonly int[] HIDDEN_WORLD_INDEXES = { 7, 8, 9, 10, 11 };
 	private static readonly int[] BONUS_WORLD_INDEXES = { 8, 9 };
 	private const int CREDITS_WORLD_INDEX = 0;
 	private const int FRIENDS_VICTORIES_WORLD_INDEX = 7;

@@ -32,7 +32,7 @@ public class SelectableLevelOverlay : Button
 		this.levelSelectControllerRef = _levelSelectControllerRef;
 		this.levelKey = _levelKey;
 		
-		this.bodyImage = GetComponentInChildren<Image>();
+		this.bodyImage = GetComponentInChildren<Image>(true);
 		
 		IsSelected = false;
 

@@ -534,13 +534,14 @@ namespace UnityEngine
 
 		private static void DestroyGameObject(GameObject go)
 		{
-			foreach (Transform child in go.transform.ChildList.ToArray())
-			{
-				DestroyGameObject(child.gameObject);
-			}
+			// As in Unity, a parent's components are destroyed before its children's.
 			foreach (Component c in go.m_Components.ToArray())
 			{
 				DestroyComponent(c);
+			}
+			foreach (Transform child in go.transform.ChildList.ToArray())
+			{
+				DestroyGameObject(child.gameObject);
 			}
 			go.m_Destroyed = true;
 			s_GameObjects.Remove(go);
@@ -681,11 +682,16 @@ namespace UnityEngine
 		/// Destroys every object and resets time and input: a fresh start for another run in the same process.
 		public static void Reset()
 		{
-			foreach (GameObject go in s_GameObjects.ToArray())
+			// Newest first, so that managers outlive what uses them; again for what OnDestroy made.
+			for (int pass = 0; pass < 4 && s_GameObjects.Count > 0; pass++)
 			{
-				if (go.transform.parent == null)
+				GameObject[] all = s_GameObjects.ToArray();
+				for (int i = all.Length - 1; i >= 0; i--)
 				{
-					DestroyNow(go);
+					if (all[i].transform.parent == null)
+					{
+						DestroyNow(all[i]);
+					}
 				}
 			}
 			s_GameObjects.Clear();

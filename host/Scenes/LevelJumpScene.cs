@@ -1,0 +1,25 @@
+// The builder of LevelJumpScene: the camera, the canvas that LevelJump finds by name with the scrim it covers the screen with, the event system, and LevelJump.
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace GameHostNS
+{
+	public static class LevelJumpScene
+	{
+		[Scene(SceneNames.LEVEL_JUMP)]
+		static void Build()
+		{
+			GameObject cam = SceneKit.Go("Main Camera", null, typeof(Camera));
+			cam.tag = "MainCamera";
+
+			GameObject canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler));
+			Image scrim = SceneKit.Ui("FullScrim", canvas.transform, typeof(Image)).GetComponent<Image>();
+			scrim.color = Color.black;
+			scrim.enabled = false;
+
+			SceneKit.Go("EventSystem", null, typeof(EventSystem));
+			SceneKit.Go("LevelJump", null, typeof(LevelJump));
+		}
+	}
+}

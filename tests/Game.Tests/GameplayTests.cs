@@ -1,0 +1,118 @@
+// Jobs 6, 8, 10, 13 and 16 in GameScene: play a level, progress and snapshots, world end, debug commands, credits.
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class GameplayTests : IDisposable
+	{
+		/// The debug phrase unlocks debug commands for the rest of the program's run; a new run starts without them.
+		public void Dispose()
+		{
+			GameProperties.AllowDebugCommands = false;
+			GameProperties.AllowEditMode = false;
+		}
+
+		/// World 1's intro: wait in the dark, press a key to wake up, then drive right out of the first level into firstCorner.
+		static readonly string[] IntroToFirstCorner = { "wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 6", "release RightArrow" };
+
+		/// From firstCorner: down at the corner, right into firstPadlock, back left and up to its padkey, down-right through
+		/// the padlock, up and right into firstWarp and on to its world warp.
+		static readonly string[] FirstCornerToWarp =
+		{
+			"hold DownArrow", "wait 2", "release DownArrow", "hold RightArrow", "wait 5", "release RightArrow",
+			"hold LeftArrow", "wait 0.75", "release LeftArrow", "hold UpArrow", "wait 2.5", "release UpArrow",
+			"hold DownArrow", "hold RightArrow", "wait 3", "release DownArrow", "hold UpArrow", "wait 9", "release UpArrow", "release RightArrow",
+		};
+
+		static GameController Game() { return UnityEngine.Object.FindObjectOfType<GameController>(); }
+
+		[Fact]
+		public void CartDrivesTurnsLightsStreetsAndMovesFromLevelToLevel()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run("wait 1");
+			Assert.Equal("introGame", Game().CurrentLevel.LevelKey);
+			play.Run(IntroToFirstCorner);
+			play.Run("hold DownArrow", "wait 2", "release DownArrow", "hold RightArrow", "wait 3");
+			Assert.Equal("firstPadlock", Game().CurrentLevel.LevelKey);
+			Level firstCorner = Game().CurrentWorld.GetLevel("firstCorner");
+			Assert.True(firstCorner.GetComponentsInChildren<StreetBody>().Count(b => b.LightUpState == 3) >= 3);
+		}
+
+		[Fact]
+		public void ProgressIsSavedAndTheGameContinuesFromTheLastLevel()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(IntroToFirstCorner);
+			play.Run("wait 1");
+			Assert.Equal("firstCorner", Game().CurrentLevel.LevelKey);
+			play.Restart(SceneNames.GAMEPLAY).Run("wait 1");
+			Assert.Equal("firstCorner", Game().CurrentLevel.LevelKey);
+		}
+
+		[Fact]
+		public void HoldingResetPutsThePlayerBackAtTheLevelsStart()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(IntroToFirstCorner);
+			play.Run("hold UpArrow", "wait 2", "release UpArrow", "wait 1");
+			Assert.Equal("Ethan", Game().Player.Head.Street.name);
+			play.Run("hold R", "wait 1.5", "release R", "wait 1");
+			Assert.Equal("firstCorner", Game().CurrentLevel.LevelKey);
+			Assert.Equal(new Vector2(920f, 0f), Game().Player.GlobalPos);
+		}
+
+		[Fact]
+		public void WorldOnesWarpTakesThePlayerToWorldTwo()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(IntroToFirstCorner);
+			play.Run(FirstCornerToWarp);
+			Assert.Equal("firstWarp", Game().CurrentLevel.LevelKey);
+			string screen = play.Run("wait 15", "screen");
+			Assert.Equal(2, Game().CurrentWorldIndex);
+			Assert.Equal("secondArrival", Game().CurrentLevel.LevelKey);
+			Assert.Contains("WorldNameText_2: \"2\"", screen);
+		}
+	
+		[Fact]
+		public void DebugPhraseUnlocksJumpsSnapshotReloadStreetNamesAndLevelJumpScene()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run("wait 1", "hold LeftAlt", "press Alpha2", "release LeftAlt", "wait 1");
+			Assert.Equal(1, Game().CurrentWorldIndex);
+			play.Run("type with great power", "hold LeftAlt", "press Alpha2", "release LeftAlt", "wait 1");
+			Assert.Equal("secondArrival", Game().CurrentLevel.LevelKey);
+			play.Run("hold LeftAlt", "press RightArrow", "release LeftAlt", "wait 1");
+			Assert.Equal("secondPadlock", Game().CurrentLevel.LevelKey);
+			play.Run("hold RightArrow", "wait 1", "release RightArrow", "press L", "wait 1");
+			Assert.InRange(Game().Player.GlobalPos.x, 910f, 930f); // reloaded from the snapshot taken on arrival (x 920), not where it drove (~1270)
+			Assert.Contains("StreetDebugDrawer(Clone)/StreetName: \"Noah\"", play.Run("press N", "wait 0.2", "screen"));
+			Assert.Contains("scene: LevelJumpScene", play.Run("hold LeftControl", "press J", "release LeftControl", "wait 2", "screen"));
+		}
+
+		[Fact]
+		public void DebugHudOpensAfterEightCornerTapsAndTogglesStreetNames()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			string[] corners = { "mouse 10 1070", "click", "mouse 1910 1070", "click", "mouse 1910 10", "click", "mouse 10 10", "click" };
+			play.Run("wait 1");
+			play.Run(corners);
+			play.Run(corners);
+			Assert.Contains("StreetName: \"Noah\"", play.Run("button Button_ToggleDebugHUD", "wait 0.2", "screen"));
+		}
+
+		[Fact]
+		public void CreditsOpenFromTheMainMenuAndTheirButtonLeavesThem()
+		{
+			Play play = new Play(SceneNames.MAIN_MENU_SCENE);
+			string credits = play.Run("wait 1", "button Button_Credits", "wait 3", "screen");
+			Assert.Equal("creditsLevel", Game().CurrentLevel.LevelKey);
+			Assert.Contains("CreditsDisplay(Clone)/    Credits: \"    Credits\"", credits);
+			Assert.Contains("scene: MainMenuScene", play.Run("button Button_ExitCredits", "wait 3", "screen"));
+		}
+	}
+}

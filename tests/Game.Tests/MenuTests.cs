@@ -1,0 +1,59 @@
+// Jobs 1 to 5: the start, the main menu, its options, the language and the save slots.
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class MenuTests
+	{
+		[Fact]
+		public void StartFadesIntoMainMenuOrControllerSetup()
+		{
+			Assert.Contains("scene: MainMenuScene", new Play().Run("wait 7", "screen"));
+			Assert.Contains("scene: ControllerSetupScene", new Play().Run("wait 0.5", "hold JoystickButton0", "wait 1", "screen"));
+		}
+
+		[Fact]
+		public void MainMenuOpensOptionsBacksOutAndOpensCredits()
+		{
+			Play play = new Play("MainMenuScene");
+			Assert.Contains("selected: Canvas/Content/OptionsMenu/OptionsButtons/Button_ToggleMusic", play.Run("wait 0.5", "button Button_Options", "wait 0.5", "screen"));
+			Assert.Contains("selected: Canvas/Content/PrimaryMenu/Button_Play", play.Run("press Cancel", "wait 0.5", "screen"));
+			Assert.Contains("scene: GameScene", play.Run("button Button_Credits", "wait 0.5", "screen"));
+		}
+
+		[Fact]
+		public void OptionsAreKeptAfterRestart()
+		{
+			Play play = new Play("MainMenuScene");
+			play.Run("wait 0.5", "button Button_Options", "wait 0.5", "button Button_ToggleMusic", "button Button_QualityLevel", "wait 0.5", "button Button_QualityLevel_0", "wait 0.2");
+			string shown = play.Restart("MainMenuScene").Run("wait 0.5", "button Button_Options", "wait 0.5", "find CheckboxTick", "screen");
+			Assert.Contains("Button_QualityLevel/ValueText: \"(Very low)\"", shown);
+			Assert.Matches(new Regex("Button_ToggleMusic/CheckboxTick .*Image\\(disabled\\)"), shown);
+			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")));
+		}
+
+		[Fact]
+		public void LanguageChangesTextsAndIsKept()
+		{
+			Play play = new Play("MainMenuScene");
+			Assert.Contains("\"Retour\"", play.Run("wait 0.5", "button Button_Options", "wait 0.5", "button Button_Language", "wait 0.5", "button Button_Language_French", "wait 0.2", "screen"));
+			Assert.Contains("Button_Play/Label: \"Jouer\"", play.Restart("MainMenuScene").Run("wait 0.5", "screen"));
+		}
+
+		[Fact]
+		public void SaveSlotsShowProgressEraseAndPlay()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}");
+			Play play = new Play("MainMenuScene", dir);
+			Assert.Contains("SaveSlot_1/SaveSlotButtonStats/Body/numStarsCollectedRegularText: \"4\"", play.Run("wait 0.5", "press Submit", "wait 0.5", "screen"));
+			string erased = play.Run("press DownArrow", "wait 0.2", "press DownArrow", "wait 0.2", "press DownArrow", "wait 0.2", "hold Submit", "wait 2.5", "release Submit", "wait 0.2", "screen");
+			Assert.DoesNotContain("numStarsCollectedRegularText", erased);
+			Assert.Contains("scene: GameScene", play.Run("button Button_SaveSlot_1", "wait 0.5", "screen"));
+		}
+	}
+}
