@@ -1,4 +1,4 @@
-// Job 9, the pause screen in GameScene: its menu and stars count, options saved, world select, and back to the main menu.
+// Job 9, the pause screen in GameScene: its menu and stars count, options saved, level select, world select, and back to the main menu.
 using System.IO;
 using Xunit;
 
@@ -13,7 +13,7 @@ namespace Game.Tests
 			string paused = play.Run("wait 2", "press Escape", "wait 0.5", "screen");
 			Assert.Contains("PauseMenu/Button_Resume/Text: \"Resume\"", paused);
 			Assert.Contains("StarsCollectedHUD/Row_Regular/Text_NumStarsRegular: \"0\"", paused);
-			string menu = play.Run("press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 2", "screen");
+			string menu = play.Run("press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 2", "screen");
 			Assert.Contains("scene: MainMenuScene", menu);
 		}
 
@@ -25,7 +25,7 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_isWorldUnlocked_2\":{\"type\":\"int\",\"value\":1}}");
 			Play play = new Play(SceneNames.GAMEPLAY, dir);
 			play.Run("wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 6", "release RightArrow");
-			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press Submit", "wait 3");
+			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 3");
 			Assert.Contains("WorldSelectMenu/Title: \"Worlds\"", play.Run("press RightArrow", "wait 0.5", "screen"));
 			play.Run("press Submit", "wait 3");
 			GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
@@ -34,10 +34,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LevelSelectTakesThePlayerBackToTheFirstLevel()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run("wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 6", "release RightArrow");
+			Assert.Equal("firstCorner", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
+			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press Submit", "wait 1", "press Submit", "wait 3");
+			Assert.Equal("introGame", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
+		}
+
+		[Fact]
 		public void AnOptionChangedInThePauseScreenIsSaved()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
-			play.Run("wait 2", "press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press Submit", "wait 0.5");
+			play.Run("wait 2", "press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 0.5");
 			Assert.Contains("selected: PauseCanvas/PauseScreen/OptionsMenu/Button_ToggleMusic", play.Screen());
 			play.Run("press Submit", "wait 0.2");
 			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));

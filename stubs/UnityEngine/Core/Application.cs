@@ -9,7 +9,14 @@ namespace UnityEngine
 		private static string s_PersistentDataPath;
 		private static string s_DataPath;
 
-		public static RuntimePlatform platform { get; set; } = DefaultPlatform();
+		private static RuntimePlatform? s_Platform;
+
+		/// GAME_PLATFORM is read each time, so that a host started again in-process takes a new setting.
+		public static RuntimePlatform platform
+		{
+			get { return s_Platform ?? DefaultPlatform(); }
+			set { s_Platform = value; }
+		}
 
 		public static bool isEditor { get { return false; } }
 

@@ -8,6 +8,7 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal GameObject m_GameObject;
 		[NonSerialized] internal bool m_Awoken;
+		[NonSerialized] internal bool m_DestroySent;
 		[NonSerialized] internal bool m_OnEnableCalled;
 		[NonSerialized] internal bool m_Started;
 

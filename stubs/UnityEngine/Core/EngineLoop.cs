@@ -534,20 +534,44 @@ namespace UnityEngine
 
 		private static void DestroyGameObject(GameObject go)
 		{
-			// As in Unity, a parent's components are destroyed before its children's.
-			foreach (Component c in go.m_Components.ToArray())
+			// As in Unity, the whole hierarchy hears OnDisable and OnDestroy, parents first, while all of it still exists;
+			// only then is it gone.
+			List<GameObject> all = new List<GameObject>();
+			CollectHierarchy(go, all);
+			foreach (GameObject g in all)
 			{
-				DestroyComponent(c);
+				foreach (Component c in g.m_Components.ToArray())
+				{
+					SendDestroyMessages(c);
+				}
 			}
+			foreach (GameObject g in all)
+			{
+				foreach (Component c in g.m_Components.ToArray())
+				{
+					MarkDestroyed(c);
+				}
+				g.m_Destroyed = true;
+				s_GameObjects.Remove(g);
+			}
+		}
+
+		private static void CollectHierarchy(GameObject go, List<GameObject> all)
+		{
+			all.Add(go);
 			foreach (Transform child in go.transform.ChildList.ToArray())
 			{
-				DestroyGameObject(child.gameObject);
+				CollectHierarchy(child.gameObject, all);
 			}
-			go.m_Destroyed = true;
-			s_GameObjects.Remove(go);
 		}
 
 		private static void DestroyComponent(Component c)
+		{
+			SendDestroyMessages(c);
+			MarkDestroyed(c);
+		}
+
+		private static void SendDestroyMessages(Component c)
 		{
 			if (c.m_Destroyed)
 			{
@@ -558,9 +582,18 @@ namespace UnityEngine
 				c.m_OnEnableCalled = false;
 				Send(c, "OnDisable");
 			}
-			if (c.m_Awoken)
+			if (c.m_Awoken && !c.m_DestroySent)
 			{
+				c.m_DestroySent = true;
 				Send(c, "OnDestroy");
+			}
+		}
+
+		private static void MarkDestroyed(Component c)
+		{
+			if (c.m_Destroyed)
+			{
+				return;
 			}
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
