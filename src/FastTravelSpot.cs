@@ -2,7 +2,8 @@ using UnityEngine;
 
 // A fast travel spot on a street. The player makes it available by driving
 // into it, and GameController.TeleportPlayerToFTSpotInLevel brings the player to a level's first
-// spot. Entering and leaving it are announced through EventManager.
+// spot. (EventManager's enter and exit events for the spot have no listener in this version, so
+// they are not raised.)
 public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 {
 	private const float DIAMETER = 36f;
@@ -41,14 +42,6 @@ public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 		}
 	}
 
-	private void OnTriggerExit2D(Collider2D col)
-	{
-		if (CartUtils.IsCollider2DFromCartHead(col) && CartUtils.GetCartFromCollider2D(col) is Player)
-		{
-			GameManagers.Instance.EventManager.OnPlayerTriggerExitFastTravelSpot();
-		}
-	}
-
 	private void OnPlayerTriggerEnterMe()
 	{
 		if (!isAvailable)
@@ -58,8 +51,6 @@ public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 			sfxControllerRef.PlaySoundInLevel(levelRef, becomeAvailableSfx, myLocer.GlobalPos(), 0.5f, true);
 			levelRef.OnSomethingSaveworthyChanged();
 		}
-
-		GameManagers.Instance.EventManager.OnPlayerTriggerEnterFastTravelSpot();
 	}
 
 	// ISerializableData

@@ -14,8 +14,7 @@ namespace GameHostNS
 		static GameController Controller;
 		static Transform Canvas;
 		static Camera MainCamera;
-		/// The core's controllers that the parts may link to. (The mobile part may set Sequence's vjfueRef to its VJFUE;
-		/// when no part does, the core builds one after the parts.)
+		/// The core's controllers that the parts may link to.
 		static GameCameraController CameraController;
 		static SequenceController Sequence;
 		static MusicController Music;
@@ -121,41 +120,11 @@ namespace GameHostNS
 			BuildChallengeMode();
 			BuildEditMode();
 			BuildMobile();
-
-			// The parts' controllers that GameController calls into, as bare objects while a part is not built yet.
-			Ensure<PauseScreen>("pauseScreenRef");
-			Ensure<ChallengeModeController>("challengeModeController");
-			Ensure<EditModeController>("editModeController");
-			Ensure<WorldSelectController>("worldSelectController");
-			if (Sequence.GetType().GetField("vjfueRef", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Sequence) as VJFUE == null)
-			{
-				// The virtual joystick's first-use explanation that the intro sequence shows and hides (the mobile part may build it).
-				VJFUE vjfue = SceneKit.Ui("VJFUE", Canvas, typeof(CanvasGroup), typeof(VJFUE)).GetComponent<VJFUE>();
-				SceneKit.Set(vjfue, "canvasGroup", vjfue.GetComponent<CanvasGroup>());
-				SceneKit.Set(vjfue, "gameControllerRef", Controller);
-				SceneKit.Set(vjfue, "touchDownHere", GamePrefabs.Fill(SceneKit.Ui("VJFUETouchDownHere", vjfue.transform, typeof(VJFUETouchDownHere)).GetComponent<VJFUETouchDownHere>(), true));
-				SceneKit.Set(Sequence, "vjfueRef", vjfue);
-			}
 		}
 
 		static T Add<T>(Transform _parent) where T : Component
 		{
 			return SceneKit.Go(typeof(T).Name, _parent, typeof(T)).GetComponent<T>();
-		}
-
-		static void Ensure<T>(string _field) where T : MonoBehaviour
-		{
-			System.Reflection.FieldInfo f = typeof(GameController).GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-			if (f.GetValue(Controller) as T == null)
-			{
-				T c = Add<T>(Canvas);
-				GamePrefabs.Fill(c, Controller, CameraController, Sfx, Music);
-				f.SetValue(Controller, c);
-				if (c is EditModeController)
-				{
-					SceneKit.Set(c, "editModeUI", Add<EditModeUI>(c.transform));
-				}
-			}
 		}
 
 		static partial void BuildPauseScreen();

@@ -18,6 +18,12 @@ namespace UnityEngine
 			set { s_Platform = value; }
 		}
 
+		/// Back to the GAME_PLATFORM setting (a new start in-process).
+		internal static void ResetPlatform()
+		{
+			s_Platform = null;
+		}
+
 		public static bool isEditor { get { return false; } }
 
 		public static bool isPlaying { get { return true; } }

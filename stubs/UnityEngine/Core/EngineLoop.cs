@@ -739,6 +739,7 @@ namespace UnityEngine
 			s_ActiveScene = default(Scene);
 			QuitRequested = false;
 			Time.Reset();
+			Application.ResetPlatform();
 			Input.Reset();
 			Physics2D.Reset();
 			PlayerPrefs.SaveIfChanged();
