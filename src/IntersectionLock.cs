@@ -76,24 +76,7 @@ public class IntersectionLock : Prop, ISerializableData<IntersectionLockData>
 		if (levelRef.streets == null)
 			return;
 
-		float closestDistance = MAX_DISTANCE_TO_INTERSECTION;
-		for (int i = 0; i < levelRef.streets.Count; i++)
-		{
-			Street street = levelRef.streets[i];
-			if (street.connections == null)
-				continue;
-			for (int j = 0; j < street.connections.Count; j++)
-			{
-				StreetIntersection intersection = street.connections[j].MyIntersection;
-				float distance = Vector2.Distance(intersection.LocalPos(levelRef), Pos);
-				if (distance < closestDistance)
-				{
-					closestDistance = distance;
-					myIntersection = intersection;
-					myIntersectionStreet = street;
-				}
-			}
-		}
+		myIntersection = LevelUtils.GetIntersectionClosestToLocalPos(levelRef, Pos, MAX_DISTANCE_TO_INTERSECTION, out myIntersectionStreet);
 
 		if (myIntersection != null)
 		{

@@ -287,6 +287,36 @@ public static class LevelUtils
 	}
 
 	/// <summary>The different streets that meet at the intersection.</summary>
+	/// <summary>
+	/// The level's intersection nearest to a local position, within a distance, and a street that meets it there;
+	/// null when none is that close.
+	/// </summary>
+	public static StreetIntersection GetIntersectionClosestToLocalPos(Level _level, Vector2 _posLocal, float _maxDistance, out Street _street)
+	{
+		StreetIntersection closest = null;
+		_street = null;
+		float closestDistance = _maxDistance;
+		for (int i = 0; i < _level.streets.Count; i++)
+		{
+			Street street = _level.streets[i];
+			if (street.connections == null)
+				continue;
+			for (int j = 0; j < street.connections.Count; j++)
+			{
+				StreetIntersection intersection = street.connections[j].MyIntersection;
+				float distance = Vector2.Distance(intersection.LocalPos(_level), _posLocal);
+				if (distance < closestDistance)
+				{
+					closestDistance = distance;
+					closest = intersection;
+					_street = street;
+				}
+			}
+		}
+		return closest;
+	}
+
+
 	public static List<Street> GetStreetsTouchingConnection(StreetIntersection _intersection)
 	{
 		List<Street> streets = new List<Street>();

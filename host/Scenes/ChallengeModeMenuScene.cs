@@ -12,9 +12,7 @@ namespace GameHostNS
 		[Scene(SceneNames.CHALLENGE_MODE_MENU)]
 		static void Build()
 		{
-			GameObject cameraGO = SceneKit.Go("Main Camera", null, typeof(Camera));
-			cameraGO.tag = "MainCamera";
-			Camera camera = cameraGO.GetComponent<Camera>();
+			Camera camera = SceneKit.MainCamera();
 
 			SceneKit.Go("EventSystem", null, typeof(EventSystem)).GetComponent<EventSystem>().sendNavigationEvents = false;
 

@@ -10,9 +10,7 @@ namespace GameHostNS
 		[Scene(SceneNames.CONTROLLER_SETUP_SCENE)]
 		static void Build()
 		{
-			GameObject cam = SceneKit.Go("Main Camera", null, typeof(Camera), typeof(AudioListener));
-			cam.tag = "MainCamera";
-			cam.GetComponent<Camera>().orthographic = true;
+			SceneKit.MainCamera(typeof(AudioListener));
 
 			MainMenuScene.Controllers(false);
 			SceneKit.Go("EventSystem", null, typeof(EventSystem));

@@ -28,11 +28,9 @@ namespace GameHostNS
 		{
 			Controller = SceneKit.Go("GameController", null, typeof(GameController)).GetComponent<GameController>();
 
-			GameObject cam = SceneKit.Go("Main Camera", null, typeof(Camera), typeof(GameCameraController), typeof(ColorCorrectionCurves),
+			MainCamera = SceneKit.MainCamera(typeof(GameCameraController), typeof(ColorCorrectionCurves),
 				typeof(BloomOptimized), typeof(BlurOptimized), typeof(Fisheye), typeof(ScreenOverlay), typeof(AudioListener));
-			cam.tag = "MainCamera";
-			MainCamera = cam.GetComponent<Camera>();
-			MainCamera.orthographic = true;
+			GameObject cam = MainCamera.gameObject;
 			CameraController = cam.GetComponent<GameCameraController>();
 			Camera bloomFree = SceneKit.Go("BloomFreeCamera", cam.transform, typeof(Camera)).GetComponent<Camera>();
 			bloomFree.orthographic = true;

@@ -10,8 +10,7 @@ namespace GameHostNS
 		[Scene(SceneNames.LEVEL_JUMP)]
 		static void Build()
 		{
-			GameObject cam = SceneKit.Go("Main Camera", null, typeof(Camera));
-			cam.tag = "MainCamera";
+			SceneKit.MainCamera();
 
 			GameObject canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler));
 			Image scrim = SceneKit.Ui("FullScrim", canvas.transform, typeof(Image)).GetComponent<Image>();

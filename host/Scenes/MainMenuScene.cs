@@ -15,10 +15,8 @@ namespace GameHostNS
 		[Scene(SceneNames.MAIN_MENU_SCENE)]
 		static void Build()
 		{
-			GameObject camGo = SceneKit.Go("Main Camera", null, typeof(Camera), typeof(BaseCameraController), typeof(ColorCorrectionCurves), typeof(AudioListener));
-			camGo.tag = "MainCamera";
-			Camera cam = camGo.GetComponent<Camera>();
-			cam.orthographic = true;
+			Camera cam = SceneKit.MainCamera(typeof(BaseCameraController), typeof(ColorCorrectionCurves), typeof(AudioListener));
+			GameObject camGo = cam.gameObject;
 			cam.orthographicSize = 360f; // half the original screen's height
 			BaseCameraController cameraController = camGo.GetComponent<BaseCameraController>();
 			SceneKit.Set(cameraController, "primaryCamera", cam);
@@ -191,24 +189,10 @@ namespace GameHostNS
 			Back(menu, _controller);
 			Label(menu.transform, "SaveSlots_Title", "Title");
 			GameObject slots = SceneKit.Ui("Slots", menu.transform);
-			GameObject[] slotButtons = new GameObject[3];
-			GameObject[] eraseButtons = new GameObject[3];
-			SaveSlotButtonStats[] stats = new SaveSlotButtonStats[3];
-			Selectable[] selectables = new Selectable[6];
-			for (int i = 0; i < 3; i++)
-			{
-				int index = i;
-				Transform slot = SceneKit.Ui("SaveSlot_" + i, slots.transform).transform;
-				Button slotButton = SlotButton(slot, i);
-				slotButton.onClick.AddListener(() => _controller.OnSaveSlotButtonClick(index));
-				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase");
-				erase.onClick.AddListener(() => menu.OnEraseSaveSlotButtonDown(index));
-				stats[i] = Stats(slot, i);
-				slotButtons[i] = slotButton.gameObject;
-				eraseButtons[i] = erase.gameObject;
-				selectables[2 * i] = slotButton;
-				selectables[2 * i + 1] = erase;
-			}
+			GameObject[] slotButtons, eraseButtons;
+			SaveSlotButtonStats[] stats;
+			Selectable[] selectables;
+			SlotsWithEraseButtons(slots.transform, _controller, menu.OnEraseSaveSlotButtonDown, out slotButtons, out eraseButtons, out stats, out selectables);
 			SceneKit.Set(menu, "go_slots", slots);
 			SceneKit.Set(menu, "saveSlotButtonGOs", slotButtons);
 			SceneKit.Set(menu, "eraseSaveSlotButtonGOs", eraseButtons);
@@ -255,24 +239,10 @@ namespace GameHostNS
 			MainMenu_SaveSlots_NonMobile menu = Menu<MainMenu_SaveSlots_NonMobile>("SaveSlotsMenu_NonMobile", _content);
 			Back(menu, _controller);
 			GameObject slots = SceneKit.Ui("Slots", menu.transform);
-			GameObject[] slotButtons = new GameObject[3];
-			GameObject[] eraseButtons = new GameObject[3];
-			SaveSlotButtonStats[] stats = new SaveSlotButtonStats[3];
-			Selectable[] selectables = new Selectable[6];
-			for (int i = 0; i < 3; i++)
-			{
-				int index = i;
-				Transform slot = SceneKit.Ui("SaveSlot_" + i, slots.transform).transform;
-				Button slotButton = SlotButton(slot, i);
-				slotButton.onClick.AddListener(() => _controller.OnSaveSlotButtonClick(index));
-				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase");
-				erase.onClick.AddListener(() => menu.OnEraseSaveSlotButtonDown(index));
-				stats[i] = Stats(slot, i);
-				slotButtons[i] = slotButton.gameObject;
-				eraseButtons[i] = erase.gameObject;
-				selectables[2 * i] = slotButton;
-				selectables[2 * i + 1] = erase;
-			}
+			GameObject[] slotButtons, eraseButtons;
+			SaveSlotButtonStats[] stats;
+			Selectable[] selectables;
+			SlotsWithEraseButtons(slots.transform, _controller, menu.OnEraseSaveSlotButtonDown, out slotButtons, out eraseButtons, out stats, out selectables);
 			SceneKit.Set(menu, "gos_saveSlotButtons", slotButtons);
 			SceneKit.Set(menu, "go_slots", slots);
 			SceneKit.Set(menu, "eraseSaveSlotButtonGOs", eraseButtons);
@@ -280,6 +250,30 @@ namespace GameHostNS
 			SceneKit.Set(menu, "selectables", selectables);
 			EraseBar(menu, "eraseSaveSlotBarGO");
 			return menu;
+		}
+
+		/// The three slots of the menus with an erase button a slot: each slot's button, erase button and stats.
+		static void SlotsWithEraseButtons(Transform _slots, MainMenuController _controller, System.Action<int> _onEraseDown,
+			out GameObject[] _slotButtons, out GameObject[] _eraseButtons, out SaveSlotButtonStats[] _stats, out Selectable[] _selectables)
+		{
+			_slotButtons = new GameObject[3];
+			_eraseButtons = new GameObject[3];
+			_stats = new SaveSlotButtonStats[3];
+			_selectables = new Selectable[6];
+			for (int i = 0; i < 3; i++)
+			{
+				int index = i;
+				Transform slot = SceneKit.Ui("SaveSlot_" + i, _slots).transform;
+				Button slotButton = SlotButton(slot, i);
+				slotButton.onClick.AddListener(() => _controller.OnSaveSlotButtonClick(index));
+				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase");
+				erase.onClick.AddListener(() => _onEraseDown(index));
+				_stats[i] = Stats(slot, i);
+				_slotButtons[i] = slotButton.gameObject;
+				_eraseButtons[i] = erase.gameObject;
+				_selectables[2 * i] = slotButton;
+				_selectables[2 * i + 1] = erase;
+			}
 		}
 
 		static Button SlotButton(Transform _parent, int _index)

@@ -10,8 +10,7 @@ namespace GameHostNS
 		[Scene(SceneNames.MAP_EDITOR)]
 		static void Build()
 		{
-			GameObject cam = SceneKit.Go("Main Camera", null, typeof(Camera), typeof(BlurOptimized), typeof(MapEditorCamera));
-			cam.tag = "MainCamera";
+			GameObject cam = SceneKit.MainCamera(typeof(BlurOptimized), typeof(MapEditorCamera)).gameObject;
 			cam.transform.localPosition = new Vector3(0f, 0f, -10f);
 			cam.GetComponent<BlurOptimized>().enabled = false;
 

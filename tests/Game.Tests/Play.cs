@@ -21,6 +21,9 @@ namespace Game.Tests
 			SaveDir = _saveDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
 			Environment.SetEnvironmentVariable("GAME_PLATFORM", _platform);
+			// What a new process starts with: the debug switches that the typed phrase turns on are locked.
+			GameProperties.AllowDebugCommands = false;
+			GameProperties.AllowEditMode = false;
 			Host = new GameHost(Output);
 			Host.Start(_scene);
 		}
