@@ -26,8 +26,6 @@ namespace Game.Tests
 			Application.dataPath = null;
 			Application.platform = RuntimePlatform.LinuxPlayer;
 			GameVisualProperties.SetPropertiesByCurrentPlatform();
-			// Managers made by an OnDestroy while Reset tears a scene down outlive the reset: drop them.
-			UnityEngine.Object.DestroyImmediate(GameManagers.Instance.gameObject);
 			return dir;
 		}
 
