@@ -1,24 +1,30 @@
-// Stand-in for the Unity engine's Screen and Resolution: a window of a fixed size (1920x1080 unless the host sets another), full screen flag, resolutions list, SetResolution.
+// Stand-in for the Unity engine's Screen and Resolution: a window of 1920x1080 unless SetResolution chose another, full screen flag, resolutions list.
+// As a Unity standalone player does, the chosen size and full screen flag are kept in PlayerPrefs, so they hold after a restart.
 using System;
 
 namespace UnityEngine
 {
 	public static class Screen
 	{
-		private static int s_Width = 1920;
-		private static int s_Height = 1080;
+		private const string WIDTH_KEY = "Screenmanager Resolution Width";
+		private const string HEIGHT_KEY = "Screenmanager Resolution Height";
+		private const string FULLSCREEN_KEY = "Screenmanager Is Fullscreen mode";
 
-		public static int width { get { return s_Width; } }
+		public static int width { get { return PlayerPrefs.GetInt(WIDTH_KEY, 1920); } }
 
-		public static int height { get { return s_Height; } }
+		public static int height { get { return PlayerPrefs.GetInt(HEIGHT_KEY, 1080); } }
 
-		public static bool fullScreen { get; set; } = true;
+		public static bool fullScreen
+		{
+			get { return PlayerPrefs.GetInt(FULLSCREEN_KEY, 1) == 1; }
+			set { PlayerPrefs.SetInt(FULLSCREEN_KEY, value ? 1 : 0); }
+		}
 
 		public static float dpi { get { return 96f; } }
 
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = s_Width, height = s_Height, refreshRate = 60 }; }
+			get { return new Resolution { width = width, height = height, refreshRate = 60 }; }
 		}
 
 		public static Resolution[] resolutions
@@ -36,8 +42,8 @@ namespace UnityEngine
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
-			s_Width = width;
-			s_Height = height;
+			PlayerPrefs.SetInt(WIDTH_KEY, width);
+			PlayerPrefs.SetInt(HEIGHT_KEY, height);
 			fullScreen = fullscreen;
 		}
 
