@@ -38,6 +38,7 @@ namespace GameHostNS
 			SceneKit.Set(CameraController, "bloomFreeCamera", bloomFree);
 
 			Transform gameWorld = SceneKit.Go("GameWorld", null, typeof(GameWorld)).transform;
+			cam.transform.SetParent(gameWorld, false); // the camera moves in the scaled world's units (its localPosition is the view's centre)
 			Transform auras = SceneKit.Go("WorldsAuras", gameWorld).transform;
 
 			Canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler), typeof(GameMenuCanvas)).transform;
