@@ -146,13 +146,5 @@ namespace GameHostNS
 			SceneKit.Set(display, "t_trackName", SceneKit.Ui("TrackName", go.transform, typeof(Text)).GetComponent<Text>());
 			return SceneKit.Blank(display, 4);
 		}
-
-		/// A text that the game localizes.
-		public static Text Label(string _name, Transform _parent, string _key)
-		{
-			GameObject go = SceneKit.Ui(_name, _parent, typeof(Text), typeof(LocalizedText));
-			go.GetComponent<LocalizedText>().localizedKey = _key;
-			return go.GetComponent<Text>();
-		}
 	}
 }

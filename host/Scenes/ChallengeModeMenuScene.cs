@@ -25,7 +25,7 @@ namespace GameHostNS
 
 			GameObject menuGO = SceneKit.Ui("Menu_ChallengeModeMenu", canvas, typeof(CanvasGroup), typeof(Menu_ChallengeModeMenu));
 			Menu_ChallengeModeMenu menu = menuGO.GetComponent<Menu_ChallengeModeMenu>();
-			ChallengePrefabs.Label("Title", menuGO.transform, "ChallengeMode_Title");
+			MainMenuScene.Label(menuGO.transform, "ChallengeMode_Title", "Title");
 
 			// A box a shipped world, side by side.
 			GameObject rowPrefab = ChallengePrefabs.ChallengeRow();
@@ -50,7 +50,7 @@ namespace GameHostNS
 
 			GameObject backGO = SceneKit.Ui("BackButton", menuGO.transform, typeof(Image), typeof(Button));
 			backGO.GetComponent<RectTransform>().anchoredPosition = new Vector2(-420f, -260f);
-			ChallengePrefabs.Label("Text", backGO.transform, "Menu_Back");
+			MainMenuScene.Label(backGO.transform, "Menu_Back", "Text");
 			backGO.GetComponent<Button>().onClick.AddListener(menu.OnBackButtonClicked);
 
 			ChallengesMenu_InfoPanel infoPanel = BuildInfoPanel(menuGO.transform);
@@ -88,7 +88,7 @@ namespace GameHostNS
 			levelsBounds.sizeDelta = new Vector2(480f, 300f);
 			Image finishLineIcon = SceneKit.Ui("FinishLineIcon", contents, typeof(Image)).GetComponent<Image>();
 			Transform stats = SceneKit.Ui("Stats", contents).transform;
-			ChallengePrefabs.Label("TargetsLabel", stats, "ChallengeMode_Time");
+			MainMenuScene.Label(stats, "ChallengeMode_Time", "TargetsLabel");
 			ChallengeMedal[] medals = new ChallengeMedal[3];
 			FormattedDecimalTexts[] targets = new FormattedDecimalTexts[3];
 			for (int i = 0; i < 3; i++)
@@ -98,7 +98,7 @@ namespace GameHostNS
 				targets[i].GetComponent<RectTransform>().anchoredPosition = new Vector2(40f, -40f - i * 36f);
 			}
 			GameObject bestGO = SceneKit.Ui("BestValue", stats, typeof(ChallengesMenu_BestValueText));
-			ChallengePrefabs.Label("BestLabel", bestGO.transform, "ChallengeMode_Best");
+			MainMenuScene.Label(bestGO.transform, "ChallengeMode_Best", "BestLabel");
 			SceneKit.Set(bestGO.GetComponent<ChallengesMenu_BestValueText>(), "fdt", ChallengePrefabs.Value("Value", bestGO.transform, true));
 
 			SceneKit.Set(preview, "canvasGroup", previewGO.GetComponent<CanvasGroup>());
@@ -115,7 +115,7 @@ namespace GameHostNS
 
 			// The friends' leaderboard, the second panel (the reset button cycles the panels).
 			GameObject boardGO = SceneKit.Ui("LeaderboardFriends", panelGO.transform, typeof(ChallengesMenu_LeaderboardFriends));
-			ChallengePrefabs.Label("Title", boardGO.transform, "ChallengeMode_Friends");
+			MainMenuScene.Label(boardGO.transform, "ChallengeMode_Friends", "Title");
 			ChallengesMenu_LeaderboardFriends board = boardGO.GetComponent<ChallengesMenu_LeaderboardFriends>();
 			SceneKit.Set(board, "go_contents", SceneKit.Ui("Contents", boardGO.transform));
 			SceneKit.Set(board, "go_rowPrefab", ChallengePrefabs.LeaderboardRow());

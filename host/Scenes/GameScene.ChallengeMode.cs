@@ -26,14 +26,14 @@ namespace GameHostNS
 			GameObject statsGO = SceneKit.Ui("Stats", hudGO.transform);
 			ChallengeNameDisplay statsName = ChallengePrefabs.NameDisplay("NameDisplay", statsGO.transform);
 			ChallengeMedal statsMedal = ChallengePrefabs.Medal("StatsMedal", statsGO.transform);
-			ChallengePrefabs.Label("BestLabel", statsGO.transform, "ChallengeMode_Best");
+			MainMenuScene.Label(statsGO.transform, "ChallengeMode_Best", "BestLabel");
 			FormattedDecimalTexts bestValue = ChallengePrefabs.Value("BestValue", statsGO.transform, true);
-			ChallengePrefabs.Label("TargetLabel", statsGO.transform, "ChallengeMode_Time");
+			MainMenuScene.Label(statsGO.transform, "ChallengeMode_Time", "TargetLabel");
 			FormattedDecimalTexts targetValue = ChallengePrefabs.Value("TargetValue", statsGO.transform);
 
 			GameObject resultsHUDGO = SceneKit.Ui("ChallengeMode_ResultsHUD", hudGO.transform, typeof(ChallengeMode_ResultsHUD));
 			ChallengeMode_ResultsHUD resultsHUD = resultsHUDGO.GetComponent<ChallengeMode_ResultsHUD>();
-			ChallengePrefabs.Label("Title", resultsHUDGO.transform, "ChallengeMode_Results");
+			MainMenuScene.Label(resultsHUDGO.transform, "ChallengeMode_Results", "Title");
 			ChallengeMedal[] medals = new ChallengeMedal[3];
 			FormattedDecimalTexts[] targets = new FormattedDecimalTexts[3];
 			for (int i = 0; i < 3; i++)
@@ -44,7 +44,7 @@ namespace GameHostNS
 			SceneKit.Set(resultsHUD, "targetMedals", medals);
 			SceneKit.Set(resultsHUD, "fdts_targetValues", targets);
 			SceneKit.Set(resultsHUD, "fdt_thisValue", ChallengePrefabs.Value("ThisValue", resultsHUDGO.transform));
-			ChallengePrefabs.Label("BestLabel", resultsHUDGO.transform, "ChallengeMode_Best");
+			MainMenuScene.Label(resultsHUDGO.transform, "ChallengeMode_Best", "BestLabel");
 			SceneKit.Set(resultsHUD, "fdt_bestValue", ChallengePrefabs.Value("BestValue", resultsHUDGO.transform, true));
 			SceneKit.Set(resultsHUD, "challengeNameDisplay", ChallengePrefabs.NameDisplay("NameDisplay", resultsHUDGO.transform));
 
@@ -90,7 +90,7 @@ namespace GameHostNS
 		static Button ResultsButton(Transform _menu, string _name, string _key)
 		{
 			GameObject go = SceneKit.Ui(_name, _menu, typeof(Image), typeof(Button));
-			ChallengePrefabs.Label("Text", go.transform, _key);
+			MainMenuScene.Label(go.transform, _key, "Text");
 			return go.GetComponent<Button>();
 		}
 	}

@@ -49,7 +49,7 @@ namespace GameHostNS
 			PauseScreen_LevelSelectMenu levelSelectMenu = Menu<PauseScreen_LevelSelectMenu>("LevelSelectMenu", pause.transform);
 			SceneKit.Set(levelSelectMenu, "doAutomaticallyPositionSelectables", false);
 			SceneKit.Set(levelSelectMenu, "levelSelectControllerRef", levelSelect);
-			Label(levelSelectMenu.transform, "Title", "LevelSelect_Title");
+			MainMenuScene.Label(levelSelectMenu.transform, "LevelSelect_Title", "Title");
 			GameObject overlays = SceneKit.Ui("SelectableLevelOverlays", levelSelectMenu.transform);
 			SceneKit.Set(levelSelect, "selectableLevelOverlaysGO", overlays);
 			SceneKit.Set(levelSelect, "cameraControllerRef", camera);
@@ -60,7 +60,7 @@ namespace GameHostNS
 			PauseScreen_WorldSelectMenu worldSelectMenu = Menu<PauseScreen_WorldSelectMenu>("WorldSelectMenu", pause.transform);
 			SceneKit.Set(worldSelectMenu, "doAutomaticallyPositionSelectables", false);
 			SceneKit.Set(worldSelectMenu, "worldSelectControllerRef", worldSelect);
-			Label(worldSelectMenu.transform, "Title", "WorldSelect_Title");
+			MainMenuScene.Label(worldSelectMenu.transform, "WorldSelect_Title", "Title");
 			foreach (int dir in new[] { -1, 1 })
 			{
 				GameObject scroll = SceneKit.Ui(dir < 0 ? "WorldSelectScrollButton_Left" : "WorldSelectScrollButton_Right", worldSelectMenu.transform,
@@ -95,21 +95,7 @@ namespace GameHostNS
 
 			// The controls display that the Controls option opens: the display lies beside its menu, so it has started before the menu first opens it.
 			ControlsDisplayMenu controlsMenu = SceneKit.Ui("ControlsDisplayMenu", pause.transform, typeof(CanvasGroup), typeof(ControlsDisplayMenu)).GetComponent<ControlsDisplayMenu>();
-			ControlsDisplay controls = SceneKit.Ui("ControlsDisplay", pause.transform, typeof(ControlsDisplay)).GetComponent<ControlsDisplay>();
-			GameObject allContents = SceneKit.Ui("AllContents", controls.transform);
-			Label(allContents.transform, "Title", "Controls_Title");
-			SceneKit.Set(controls, "allContentsGO", allContents);
-			foreach (string kind in new[] { "ds4", "keyboard", "xbox" })
-			{
-				GameObject contents = SceneKit.Ui("Contents_" + kind, allContents.transform);
-				foreach (string key in new[] { "Controls_Move", "Controls_Confirm", "Controls_Back", "Controls_Pause", "Controls_Reset" })
-				{
-					Label(contents.transform, key, key);
-				}
-				SceneKit.Set(controls, "contentsGO_" + kind, contents);
-			}
-			SceneKit.Blank(controls);
-			SceneKit.Set(controlsMenu, "controlsDisplay", controls);
+			SceneKit.Set(controlsMenu, "controlsDisplay", MainMenuScene.ControlsDisplay(pause.transform));
 			controlsButton.onClick.AddListener(() => pause.OpenMenu(controlsMenu));
 			challengeOptionsButton.onClick.AddListener(() => pause.OpenMenu(optionsMenu));
 
@@ -117,7 +103,7 @@ namespace GameHostNS
 			GameObject starsGO = SceneKit.Ui("StarsCollectedHUD", pause.transform, typeof(CanvasGroup), typeof(StarsCollectedHUD));
 			StarsCollectedHUD stars = starsGO.GetComponent<StarsCollectedHUD>();
 			SceneKit.Set(stars, "canvasGroup", starsGO.GetComponent<CanvasGroup>());
-			Label(starsGO.transform, "Title", "Pause_Stars");
+			MainMenuScene.Label(starsGO.transform, "Pause_Stars", "Title");
 			SceneKit.Set(stars, "text_numStarsRegular", SceneKit.Ui("Text_NumStarsRegular", SceneKit.Ui("Row_Regular", starsGO.transform).transform, typeof(Text)).GetComponent<Text>());
 			GameObject rowSecret = SceneKit.Ui("Row_Secret", starsGO.transform);
 			SceneKit.Set(stars, "go_rowSecret", rowSecret);
@@ -201,7 +187,7 @@ namespace GameHostNS
 		static Button MenuButton(Transform _menu, string _name, string _key, UnityAction _onClick)
 		{
 			Button button = SceneKit.Ui(_name, _menu, typeof(Image), typeof(MenuButton)).GetComponent<Button>();
-			Label(button.transform, "Text", _key);
+			MainMenuScene.Label(button.transform, _key, "Text");
 			if (_onClick != null)
 			{
 				button.onClick.AddListener(_onClick);
@@ -209,18 +195,11 @@ namespace GameHostNS
 			return button;
 		}
 
-		static Text Label(Transform _parent, string _name, string _key)
-		{
-			GameObject go = SceneKit.Ui(_name, _parent, typeof(Text), typeof(LocalizedText));
-			go.GetComponent<LocalizedText>().localizedKey = _key;
-			return go.GetComponent<Text>();
-		}
-
 		/// A toggle option: the button, its localized label and the TextMesh Pro text whose alpha the checkbox follows.
 		static T ToggleOption<T>(Transform _menu, string _name, string _key) where T : BaseToggleButton
 		{
 			GameObject go = SceneKit.Ui(_name, _menu, typeof(Button), typeof(T));
-			Label(go.transform, "Label", _key);
+			MainMenuScene.Label(go.transform, _key, "Label");
 			SceneKit.Set(go.GetComponent<T>(), "buttonText", SceneKit.Ui("ButtonText", go.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
 			return go.GetComponent<T>();
 		}
@@ -229,7 +208,7 @@ namespace GameHostNS
 		static T SliderOption<T>(Transform _menu, string _name, string _key) where T : BaseSlider
 		{
 			T slider = SceneKit.Ui(_name, _menu, typeof(T)).GetComponent<T>();
-			Label(slider.transform, "Label", _key);
+			MainMenuScene.Label(slider.transform, _key, "Label");
 			SceneKit.Set(slider, "backingImage", SceneKit.Ui("Backing", slider.transform, typeof(Image)).GetComponent<Image>());
 			SceneKit.Set(slider, "fillImage", SceneKit.Ui("Fill", slider.transform, typeof(Image)).GetComponent<Image>());
 			return slider;

@@ -129,21 +129,7 @@ namespace GameHostNS
 
 			ControlsDisplayMenu controlsMenu = Menu<ControlsDisplayMenu>("ControlsDisplayMenu", content);
 			// Beside the menu, not in it: the display must have started before the menu first opens it.
-			ControlsDisplay controls = SceneKit.Ui("ControlsDisplay", content, typeof(ControlsDisplay)).GetComponent<ControlsDisplay>();
-			GameObject allContents = SceneKit.Ui("AllContents", controls.transform);
-			Label(allContents.transform, "Controls_Title", "Title");
-			SceneKit.Set(controls, "allContentsGO", allContents);
-			foreach (string kind in new[] { "ds4", "keyboard", "xbox" })
-			{
-				GameObject contents = SceneKit.Ui("Contents_" + kind, allContents.transform);
-				foreach (string key in new[] { "Controls_Move", "Controls_Confirm", "Controls_Back", "Controls_Pause", "Controls_Reset" })
-				{
-					Label(contents.transform, key, key);
-				}
-				SceneKit.Set(controls, "contentsGO_" + kind, contents);
-			}
-			SceneKit.Blank(controls);
-			SceneKit.Set(controlsMenu, "controlsDisplay", controls);
+			SceneKit.Set(controlsMenu, "controlsDisplay", ControlsDisplay(content));
 			controllerType.onClick.AddListener(() => controller.OpenMenu(controlsMenu));
 
 			MainMenu_LanguageMenu languageMenu = Menu<MainMenu_LanguageMenu>("LanguageMenu", content);
@@ -225,8 +211,8 @@ namespace GameHostNS
 			SaveSlotPlayButton bonusB = PlayButton(menu, slots.transform, "Button_PlayBonusWorldB", 9);
 			SceneKit.Set(menu, "bonusWorldAPlayButton", bonusA);
 			SceneKit.Set(menu, "bonusWorldBPlayButton", bonusB);
-			Button erase = MakeButton("Button_EraseSaveSlot", slots.transform, "SaveSlots_HoldToErase");
-			erase.onClick.AddListener(menu.OnEraseSaveSlotButtonDown);
+			Button erase = MakeButton("Button_EraseSaveSlot", slots.transform, "SaveSlots_HoldToErase", typeof(EventTrigger));
+			HoldToErase(erase, menu.OnEraseSaveSlotButtonDown, menu.OnEraseSaveSlotButtonUp);
 			SceneKit.Set(menu, "go_eraseSaveSlotButton", erase.gameObject);
 			SceneKit.Set(menu, "selectables", new Selectable[] { tabs[0].GetComponent<Button>(), tabs[1].GetComponent<Button>(), tabs[2].GetComponent<Button>(),
 				playButton.GetComponent<Button>(), bonusA.GetComponent<Button>(), bonusB.GetComponent<Button>(), erase });
@@ -242,7 +228,7 @@ namespace GameHostNS
 			GameObject[] slotButtons, eraseButtons;
 			SaveSlotButtonStats[] stats;
 			Selectable[] selectables;
-			SlotsWithEraseButtons(slots.transform, _controller, menu.OnEraseSaveSlotButtonDown, out slotButtons, out eraseButtons, out stats, out selectables);
+			SlotsWithEraseButtons(slots.transform, _controller, menu.OnEraseSaveSlotButtonDown, out slotButtons, out eraseButtons, out stats, out selectables, menu.OnEraseSaveSlotButtonUp);
 			SceneKit.Set(menu, "gos_saveSlotButtons", slotButtons);
 			SceneKit.Set(menu, "go_slots", slots);
 			SceneKit.Set(menu, "eraseSaveSlotButtonGOs", eraseButtons);
@@ -252,9 +238,11 @@ namespace GameHostNS
 			return menu;
 		}
 
-		/// The three slots of the menus with an erase button a slot: each slot's button, erase button and stats.
+		/// The three slots of the menus with an erase button a slot, side by side: each slot's button, erase button and stats. With _onEraseUp, the
+		/// erase button is held (an EventTrigger's pointer down and up); without, clicked.
 		static void SlotsWithEraseButtons(Transform _slots, MainMenuController _controller, System.Action<int> _onEraseDown,
-			out GameObject[] _slotButtons, out GameObject[] _eraseButtons, out SaveSlotButtonStats[] _stats, out Selectable[] _selectables)
+			out GameObject[] _slotButtons, out GameObject[] _eraseButtons, out SaveSlotButtonStats[] _stats, out Selectable[] _selectables,
+			UnityEngine.Events.UnityAction _onEraseUp = null)
 		{
 			_slotButtons = new GameObject[3];
 			_eraseButtons = new GameObject[3];
@@ -263,16 +251,57 @@ namespace GameHostNS
 			for (int i = 0; i < 3; i++)
 			{
 				int index = i;
-				Transform slot = SceneKit.Ui("SaveSlot_" + i, _slots).transform;
+				RectTransform slot = SceneKit.Ui("SaveSlot_" + i, _slots).GetComponent<RectTransform>();
+				slot.anchoredPosition = new Vector2((i - 1) * 500f, 0f);
 				Button slotButton = SlotButton(slot, i);
 				slotButton.onClick.AddListener(() => _controller.OnSaveSlotButtonClick(index));
-				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase");
-				erase.onClick.AddListener(() => _onEraseDown(index));
+				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase", _onEraseUp != null ? new[] { typeof(EventTrigger) } : new Type[0]);
+				if (_onEraseUp != null)
+				{
+					HoldToErase(erase, () => _onEraseDown(index), _onEraseUp);
+				}
+				else
+				{
+					erase.onClick.AddListener(() => _onEraseDown(index));
+				}
 				_stats[i] = Stats(slot, i);
 				_slotButtons[i] = slotButton.gameObject;
 				_eraseButtons[i] = erase.gameObject;
 				_selectables[2 * i] = slotButton;
 				_selectables[2 * i + 1] = erase;
+			}
+		}
+
+		/// The controls display that a Controls option opens, with a page of controls a controller kind.
+		public static ControlsDisplay ControlsDisplay(Transform _parent)
+		{
+			ControlsDisplay controls = SceneKit.Ui("ControlsDisplay", _parent, typeof(ControlsDisplay)).GetComponent<ControlsDisplay>();
+			GameObject allContents = SceneKit.Ui("AllContents", controls.transform);
+			Label(allContents.transform, "Controls_Title", "Title");
+			SceneKit.Set(controls, "allContentsGO", allContents);
+			foreach (string kind in new[] { "ds4", "keyboard", "xbox" })
+			{
+				GameObject contents = SceneKit.Ui("Contents_" + kind, allContents.transform);
+				foreach (string key in new[] { "Controls_Move", "Controls_Confirm", "Controls_Back", "Controls_Pause", "Controls_Reset" })
+				{
+					Label(contents.transform, key, key);
+				}
+				SceneKit.Set(controls, "contentsGO_" + kind, contents);
+			}
+			return SceneKit.Blank(controls);
+		}
+
+		/// An erase button held by the pointer, below its slot: an EventTrigger's pointer down starts the erase, its pointer up cancels it.
+		static void HoldToErase(Button _erase, UnityEngine.Events.UnityAction _down, UnityEngine.Events.UnityAction _up)
+		{
+			_erase.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
+			EventTrigger trigger = _erase.GetComponent<EventTrigger>();
+			foreach (EventTriggerType id in new[] { EventTriggerType.PointerDown, EventTriggerType.PointerUp })
+			{
+				EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
+				UnityEngine.Events.UnityAction call = id == EventTriggerType.PointerDown ? _down : _up;
+				entry.callback.AddListener(_ => call());
+				trigger.triggers.Add(entry);
 			}
 		}
 

@@ -55,5 +55,17 @@ namespace Game.Tests
 			Assert.DoesNotContain("numStarsCollectedRegularText", erased);
 			Assert.Contains("scene: GameScene", play.Run("button Button_SaveSlot_1", "wait 0.5", "screen"));
 		}
+
+		[Fact]
+		public void OnMobileHoldingTheEraseButtonLongEnoughErasesTheSlot()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}");
+			Play play = new Play("MainMenuScene", dir, "Android");
+			play.Run("wait 0.5", "button Button_PlayMobile", "wait 0.5", "mouse 960 240");
+			Assert.Contains("numStarsCollectedRegularText: \"4\"", play.Run("down", "wait 1", "up", "wait 2", "screen"));
+			Assert.DoesNotContain("numStarsCollectedRegularText", play.Run("down", "wait 2.5", "up", "wait 0.5", "screen"));
+		}
 	}
 }

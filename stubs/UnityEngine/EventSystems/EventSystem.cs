@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's EventSystem with its standalone input module folded in: the selected UI object, and each frame Submit, Cancel and
-// navigation moves (an arrow or the Horizontal/Vertical axis pushed past its dead zone) sent to it; also a pointer click on a named object for the host.
+// navigation moves (an arrow or the Horizontal/Vertical axis pushed past its dead zone) sent to it; the left mouse button's press and release sent to
+// the topmost UI object under the mouse; also a pointer click on a named object for the host.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -19,6 +20,8 @@ namespace UnityEngine.EventSystems
 		private bool m_SelectionGuard;
 
 		private Vector2 m_LastMoveAxis;
+
+		private PointerEventData m_MousePress;
 
 		public static EventSystem current
 		{
@@ -97,6 +100,8 @@ namespace UnityEngine.EventSystems
 			bool moved = MovePressed(moveAxis.x, m_LastMoveAxis.x) || MovePressed(moveAxis.y, m_LastMoveAxis.y);
 			m_LastMoveAxis = moveAxis;
 
+			ProcessMouse();
+
 			if (!m_sendNavigationEvents || m_CurrentSelected == null)
 			{
 				return;
@@ -148,21 +153,83 @@ namespace UnityEngine.EventSystems
 			{
 				return false;
 			}
+			return Release(Press(_target), _target);
+		}
 
+		// The left mouse button: pressed on the topmost UI object under the mouse, released (and clicked when released over the same handler) wherever it is then.
+		private void ProcessMouse()
+		{
+			if (Input.GetMouseButtonDown(0))
+			{
+				GameObject target = RaycastTopmost(Input.mousePosition);
+				m_MousePress = target != null ? Press(target) : null;
+			}
+			if (Input.GetMouseButtonUp(0) && m_MousePress != null)
+			{
+				PointerEventData pointer = m_MousePress;
+				m_MousePress = null;
+				pointer.position = Input.mousePosition;
+				Release(pointer, RaycastTopmost(Input.mousePosition));
+			}
+		}
+
+		// Down to the first handler up the hierarchy; the press goes to it, or else to the click handler.
+		private static PointerEventData Press(GameObject _target)
+		{
 			PointerEventData pointer = new PointerEventData(current);
 			pointer.button = PointerEventData.InputButton.Left;
 			pointer.position = Input.mousePosition;
-
 			GameObject pressHandler = ExecuteEvents.ExecuteHierarchy(_target, pointer, ExecuteEvents.pointerDownHandler);
-			GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(_target);
-			pointer.pointerPress = pressHandler != null ? pressHandler : clickHandler;
+			pointer.pointerPress = pressHandler != null ? pressHandler : ExecuteEvents.GetEventHandler<IPointerClickHandler>(_target);
+			return pointer;
+		}
 
-			ExecuteEvents.Execute(pointer.pointerPress, pointer, ExecuteEvents.pointerUpHandler);
-			if (clickHandler == null || clickHandler != pointer.pointerPress)
+		// Up to the object that took the press, then click when the object under the pointer has that same click handler.
+		private static bool Release(PointerEventData _pointer, GameObject _target)
+		{
+			ExecuteEvents.Execute(_pointer.pointerPress, _pointer, ExecuteEvents.pointerUpHandler);
+			GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(_target);
+			if (clickHandler == null || clickHandler != _pointer.pointerPress)
 			{
 				return false;
 			}
-			return ExecuteEvents.Execute(clickHandler, pointer, ExecuteEvents.pointerClickHandler);
+			return ExecuteEvents.Execute(clickHandler, _pointer, ExecuteEvents.pointerClickHandler);
+		}
+
+		// The last-drawn (latest in hierarchy order) active raycast-target Graphic under the screen point, on a canvas whose GraphicRaycaster is
+		// enabled; a canvas is a screen-space root whose local origin is the screen's centre, one unit a pixel.
+		private static GameObject RaycastTopmost(Vector2 _screen)
+		{
+			GameObject hit = null;
+			foreach (UnityEngine.UI.GraphicRaycaster raycaster in Object.FindObjectsOfType<UnityEngine.UI.GraphicRaycaster>())
+			{
+				if (raycaster.isActiveAndEnabled)
+				{
+					Transform canvas = raycaster.transform;
+					Vector3 world = canvas.TransformPoint(new Vector3(_screen.x - Screen.width / 2f, _screen.y - Screen.height / 2f, 0f));
+					Raycast(canvas, world, ref hit);
+				}
+			}
+			return hit;
+		}
+
+		private static void Raycast(Transform _t, Vector3 _world, ref GameObject _hit)
+		{
+			if (!_t.gameObject.activeInHierarchy)
+			{
+				return;
+			}
+			UnityEngine.UI.Graphic graphic = _t.GetComponent<UnityEngine.UI.Graphic>();
+			RectTransform rt = _t as RectTransform;
+			if (graphic != null && graphic.isActiveAndEnabled && graphic.raycastTarget && rt != null
+				&& rt.rect.Contains(rt.InverseTransformPoint(_world)) && CanvasGroupsAllowRaycasts(_t))
+			{
+				_hit = _t.gameObject;
+			}
+			for (int i = 0; i < _t.childCount; i++)
+			{
+				Raycast(_t.GetChild(i), _world, ref _hit);
+			}
 		}
 
 		private static bool CanvasGroupsAllowRaycasts(Transform _transform)
