@@ -11,10 +11,10 @@ namespace UnityEngine
 
 		private static RuntimePlatform? s_Platform;
 
-		/// GAME_PLATFORM is read each time, so that a host started again in-process takes a new setting.
+		/// GAME_PLATFORM is read on first use after each start (ResetPlatform), so that a host started again in-process takes a new setting.
 		public static RuntimePlatform platform
 		{
-			get { return s_Platform ?? DefaultPlatform(); }
+			get { return (s_Platform ?? (s_Platform = DefaultPlatform())).Value; }
 			set { s_Platform = value; }
 		}
 
