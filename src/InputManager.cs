@@ -134,8 +134,6 @@ public class InputManager
 
 	#region Private variables
 
-	private const string SAVE_KEY_CONTROLLER_TYPE = "controllerType";
-
 	private readonly GameButton button_submit = new GameButton(false, "Submit");
 	private readonly GameButton button_cancel = new GameButton(false, "Cancel");
 	private readonly GameButton button_pause = new GameButton(false, null, KeyCode.Escape, KeyCode.JoystickButton7, KeyCode.JoystickButton9);
@@ -206,8 +204,8 @@ public class InputManager
 	{
 		buttons = new GameButton[] { button_submit, button_cancel, button_pause, button_resetLevel, button_dropKey, button_pullObedients };
 
-		hasControllerTypeBeenSet = SaveStorage.HasKey(SAVE_KEY_CONTROLLER_TYPE);
-		controllerType = hasControllerTypeBeenSet ? (ControllerTypes)SaveStorage.GetInt(SAVE_KEY_CONTROLLER_TYPE) : GetDefaultControllerType();
+		hasControllerTypeBeenSet = SaveStorage.HasKey(SaveKeys.CONTROLLER_TYPE);
+		controllerType = hasControllerTypeBeenSet ? (ControllerTypes)SaveStorage.GetInt(SaveKeys.CONTROLLER_TYPE) : GetDefaultControllerType();
 	}
 
 	/// <summary>
@@ -355,13 +353,13 @@ public class InputManager
 	private void SetControllerType(ControllerTypes _controllerType)
 	{
 		hasControllerTypeBeenSet = true;
-		if (controllerType == _controllerType && SaveStorage.HasKey(SAVE_KEY_CONTROLLER_TYPE))
+		if (controllerType == _controllerType && SaveStorage.HasKey(SaveKeys.CONTROLLER_TYPE))
 		{
 			return;
 		}
 
 		controllerType = _controllerType;
-		SaveStorage.SetInt(SAVE_KEY_CONTROLLER_TYPE, (int)controllerType);
+		SaveStorage.SetInt(SaveKeys.CONTROLLER_TYPE, (int)controllerType);
 		SaveStorage.Save();
 
 		GameManagers.Instance.EventManager.OnSetControllerType((int)controllerType);

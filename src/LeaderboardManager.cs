@@ -1,8 +1,7 @@
 /*
- * Submits and reads challenge scores through the platform's leaderboard handler, which it ticks
- * every frame (GameManagers calls Update). Each challenge has its own leaderboard, named after its
- * world, track and type. No platform has a leaderboard service here, so the handler is always
- * LeaderboardHandler_None.
+ * Submits challenge scores through a leaderboard handler, which it ticks every frame (GameManagers
+ * calls Update). Each challenge has its own leaderboard, named after its world, track and type. The
+ * handler is LeaderboardHandler_None, which sends nothing.
  */
 using UnityEngine;
 
@@ -30,11 +29,6 @@ public class LeaderboardManager
 	public void SubmitLeaderboardScore(Challenge _challenge, float _score)
 	{
 		leaderboardHandler.SubmitLeaderboardScore(GetLeaderboard(_challenge), _score);
-	}
-
-	public float GetScore(Challenge _challenge)
-	{
-		return leaderboardHandler.GetScore(GetLeaderboardName(_challenge));
 	}
 
 	#endregion

@@ -10,8 +10,6 @@ public class QualityManager
 {
 	#region Private variables
 
-	private const string SAVE_KEY_MOBILE_CONSERVE_BATTERY = "isMobileConserveBattery";
-
 	private const int MIN_QUALITY_LEVEL_BLOOM = 1;
 	private const int MIN_QUALITY_LEVEL_FISHEYE = 2;
 	private const int CONSERVE_BATTERY_FRAME_RATE = 30;
@@ -57,7 +55,7 @@ public class QualityManager
 			QualitySettings.SetQualityLevel(SaveStorage.GetInt(SaveKeys.QUALITY_LEVEL), true);
 		}
 
-		isMobileConserveBattery = SaveStorage.GetInt(SAVE_KEY_MOBILE_CONSERVE_BATTERY, 0) == 1;
+		isMobileConserveBattery = SaveStorage.GetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, 0) == 1;
 		ApplyFrameRate();
 	}
 
@@ -71,7 +69,7 @@ public class QualityManager
 	public void ToggleMobileConserveBattery()
 	{
 		isMobileConserveBattery = !isMobileConserveBattery;
-		SaveStorage.SetInt(SAVE_KEY_MOBILE_CONSERVE_BATTERY, isMobileConserveBattery ? 1 : 0);
+		SaveStorage.SetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, isMobileConserveBattery ? 1 : 0);
 		SaveStorage.Save();
 		ApplyFrameRate();
 	}

@@ -18,12 +18,14 @@ public class SaveKeys : MonoBehaviour  {
 	public static string DEBUG_DO_SHOW_STREET_NAMES = "debug_doShowStreetNames";
 	public static string DEBUG_DO_SHOW_MAP_EDITOR_INSTRUCTIONS = "debug_doShowMapEditorInstructions";
 
+	public static string CONTROLLER_TYPE = "controllerType";
 	public static string CURRENT_SAVE_SLOT_INDEX = "currentSaveSlotIndex";
 	public static string GRID_PIXELS_PER_SMALL_UNIT = "gridPixelsPerSmallUnit";
 	public static string GRID_SMALL_UNITS_PER_LARGE_UNIT = "gridSmallUnitsPerLargeUnit";
 	public static string IS_VIBRATION_ENABLED = "isVibrationEnabled";
 	public static string LANGUAGE = "language";
 	public static string LEVEL_JUMP_SCROLL_LAYER_X = "levelJumpScrollLayerX";
+	public static string MOBILE_CONSERVE_BATTERY = "isMobileConserveBattery";
 	public static string HIGHEST_WORLD_END_EVER_REACHED = "highestWorldEndEverReached";
 	public static string MAP_EDITOR_CAMERA_POS_X = "mapEditorCameraPosX";
 	public static string MAP_EDITOR_CAMERA_POS_Y = "mapEditorCameraPosY";
@@ -145,6 +147,11 @@ public class SaveKeys : MonoBehaviour  {
 
 	public static string SerializedLevelDataSnapshot(int worldIndex, string levelKey) {
 		return CurrentSlotPrefix + "serializedLevelDataSnapshot_" + LevelReferenceString(worldIndex, levelKey);
+	}
+
+
+	public static string SerializedLevelDataSnapshot(int ssi, int worldIndex, string levelKey) {
+		return GetSlotPrefix(ssi) + "serializedLevelDataSnapshot_" + LevelReferenceString(worldIndex, levelKey);
 	}
 
 

@@ -134,7 +134,9 @@ public class WorldData
 	// from its file still knows the player has been there.
 	private void ApplySavedProgressToLevelData(LevelData _levelData)
 	{
-		string snapshotKey = GetSerializedLevelDataSnapshotKey(_levelData.LevelKey);
+		// The key of this WorldData's save slot: the DataManager that names the current slot is
+		// still being built when it first loads the worlds.
+		string snapshotKey = SaveKeys.SerializedLevelDataSnapshot(saveSlotIndex, worldIndex, _levelData.LevelKey);
 		if (!SaveStorage.HasKey(snapshotKey))
 		{
 			return;
@@ -147,14 +149,6 @@ public class WorldData
 		_levelData.hasPlayerPassedThroughMe = savedLevelData.hasPlayerPassedThroughMe;
 		_levelData.timeSpentInLevel = savedLevelData.timeSpentInLevel;
 		_levelData.timeSpentInLevelBeforeCollectedStar = savedLevelData.timeSpentInLevelBeforeCollectedStar;
-	}
-
-	// The same key as SaveKeys.SerializedLevelDataSnapshot, but for this WorldData's save slot:
-	// SaveKeys reads the current slot from the DataManager, which is still being built when it
-	// first loads the worlds.
-	private string GetSerializedLevelDataSnapshotKey(string _levelKey)
-	{
-		return "slot" + saveSlotIndex + "_serializedLevelDataSnapshot_" + GameProperties.GetWorldName(worldIndex) + "_" + _levelKey;
 	}
 	#endregion
 
