@@ -489,15 +489,14 @@ namespace UnityEngine
 			s_Destroys.Add(new PendingDestroy { target = obj, time = delay > 0f ? Time.time + delay : float.NegativeInfinity });
 		}
 
+		// As in Unity, what OnDestroy marks for destruction during the pass goes in the same pass, before the next frame's updates.
 		private static void RunDestroys()
 		{
-			foreach (PendingDestroy d in s_Destroys.ToArray())
+			PendingDestroy d;
+			while ((d = s_Destroys.Find(p => p.time <= Time.time)) != null)
 			{
-				if (d.time <= Time.time)
-				{
-					s_Destroys.Remove(d);
-					DestroyNow(d.target);
-				}
+				s_Destroys.Remove(d);
+				DestroyNow(d.target);
 			}
 		}
 
