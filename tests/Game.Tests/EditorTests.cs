@@ -86,7 +86,7 @@ namespace Game.Tests
 		[Fact]
 		public void LevelJumpListsSearchesCyclesAFlagCreatesAndOpensLevels()
 		{
-			string corner = LevelsFile("World1/firstCorner.json"), created = LevelsFile("World1/zzLevelOne.json");
+			string corner = LevelsFile("World1/firstCorner.json"), created = LevelsFile("World1/zzsandwaves.json");
 			string cornerText = File.ReadAllText(corner);
 			try
 			{
@@ -98,14 +98,15 @@ namespace Game.Tests
 				play.Run("button DesignerFlagButton");
 				Assert.Contains("\"designerFlag\": 1", File.ReadAllText(corner));
 
-				// Create: the name field left of world 1's add button (the search hides world 0's), then the add button.
+				// Create: the name field left of world 1's add button (the search hides world 0's), then the add button; the
+				// focused field keeps the a, d, w and s of the name from the navigation axes.
 				string opened = play.Run("press Escape", "type first", "button CreateLevelButton", "press LeftArrow", "wait 0.1",
-					"type zzLevelOne", "press Return", "button CreateLevelButton", "wait 0.5", "screen");
+					"type zzsandwaves", "press Return", "button CreateLevelButton", "wait 0.5", "screen");
 				Assert.True(File.Exists(created));
 				Assert.Contains("scene: GameScene", opened);
 
 				Play again = new Play(SceneNames.LEVEL_JUMP);
-				Assert.Contains("zzLevelOne/LevelName", again.Screen());
+				Assert.Contains("zzsandwaves/LevelName", again.Screen());
 				Assert.Contains("scene: GameScene", again.Run("button introGame", "wait 0.5", "screen"));
 			}
 			finally

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's EventSystem with its standalone input module folded in: the selected UI object, and each frame Submit, Cancel and
-// navigation moves (an arrow or the Horizontal/Vertical axis pushed past its dead zone) sent to it; the left mouse button's press and release sent to
-// the topmost UI object under the mouse; also a pointer click on a named object for the host.
+// navigation moves (an arrow or the Horizontal/Vertical axis pushed past its dead zone) sent to it, unless it is a focused InputField; the left
+// mouse button's press and release sent to the topmost UI object under the mouse; also a pointer click on a named object for the host.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -102,7 +102,9 @@ namespace UnityEngine.EventSystems
 
 			ProcessMouse();
 
-			if (!m_sendNavigationEvents || m_CurrentSelected == null)
+			// As in Unity, a selected InputField that has the focus uses up the frame's update event: no move, Submit or Cancel is sent.
+			UnityEngine.UI.InputField field = m_CurrentSelected != null ? m_CurrentSelected.GetComponent<UnityEngine.UI.InputField>() : null;
+			if (!m_sendNavigationEvents || m_CurrentSelected == null || (field != null && field.isFocused))
 			{
 				return;
 			}
