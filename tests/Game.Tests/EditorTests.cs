@@ -57,9 +57,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EditModeDeletesPropsOfSeveralKindsCleanly()
+		{
+			// What the game logs goes to the console.
+			StringWriter log = new StringWriter();
+			TextWriter console = System.Console.Out;
+			System.Console.SetOut(log);
+			try
+			{
+				Play play = new Play(SceneNames.GAMEPLAY);
+				play.Run("wait 1", "type with great power", "press Tab", "wait 0.1");
+				// A padkey, a padlock and a street flipper, each selected with a click and deleted.
+				foreach (string key in new[] { "K", "L", "F" })
+				{
+					play.Run(Over(play, 200f, 0f), "hold LeftShift", "press " + key, "release LeftShift", "click", "wait 0.1", "press Delete", "wait 0.1");
+				}
+				Assert.Equal(3, play.Run("find Padkey(Clone)", "find Padlock(Clone)", "find StreetFlipper(Clone)").Split("error: no object named").Length - 1);
+				Assert.DoesNotContain("Exception", log.ToString());
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+				GameProperties.AllowEditMode = false;
+				GameProperties.AllowDebugCommands = false;
+			}
+		}
+
+		[Fact]
 		public void LevelJumpListsSearchesCyclesAFlagCreatesAndOpensLevels()
 		{
-			string corner = LevelsFile("World1/firstCorner.json"), created = LevelsFile("World1/zzLevelOne.json");
+			string corner = LevelsFile("World1/firstCorner.json"), created = LevelsFile("World1/zzsandwaves.json");
 			string cornerText = File.ReadAllText(corner);
 			try
 			{
@@ -71,14 +98,15 @@ namespace Game.Tests
 				play.Run("button DesignerFlagButton");
 				Assert.Contains("\"designerFlag\": 1", File.ReadAllText(corner));
 
-				// Create: the name field left of world 1's add button (the search hides world 0's), then the add button.
+				// Create: the name field left of world 1's add button (the search hides world 0's), then the add button; the
+				// focused field keeps the a, d, w and s of the name from the navigation axes.
 				string opened = play.Run("press Escape", "type first", "button CreateLevelButton", "press LeftArrow", "wait 0.1",
-					"type zzLevelOne", "press Return", "button CreateLevelButton", "wait 0.5", "screen");
+					"type zzsandwaves", "press Return", "button CreateLevelButton", "wait 0.5", "screen");
 				Assert.True(File.Exists(created));
 				Assert.Contains("scene: GameScene", opened);
 
 				Play again = new Play(SceneNames.LEVEL_JUMP);
-				Assert.Contains("zzLevelOne/LevelName", again.Screen());
+				Assert.Contains("zzsandwaves/LevelName", again.Screen());
 				Assert.Contains("scene: GameScene", again.Run("button introGame", "wait 0.5", "screen"));
 			}
 			finally
