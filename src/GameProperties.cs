@@ -24,7 +24,7 @@ public static class GameProperties
 
 	// The stars in the levels connected to each playable world's start, counted as DataManager's
 	// Developer_CountTotalStarsToManuallyUpdateGamePropertiesValue counts them: world 1 has 5
-	// regular stars and world 2 has 3, plus one for the Giant Star; world 3 has none; no secret stars.
+	// regular stars and world 2 has 3, plus one for the Giant Star; the other worlds have none; no secret stars.
 	public const int NUM_TOTAL_STARS_REGULAR = 9;
 	public const int NUM_TOTAL_STARS_SECRET = 0;
 
@@ -65,11 +65,13 @@ public static class GameProperties
 	// Per world index: the level the world starts at, and the level at its end (by its WorldWarp).
 	// Only the shipped worlds have levels.
 	private static readonly string[] FIRST_LEVEL_NAMES = {
-		"creditsLevel", "introGame", "secondArrival", "thirdArrival", "", "", "", "", "", "", "", ""
+		"creditsLevel", "introGame", "secondArrival", "thirdArrival", "fourthArrival", "fifthArrival",
+		"sixthArrival", "", "", "", "tenthArrival", "eleventhArrival"
 	};
 
 	private static readonly string[] LAST_LEVEL_NAMES = {
-		"creditsLevel", "firstWarp", "secondWarp", "thirdArrival", "", "", "", "", "", "", "", ""
+		"creditsLevel", "firstWarp", "secondWarp", "thirdArrival", "fourthArrival", "fifthArrival",
+		"sixthArrival", "", "", "", "tenthArrival", "eleventhArrival"
 	};
 
 	// Per world index: the finale's levels in the order they're played (none of the shipped worlds

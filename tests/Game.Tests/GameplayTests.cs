@@ -1,5 +1,6 @@
 // Jobs 6, 8, 10, 13 and 16 in GameScene: play a level, progress and snapshots, world end, debug commands, credits.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,13 @@ namespace Game.Tests
 			"hold DownArrow", "wait 2", "release DownArrow", "hold RightArrow", "wait 5", "release RightArrow",
 			"hold LeftArrow", "wait 0.75", "release LeftArrow", "hold UpArrow", "wait 2.5", "release UpArrow",
 			"hold DownArrow", "hold RightArrow", "wait 3", "release DownArrow", "hold UpArrow", "wait 9", "release UpArrow", "release RightArrow",
+		};
+
+		/// Eight taps on the screen's corners, which show the DebugHUD's toggle.
+		static readonly string[] OpenDebugHud =
+		{
+			"mouse 10 1070", "click", "mouse 1910 1070", "click", "mouse 1910 10", "click", "mouse 10 10", "click",
+			"mouse 10 1070", "click", "mouse 1910 1070", "click", "mouse 1910 10", "click", "mouse 10 10", "click",
 		};
 
 		static GameController Game() { return UnityEngine.Object.FindObjectOfType<GameController>(); }
@@ -95,13 +103,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DebugJumpsLandInTheFirstLevelOfEachWorldTheyReach()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run("wait 1", "type with great power");
+			string[] jumps = { "Alpha0", "Alpha1", "Alpha2", "Alpha3", "Alpha4", "Alpha5", "Alpha6", "", "", "", "Minus", "" };
+			foreach (int world in new[] { 0, 1, 2, 3, 4, 5, 6, 10, 11 })
+			{
+				string output = world == 11 ? play.Run(OpenDebugHud.Append("button Button_ToggleDebugHUD").Append("button Button_NextWorld").Append("wait 1").ToArray()) : play.Run("hold LeftAlt", "press " + jumps[world], "release LeftAlt", "wait 1");
+				Assert.DoesNotContain("Exception", output);
+				Assert.Equal(world, Game().CurrentWorldIndex);
+				Assert.Equal(GameProperties.GetFirstLevelName(world), Game().CurrentLevel.LevelKey);
+			}
+		}
+
+		[Fact]
 		public void DebugHudOpensAfterEightCornerTapsAndTogglesStreetNames()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
-			string[] corners = { "mouse 10 1070", "click", "mouse 1910 1070", "click", "mouse 1910 10", "click", "mouse 10 10", "click" };
 			play.Run("wait 1");
-			play.Run(corners);
-			play.Run(corners);
+			play.Run(OpenDebugHud);
 			Assert.Contains("StreetName: \"Noah\"", play.Run("button Button_ToggleDebugHUD", "wait 0.2", "screen"));
 		}
 
@@ -113,6 +134,21 @@ namespace Game.Tests
 			Assert.Equal("creditsLevel", Game().CurrentLevel.LevelKey);
 			Assert.Contains("CreditsDisplay(Clone)/    Credits: \"    Credits\"", credits);
 			Assert.Contains("scene: MainMenuScene", play.Run("button Button_ExitCredits", "wait 3", "screen"));
+		}
+
+		[Fact]
+		public void DrivingDownTheCreditsShowsEveryLineInTurnAndTheEndReturnsToTheMainMenu()
+		{
+			Play play = new Play(SceneNames.MAIN_MENU_SCENE);
+			play.Run("wait 1", "button Button_Credits", "wait 3", "hold DownArrow");
+			List<TextMesh> lines = UnityEngine.Object.FindObjectOfType<CreditsDisplay>().GetComponentsInChildren<TextMesh>().ToList();
+			for (int frame = 0; frame < 60 * 30 && lines.Count > 0 && UnityEngine.Object.FindObjectOfType<CreditsDisplay>() != null; frame++)
+			{
+				play.Run("wait 0");
+				lines.RemoveAll(line => { Vector3 v = Camera.main.WorldToViewportPoint(line.transform.position); return v.x > 0f && v.x < 1f && v.y > 0f && v.y < 1f; });
+			}
+			Assert.Empty(lines.Select(line => line.text));
+			Assert.Contains("scene: MainMenuScene", play.Run("wait 6", "screen"));
 		}
 	}
 }
