@@ -215,13 +215,14 @@ public static class LevelUtils
 	}
 
 	/// <summary>
-	/// The channel's moving streets arrived: they join the streets they now touch.
+	/// The channel's moving streets arrived: they take their arrived place and join the streets they now touch.
 	/// </summary>
 	public static void OnMovingStreetChannelFinishedMoving(World _world, Level _level, int _channel)
 	{
 		List<Street> streetsChanged = new List<Street>();
 		foreach (MovingStreet movingStreet in GetMovingStreetsOfChannel(_level, _channel))
 		{
+			movingStreet.UpdatePosFromMovingChannel();
 			for (int i = 0; i < _level.streets.Count; i++)
 			{
 				Street street = _level.streets[i];

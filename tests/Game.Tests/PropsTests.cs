@@ -30,6 +30,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OtherPlayerNpcIsReleasedByTheMovingStreetAndAppearsAgainAtTheStar()
+		{
+			Play play = new Play(SceneNames.LEVEL_JUMP);
+			play.Run("button oneOffOtherPlayerNPCRelease", "wait 2");
+			OtherPlayerNPC npc = Object.FindObjectOfType<OtherPlayerNPC>();
+			play.Run("hold RightArrow", "wait 3", "release RightArrow", "wait 4");
+			Assert.True(npc.Head.GlobalPos().x > 400f);
+			Assert.True(GameManagers.Instance.DataManager.HasReleasedOneOffOtherPlayerNPC(0));
+			play.Restart(SceneNames.LEVEL_JUMP).Run("button oneOffOtherPlayerNPCStar", "wait 2");
+			Assert.Equal("oneOffOtherPlayerNPCStar", Object.FindObjectOfType<OtherPlayerNPC>().Head.Street.GetLevelRef().LevelKey);
+		}
+
+		[Fact]
 		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
 		{
 			// The joystick decides once, when its class loads, whether it is on: a fresh start on Android is set up here
