@@ -1,4 +1,5 @@
-// Job 18, the demo build's welcome level: LevelJumpScene opens world 0's welcomeToDemo, whose Button_PlayDemo starts world 1's first level.
+// Job 18, what the demo and trailer builds run: LevelJumpScene opens world 0's welcomeToDemo, whose Button_PlayDemo starts world 1's first
+// level, and world 1's introGame_forTrailer, which runs the trailer's intro.
 using Xunit;
 
 namespace Game.Tests
@@ -15,6 +16,17 @@ namespace Game.Tests
 			GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
 			Assert.Equal(1, game.CurrentWorldIndex);
 			Assert.Equal("introGame", game.CurrentLevel.LevelKey);
+		}
+
+		[Fact]
+		public void TrailerIntroWaitsInTheDarkUnderItsTextUntilThePlayerMoves()
+		{
+			Play play = new Play(SceneNames.LEVEL_JUMP);
+			Assert.Contains("introGame_forTrailer/contentsGO/Notice", play.Run("button introGame_forTrailer", "wait 3", "screen"));
+			GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
+			Assert.True(game.IsSequenceControllerSequenceActive && game.IsPlayerInputLocked());
+			play.Run("press RightArrow", "wait 3");
+			Assert.False(game.IsSequenceControllerSequenceActive || game.IsPlayerInputLocked());
 		}
 	}
 }

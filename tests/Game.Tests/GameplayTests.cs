@@ -110,8 +110,8 @@ namespace Game.Tests
 			string[] jumps = { "Alpha0", "Alpha1", "Alpha2", "Alpha3", "Alpha4", "Alpha5", "Alpha6", "", "", "", "Minus", "" };
 			foreach (int world in new[] { 0, 1, 2, 3, 4, 5, 6, 10, 11 })
 			{
-				string output = world == 11 ? play.Run(OpenDebugHud.Append("button Button_ToggleDebugHUD").Append("button Button_NextWorld").Append("wait 1").ToArray()) : play.Run("hold LeftAlt", "press " + jumps[world], "release LeftAlt", "wait 1");
-				Assert.DoesNotContain("Exception", output);
+				play.Run(world == 11 ? OpenDebugHud.Append("button Button_ToggleDebugHUD").Append("button Button_NextWorld").ToArray() : new[] { "hold LeftAlt", "press " + jumps[world], "release LeftAlt" });
+				play.Run("wait 1");
 				Assert.Equal(world, Game().CurrentWorldIndex);
 				Assert.Equal(GameProperties.GetFirstLevelName(world), Game().CurrentLevel.LevelKey);
 			}

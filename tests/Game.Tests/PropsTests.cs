@@ -43,6 +43,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void MobileNoticesShowInElbowTwoAndTheRateTheGameLevelsWhoseLocerTakesTheRating()
+		{
+			Play play = new Play(SceneNames.LEVEL_JUMP);
+			Assert.Contains("elbow2/contentsGO/Notice", play.Run("button elbow2", "wait 2", "screen"));
+			play = play.Restart(SceneNames.LEVEL_JUMP);
+			Assert.Contains("rateTheGame1/contentsGO/Notice", play.Run("button rateTheGame1", "wait 2", "screen"));
+			string rated = play.Run("hold RightArrow", "wait 6", "release RightArrow", "wait 1", "screen");
+			Assert.Equal("rateTheGame2", Game.CurrentLevel.LevelKey);
+			Assert.Contains("rateTheGame2/contentsGO/Notice", rated);
+			Assert.Equal(1f, Game.CurrentLevel.rateGameLocers[0].GetComponentInChildren<SpriteRenderer>().color.a);
+		}
+
+		[Fact]
 		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
 		{
 			// The joystick decides once, when its class loads, whether it is on: a fresh start on Android is set up here

@@ -231,7 +231,7 @@ namespace Game.Tests
 			snapshots.OverwriteSnapshotOfLevelData(moved);
 
 			WorldSnapshotData reloaded = NewController().GetSnapshotData(1);
-			Assert.Equal(4, reloaded.levelDatas.Count);
+			Assert.Equal(6, reloaded.levelDatas.Count);
 			LevelData corner = reloaded.levelDatas["firstCorner"];
 			Assert.Equal(12.5f, corner.timeSpentInLevel);
 			Assert.Equal(new[] { true, true, false, false }, new[] { corner.hasPlayerBeenHere, corner.streetDatas[0].hasEverBeenLit,
@@ -321,10 +321,11 @@ namespace Game.Tests
 			Assert.Null(intro.GetWallSegmentsOfSide(4));
 			Assert.Equal(new[] { new Vector2(-640f, -360f), new Vector2(760f, -360f) }, intro.GetFullWallSegmentGlobal(2, 0));
 
-			AssertRect(-640f, -360f, 4840f, 360f, world.BoundsRectAllLevels);
+			// elbow2 and introGame_forTrailer lie apart below, linked to none: in all levels' bounds, not reached.
+			AssertRect(-640f, -1960f, 4840f, 360f, world.BoundsRectAllLevels);
 			AssertVec(2100f, 0f, world.CenterPos);
 			AssertVec(-2100f, 0f, intro.PosWorld);
-			Assert.All(world.levelDatas.Values, l => Assert.True(l.isConnectedToStart && !l.isSecretLevel, l.LevelKey));
+			Assert.All(world.levelDatas.Values, l => Assert.True(l.isConnectedToStart != (l.LevelKey == "elbow2" || l.LevelKey == "introGame_forTrailer") && !l.isSecretLevel, l.LevelKey));
 			Assert.Equal(new[] { 1, 2, 1 }, new[] { "introGame", "firstCorner", "firstWarp" }.Select(k => world.GetLevelLinksConnectingLevel(k).Count));
 		}
 
