@@ -281,13 +281,12 @@ public class EventManager
     CartDiedEvent(currentLevel, cart);
   }
 
-  /// <summary>
-  /// This is raised directly with no subscriber check, so at least one listener to
-  /// CartDropPadkeyEvent is expected beforehand.
-  /// </summary>
   public void OnCartDropPadkey(Level level, Cart cart)
   {
-    CartDropPadkeyEvent(level, cart);
+    if (CartDropPadkeyEvent != null)
+    {
+      CartDropPadkeyEvent(level, cart);
+    }
   }
 
   public void OnCartInitialized(Cart cart)
@@ -585,18 +584,20 @@ public class EventManager
     }
   }
 
-  /// <summary>
-  /// The enter and exit events are both raised without a subscriber check, so listeners are
-  /// expected to be attached for the whole time a fast-travel spot can be touched.
-  /// </summary>
   public void OnPlayerTriggerEnterFastTravelSpot()
   {
-    PlayerTriggerEnterFastTravelSpotEvent();
+    if (PlayerTriggerEnterFastTravelSpotEvent != null)
+    {
+      PlayerTriggerEnterFastTravelSpotEvent();
+    }
   }
 
   public void OnPlayerTriggerExitFastTravelSpot()
   {
-    PlayerTriggerExitFastTravelSpotEvent();
+    if (PlayerTriggerExitFastTravelSpotEvent != null)
+    {
+      PlayerTriggerExitFastTravelSpotEvent();
+    }
   }
 
   public void OnPropSetCamFocusType(Prop prop)

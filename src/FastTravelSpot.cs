@@ -1,9 +1,8 @@
 using UnityEngine;
 
-// A fast travel spot on a street. The player makes it available by driving
-// into it, and GameController.TeleportPlayerToFTSpotInLevel brings the player to a level's first
-// spot. (EventManager's enter and exit events for the spot have no listener in this version, so
-// they are not raised.)
+// A fast travel spot on a street. The player's cart makes it available by driving into it (kept in
+// the level's data), and EventManager is told each time the player enters and leaves it.
+// GameController.TeleportPlayerToFTSpotInLevel brings the player to a level's first spot.
 public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 {
 	private const float DIAMETER = 36f;
@@ -42,6 +41,14 @@ public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 		}
 	}
 
+	private void OnTriggerExit2D(Collider2D col)
+	{
+		if (CartUtils.IsCollider2DFromCartHead(col) && CartUtils.GetCartFromCollider2D(col) is Player)
+		{
+			GameManagers.Instance.EventManager.OnPlayerTriggerExitFastTravelSpot();
+		}
+	}
+
 	private void OnPlayerTriggerEnterMe()
 	{
 		if (!isAvailable)
@@ -51,6 +58,8 @@ public class FastTravelSpot : LocerOwner, ISerializableData<FastTravelSpotData>
 			sfxControllerRef.PlaySoundInLevel(levelRef, becomeAvailableSfx, myLocer.GlobalPos(), 0.5f, true);
 			levelRef.OnSomethingSaveworthyChanged();
 		}
+
+		GameManagers.Instance.EventManager.OnPlayerTriggerEnterFastTravelSpot();
 	}
 
 	// ISerializableData

@@ -28,6 +28,11 @@ public class VirtualJoystick
     const float AXES_INHIBITION_THRESHOLD_LOCKSTEP_ADVANCING = 12.0f;
     const float JOYSTICK_RADIUS = 70.0f;
     /// <summary>
+    /// Scales the radius for each saved sensitivity (low, medium, high): the higher the sensitivity,
+    /// the shorter the drag that gives full axes.
+    /// </summary>
+    static readonly float[] SENSITIVITY_RADIUS_SCALES = { 1.5f, 1.0f, 0.5f };
+    /// <summary>
     /// The widest angle in degrees between the stick and the street, in either direction along it,
     /// at which GetAxisOverride snaps the stick onto the street.
     /// </summary>
@@ -84,7 +89,7 @@ public class VirtualJoystick
     public bool IsDown { get { return isDown; } }
     public bool IsObedientPullDown { get { return isObedientPullDown; } }
     public static bool IsEnabled { get { return isEnabled; } }
-    public float JoystickRadius { get { return JOYSTICK_RADIUS; } }
+    public float JoystickRadius { get { return JOYSTICK_RADIUS * SENSITIVITY_RADIUS_SCALES[SaveStorage.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY)]; } }
     public Vector2 JoystickAxes { get { return joystickAxes; } }
     public Vector2 JoystickAxesRaw { get { return joystickAxesRaw; } }
     /// <summary>
@@ -172,7 +177,7 @@ public class VirtualJoystick
         int index = 0;
         is_triggerIcons[index++].transform.localPosition = joystickCenter;
         is_triggerIcons[index].transform.localPosition = joystickCenter;
-        is_triggerIcons[index++].rectTransform.sizeDelta = new Vector2(JOYSTICK_RADIUS * 2, JOYSTICK_RADIUS * 2);
+        is_triggerIcons[index++].rectTransform.sizeDelta = new Vector2(JoystickRadius * 2, JoystickRadius * 2);
         is_triggerIcons[index++].transform.localPosition = touchPos;
 
         // Triggers beyond the image array are not drawn, and leftover images are hidden below.
@@ -332,10 +337,10 @@ public class VirtualJoystick
         KeepCenterTetheredToTouch();
 
         // The y offset is center minus touch. For example, center (100,100) and touch (135,100)
-        // give raw axes (0.5, 0).
+        // give raw axes (0.5, 0) at medium sensitivity.
         joystickAxesRaw = new Vector2(
             touchPos.x - joystickCenter.x,
-            joystickCenter.y - touchPos.y) / JOYSTICK_RADIUS;
+            joystickCenter.y - touchPos.y) / JoystickRadius;
 
         // Triggers are refreshed before UpdateHeadBestFitConnectionOverride reads them later in
         // this method.
@@ -359,21 +364,21 @@ public class VirtualJoystick
 
     /// <summary>
     /// When the finger is farther than the radius, the center is pulled along the line toward the
-    /// finger until it sits exactly JOYSTICK_RADIUS behind it. For example, center (0,0) and touch
-    /// (140,0) move the center to (70,0).
+    /// finger until it sits exactly JoystickRadius behind it. For example, center (0,0) and touch
+    /// (140,0) move the center to (70,0) at medium sensitivity.
     /// </summary>
     void KeepCenterTetheredToTouch()
     {
         float dist = Vector2.Distance(touchPos, joystickCenter);
-        if (dist > JOYSTICK_RADIUS)
+        if (dist > JoystickRadius)
         {
             float radians = Mathf.Atan2(
                 touchPos.y - joystickCenter.y, 
                 touchPos.x - joystickCenter.x);
 
             joystickCenter = touchPos - new Vector2(
-                Mathf.Cos(radians) * JOYSTICK_RADIUS,
-                Mathf.Sin(radians) * JOYSTICK_RADIUS);
+                Mathf.Cos(radians) * JoystickRadius,
+                Mathf.Sin(radians) * JoystickRadius);
         }
     }
 

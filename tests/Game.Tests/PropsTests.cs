@@ -30,7 +30,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
+		public void APadkeyHeldIsDroppedWithXAndWhenTheCartDies()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(WakeUp);
+			Padkey dropped = Game.CurrentLevel.AddPadkey(new Vector2(-300f, 0f));
+			Game.CurrentLevel.AddPadkey(new Vector2(0f, 0f));
+			Game.CurrentLevel.AddBomb(new Vector2(200f, 0f));
+			// The first key is dropped with X on the way; the cart dies on the bomb holding the second, and is told to reset.
+			string screen = play.Run("hold RightArrow", "wait 0.4", "press X", "wait 2", "screen");
+			Assert.InRange(dropped.transform.localPosition.x, -300f, -100f);
+			Assert.Contains("MustResetNotice: \"Reset level\"", screen);
+		}
+
+		/// Runs a test on a fresh start on Android, up to the player's first move, with the given save folder (or an empty one).
+		static void OnAndroid(string _saveDir, System.Action<Play> _test)
 		{
 			// The joystick decides once, when its class loads, whether it is on: a fresh start on Android is set up here
 			// (and the process's settings put back afterwards, for the tests that run on a PC player).
@@ -41,19 +55,48 @@ namespace Game.Tests
 			{
 				Application.platform = RuntimePlatform.Android;
 				vjEnabled.SetValue(null, PlatformManager.IsPlatformMobile());
-				Play play = new Play(SceneNames.GAMEPLAY, null, "Android");
+				Play play = new Play(SceneNames.GAMEPLAY, _saveDir, "Android");
 				play.Run(WakeUp);
-				Assert.True(Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha > 0f);
-				play.Run("mouse 200 150", "down", "wait 0.2", "mouse 300 150", "wait 2", "up", "wait 1");
-				Assert.True(Game.Player.Head.Pos().x > 0f);
-				Assert.Equal(0f, Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha);
-				Assert.Contains("Button_ShowMobileAchievements/Text: \"Achievements\"", play.Run("press Escape", "wait 1", "screen"));
+				_test(play);
 			}
 			finally
 			{
 				Application.platform = wasPlatform;
 				vjEnabled.SetValue(null, wasEnabled);
 			}
+		}
+
+		[Fact]
+		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
+		{
+			OnAndroid(null, play =>
+			{
+				Assert.True(Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha > 0f);
+				play.Run("mouse 200 150", "down", "wait 0.2", "mouse 300 150", "wait 2", "up", "wait 1");
+				Assert.True(Game.Player.Head.Pos().x > 0f);
+				Assert.Equal(0f, Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha);
+				Assert.Contains("Button_ShowMobileAchievements/Text: \"Achievements\"", play.Run("press Escape", "wait 1", "screen"));
+			});
+		}
+
+		[Fact]
+		public void TheSameShortDragDrivesTheCartFartherAtAHigherJoystickSensitivity()
+		{
+			float[] driven = new float[3];
+			foreach (int sensitivity in new[] { 0, 2 })
+			{
+				string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+				System.IO.Directory.CreateDirectory(dir);
+				System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "PlayerPrefs.json"), "{\"virtualJoystickSensitivity\":{\"type\":\"int\",\"value\":" + sensitivity + "}}");
+				OnAndroid(dir, play =>
+				{
+					float startX = Game.Player.Head.Pos().x;
+					play.Run("mouse 200 150", "down", "wait 0.2", "mouse 230 150", "wait 1", "up");
+					driven[sensitivity] = Game.Player.Head.Pos().x - startX;
+				});
+			}
+			System.Console.WriteLine("driven " + driven[0] + " " + driven[2]);
+			Assert.True(driven[2] > 2f * driven[0]);
 		}
 	}
 }
