@@ -5,8 +5,9 @@
  * press on a link's connection circle to select the link and drag the circle (it snaps to the
  * nearest street end of its level on release), Delete twice to delete the selected link, T to
  * toggle it secret, N over one level and then over another to link them. S saves the links, I shows
- * or hides the instructions, the arrow keys move the view and +/- zoom it, and Escape deselects the
- * link or, with none selected, goes back to the game.
+ * or hides the instructions, the arrow keys move the view and +/- zoom it (both saved, so the map
+ * opens where it was left), and Escape deselects the link or, with none selected, goes back to the
+ * game.
  * Map coordinates are the levels' own units; the map layer scales them into the scene's world.
  */
 using System.Collections.Generic;
@@ -99,6 +100,8 @@ public class MapEditor : MonoBehaviour
 
 		mapEditorCamera.SetBackgroundColor(worldIndex);
 		mapEditorCamera.ResetPos();
+		mapEditorCamera.transform.localPosition += new Vector3(SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X), SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y), 0f);
+		mapScale = SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		mapEditorCamera.SetScale(mapScale);
 
 		Debug.Log("Map editor: world " + worldIndex + ", " + worldDataRef.LevelDatas.Count + " levels, " + worldDataRef.LevelLinkDatas.Count + " links.");
@@ -469,17 +472,21 @@ public class MapEditor : MonoBehaviour
 			// screen whatever the zoom.
 			Vector2 panWorld = panDir * CAMERA_PAN_SPEED / mapScale * MAP_LAYER_SCALE * Time.deltaTime;
 			mapEditorCamera.transform.localPosition = new Vector3(camPos.x + panWorld.x, camPos.y + panWorld.y, camPos.z);
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X, camPos.x + panWorld.x);
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y, camPos.y + panWorld.y);
 		}
 
 		if (Input.GetKeyDown(KeyCode.Equals) || Input.GetKeyDown(KeyCode.KeypadPlus))
 		{
 			mapScale = Mathf.Min(MAP_SCALE_MAX, mapScale * 1.25f);
 			mapEditorCamera.SetScale(mapScale);
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		}
 		else if (Input.GetKeyDown(KeyCode.Minus) || Input.GetKeyDown(KeyCode.KeypadMinus))
 		{
 			mapScale = Mathf.Max(MAP_SCALE_MIN, mapScale / 1.25f);
 			mapEditorCamera.SetScale(mapScale);
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		}
 
 		// The mouse in map coordinates: the camera's position in map units and the map's zoom.

@@ -107,5 +107,14 @@ namespace Game.Tests
 				File.WriteAllText(links, linksText);
 			}
 		}
+
+		[Fact]
+		public void MapEditorOpensWithTheViewItWasLeftWith()
+		{
+			Play play = new Play(SceneNames.MAP_EDITOR);
+			string moved = play.Run("hold RightArrow", "wait 0.5", "release RightArrow", "press Equals", "screen");
+			Assert.Contains("camera: position=128,0 size=57.6", moved);
+			Assert.Contains("camera: position=128,0 size=57.6", play.Restart(SceneNames.MAP_EDITOR).Screen());
+		}
 	}
 }

@@ -44,6 +44,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DrivingThroughAFastTravelSpotRaisesItsEnterAndExitEvents()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			int entered = 0, exited = 0;
+			GameManagers.Instance.EventManager.PlayerTriggerEnterFastTravelSpotEvent += () => entered++;
+			GameManagers.Instance.EventManager.PlayerTriggerExitFastTravelSpotEvent += () => exited++;
+			// introGame's spot lies at (-240, 0), on the way out of the level.
+			play.Run("wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 2", "release RightArrow");
+			Assert.Equal(1, entered);
+			Assert.Equal(1, exited);
+		}
+
+		[Fact]
 		public void AnOptionChangedInThePauseScreenIsSaved()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);

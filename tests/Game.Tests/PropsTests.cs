@@ -95,7 +95,6 @@ namespace Game.Tests
 					driven[sensitivity] = Game.Player.Head.Pos().x - startX;
 				});
 			}
-			System.Console.WriteLine("driven " + driven[0] + " " + driven[2]);
 			Assert.True(driven[2] > 2f * driven[0]);
 		}
 	}
