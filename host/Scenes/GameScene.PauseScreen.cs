@@ -138,15 +138,13 @@ namespace GameHostNS
 		{
 			Button_ToggleMusic music = ToggleOption<Button_ToggleMusic>(_menu, "Button_ToggleMusic", "Options_Music");
 			music.GetComponent<Button>().onClick.AddListener(music.ToggleMusic);
-			SliderOption<Slider_MusicVolume>(_menu, "Slider_MusicVolume", "Options_MusicVolume");
+			MainMenuScene.Slider<Slider_MusicVolume>(_menu, "Options_MusicVolume", 0f, 1f, 1f);
 			Button_ToggleSfx sfx = ToggleOption<Button_ToggleSfx>(_menu, "Button_ToggleSfx", "Options_Sfx");
 			sfx.GetComponent<Button>().onClick.AddListener(sfx.ToggleSfx);
-			SliderOption<Slider_SfxVolume>(_menu, "Slider_SfxVolume", "Options_SfxVolume");
-			Slider_ScreenBrightness brightness = SliderOption<Slider_ScreenBrightness>(_menu, "Slider_ScreenBrightness", "Options_ScreenBrightness");
+			MainMenuScene.Slider<Slider_SfxVolume>(_menu, "Options_SfxVolume", 0f, 1f, 1f);
+			Slider_ScreenBrightness brightness = MainMenuScene.Slider<Slider_ScreenBrightness>(_menu, "Options_ScreenBrightness", -1f, 0f, 1f);
 			SceneKit.Set(brightness, "cameraControllerRef", _camera);
-			StreetOpacitySlider opacity = SliderOption<StreetOpacitySlider>(_menu, "StreetOpacitySlider", "Options_StreetOpacity");
-			SceneKit.Set(opacity, "dashImage", SceneKit.Ui("DashImage", opacity.transform, typeof(Image)).GetComponent<Image>());
-			SceneKit.Set(opacity, "streetImage", SceneKit.Ui("StreetImage", opacity.transform, typeof(Image)).GetComponent<Image>());
+			MainMenuScene.Slider<StreetOpacitySlider>(_menu, "Options_StreetOpacity", 0f, 1f, 1f);
 			Button_ToggleFullscreen fullscreen = ToggleOption<Button_ToggleFullscreen>(_menu, "Button_ToggleFullscreen", "Options_Fullscreen");
 			fullscreen.GetComponent<Button>().onClick.AddListener(fullscreen.ToggleFullscreen);
 			Platforms(fullscreen.gameObject, true, false);
@@ -202,16 +200,6 @@ namespace GameHostNS
 			MainMenuScene.Label(go.transform, _key, "Label");
 			SceneKit.Set(go.GetComponent<T>(), "buttonText", SceneKit.Ui("ButtonText", go.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
 			return go.GetComponent<T>();
-		}
-
-		/// A slider option: the slider with its backing and fill images and a localized label.
-		static T SliderOption<T>(Transform _menu, string _name, string _key) where T : BaseSlider
-		{
-			T slider = SceneKit.Ui(_name, _menu, typeof(T)).GetComponent<T>();
-			MainMenuScene.Label(slider.transform, _key, "Label");
-			SceneKit.Set(slider, "backingImage", SceneKit.Ui("Backing", slider.transform, typeof(Image)).GetComponent<Image>());
-			SceneKit.Set(slider, "fillImage", SceneKit.Ui("Fill", slider.transform, typeof(Image)).GetComponent<Image>());
-			return slider;
 		}
 
 		static void Platforms(GameObject _go, bool _pcAndConsoles, bool _mobile)

@@ -444,7 +444,8 @@ namespace GameHostNS
 			return b;
 		}
 
-		static T Slider<T>(Transform _parent, string _key, float _min, float _default, float _max) where T : BaseSlider
+		/// A slider option with its localized label, its value range as the editor sets it, and blank backing and fill images (the main menu's and the pause screen's options).
+		internal static T Slider<T>(Transform _parent, string _key, float _min, float _default, float _max) where T : BaseSlider
 		{
 			GameObject go = SceneKit.Ui(typeof(T).Name, _parent, typeof(T));
 			Label(go.transform, _key);

@@ -44,13 +44,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnOptionChangedInThePauseScreenIsSaved()
+		public void AnOptionChangedInThePauseScreenIsSavedAndADarkBrightnessKept()
 		{
-			Play play = new Play(SceneNames.GAMEPLAY);
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"screenBrightness\":{\"type\":\"float\",\"value\":-0.81}}");
+			Play play = new Play(SceneNames.GAMEPLAY, dir);
 			play.Run("wait 2", "press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 0.5");
 			Assert.Contains("selected: PauseCanvas/PauseScreen/OptionsMenu/Button_ToggleMusic", play.Screen());
 			play.Run("press Submit", "wait 0.2");
-			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));
+			string saved = File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", "");
+			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", saved);
+			Assert.Contains("\"screenBrightness\":{\"type\":\"float\",\"value\":-0.81}", saved);
+			Assert.True(UnityEngine.Object.FindObjectOfType<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().enabled);
 		}
 	}
 }
