@@ -172,7 +172,7 @@ namespace GameHostNS
 		[Prefab("Prefabs/Songs/Song_Silence")]
 		[Prefab("Prefabs/Songs/Song_Spring")]
 		[Prefab("Prefabs/Songs/Song_Generations")]
-		static GameObject Song() { return One<Song>("Song"); }
+		static GameObject Song(string _path) { return One<Song>(System.IO.Path.GetFileName(_path)); } // named as its asset, which names the song
 
 		[Prefab("Prefabs/Debug/StreetDebugDrawer")]
 		static GameObject StreetDebugDrawer()

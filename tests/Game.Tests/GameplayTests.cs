@@ -66,7 +66,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WorldOnesWarpTakesThePlayerToWorldTwo()
+		public void WorldOnesWarpTakesThePlayerToWorldTwoAndItsSong()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run(IntroToFirstCorner);
@@ -76,6 +76,11 @@ namespace Game.Tests
 			Assert.Equal(2, Game().CurrentWorldIndex);
 			Assert.Equal("secondArrival", Game().CurrentLevel.LevelKey);
 			Assert.Contains("WorldNameText_2: \"2\"", screen);
+			// One song object a song played, named after it, under the music controller.
+			string[] songs = UnityEngine.Object.FindObjectOfType<MusicController>().transform.Cast<Transform>().Select(t => t.name).ToArray();
+			Assert.Equal(songs.Distinct(), songs);
+			Assert.Contains("Adventure", songs);
+			Assert.Contains("LockstepLunge", songs);
 		}
 	
 		[Fact]
