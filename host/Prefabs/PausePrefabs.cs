@@ -31,17 +31,6 @@ namespace GameHostNS
 			});
 		}
 
-		[Prefab("Prefabs/Effects/FutureAdventureAura")]
-		static GameObject FutureAdventureAura()
-		{
-			return SceneKit.Prefab(() =>
-			{
-				GameObject go = SceneKit.Go("FutureAdventureAura", null, typeof(FutureAdventureAura));
-				SceneKit.Blank(go.GetComponent<FutureAdventureAura>());
-				return go;
-			});
-		}
-
 		/// The number box (border sprite and number) or, past four, a glow orb, all under one content object.
 		[Prefab("Prefabs/Effects/SubsequentContentSign")]
 		static GameObject SubsequentContentSign()
