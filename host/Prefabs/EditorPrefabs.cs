@@ -28,11 +28,17 @@ namespace GameHostNS
 		{
 			return SceneKit.Prefab(() =>
 			{
+				// As big as LevelJump lays the buttons out, the name over it all and the flag button at its left end.
 				GameObject go = SceneKit.Ui("LevelJumpButton", null, typeof(Image), typeof(Button), typeof(LevelJumpButton));
+				go.GetComponent<RectTransform>().sizeDelta = new Vector2(260f, 32f);
 				LevelJumpButton jump = go.GetComponent<LevelJumpButton>();
 				go.GetComponent<Button>().onClick.AddListener(jump.OnLevelButtonClicked);
-				SceneKit.Set(jump, "levelNameText", SceneKit.Ui("LevelName", go.transform, typeof(Text)).GetComponent<Text>());
+				Text levelName = SceneKit.Ui("LevelName", go.transform, typeof(Text)).GetComponent<Text>();
+				levelName.rectTransform.sizeDelta = new Vector2(260f, 32f);
+				SceneKit.Set(jump, "levelNameText", levelName);
 				GameObject flag = SceneKit.Ui("DesignerFlagButton", go.transform, typeof(Image), typeof(Button));
+				flag.GetComponent<RectTransform>().sizeDelta = new Vector2(32f, 32f);
+				flag.GetComponent<RectTransform>().anchoredPosition = new Vector2(-114f, 0f);
 				flag.GetComponent<Button>().onClick.AddListener(jump.OnDevTypeButtonClicked);
 				SceneKit.Set(jump, "designerFlagIcon", flag.GetComponent<Image>());
 				Sprite[] flags = new Sprite[5];

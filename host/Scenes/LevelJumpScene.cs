@@ -1,4 +1,4 @@
-// The builder of LevelJumpScene: the camera, the canvas that LevelJump finds by name with the scrim it covers the screen with, the event system, and LevelJump.
+// The builder of LevelJumpScene: the camera, the canvas that LevelJump finds by name (taking pointer clicks, as a canvas does) with the scrim it covers the screen with, the event system, and LevelJump.
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -12,7 +12,7 @@ namespace GameHostNS
 		{
 			SceneKit.MainCamera();
 
-			GameObject canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler));
+			GameObject canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler), typeof(GraphicRaycaster));
 			Image scrim = SceneKit.Ui("FullScrim", canvas.transform, typeof(Image)).GetComponent<Image>();
 			scrim.color = Color.black;
 			scrim.enabled = false;

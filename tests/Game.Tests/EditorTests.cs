@@ -79,7 +79,7 @@ namespace Game.Tests
 
 				Play again = new Play(SceneNames.LEVEL_JUMP);
 				Assert.Contains("zzLevelOne/LevelName", again.Screen());
-				Assert.Contains("scene: GameScene", again.Run("button introGame", "wait 0.5", "screen"));
+				Assert.Contains("scene: GameScene", again.Run("mouse 498 837", "click", "wait 0.5", "screen")); // a click on introGame's button
 			}
 			finally
 			{
