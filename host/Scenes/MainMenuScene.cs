@@ -238,8 +238,8 @@ namespace GameHostNS
 			return menu;
 		}
 
-		/// The three slots of the menus with an erase button a slot, side by side: each slot's button, erase button and stats. With _onEraseUp, the
-		/// erase button is held (an EventTrigger's pointer down and up); without, clicked.
+		/// The three slots of the menus with an erase button a slot, side by side: each slot's button, erase button and stats. The erase button's
+		/// click (Submit on it) starts the erase; with _onEraseUp, an EventTrigger's pointer up also ends the hold.
 		static void SlotsWithEraseButtons(Transform _slots, MainMenuController _controller, System.Action<int> _onEraseDown,
 			out GameObject[] _slotButtons, out GameObject[] _eraseButtons, out SaveSlotButtonStats[] _stats, out Selectable[] _selectables,
 			UnityEngine.Events.UnityAction _onEraseUp = null)
@@ -256,13 +256,10 @@ namespace GameHostNS
 				Button slotButton = SlotButton(slot, i);
 				slotButton.onClick.AddListener(() => _controller.OnSaveSlotButtonClick(index));
 				Button erase = MakeButton("Button_EraseSaveSlot_" + i, slot, "SaveSlots_HoldToErase", _onEraseUp != null ? new[] { typeof(EventTrigger) } : new Type[0]);
+				erase.onClick.AddListener(() => _onEraseDown(index));
 				if (_onEraseUp != null)
 				{
-					HoldToErase(erase, () => _onEraseDown(index), _onEraseUp);
-				}
-				else
-				{
-					erase.onClick.AddListener(() => _onEraseDown(index));
+					HoldToErase(erase, null, _onEraseUp);
 				}
 				_stats[i] = Stats(slot, i);
 				_slotButtons[i] = slotButton.gameObject;
@@ -291,7 +288,7 @@ namespace GameHostNS
 			return SceneKit.Blank(controls);
 		}
 
-		/// An erase button held by the pointer, below its slot: an EventTrigger's pointer down starts the erase, its pointer up cancels it.
+		/// An erase button held by the pointer, below its slot: an EventTrigger's pointer down (when given) starts the erase, its pointer up cancels it.
 		static void HoldToErase(Button _erase, UnityEngine.Events.UnityAction _down, UnityEngine.Events.UnityAction _up)
 		{
 			_erase.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -300f);
@@ -300,8 +297,11 @@ namespace GameHostNS
 			{
 				EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
 				UnityEngine.Events.UnityAction call = id == EventTriggerType.PointerDown ? _down : _up;
-				entry.callback.AddListener(_ => call());
-				trigger.triggers.Add(entry);
+				if (call != null)
+				{
+					entry.callback.AddListener(_ => call());
+					trigger.triggers.Add(entry);
+				}
 			}
 		}
 

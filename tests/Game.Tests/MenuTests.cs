@@ -57,6 +57,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OnAConsoleHoldingSubmitOnAnEraseButtonErasesThatSlotOnly()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4},\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":5}}");
+			Play play = new Play("MainMenuScene", dir, "XboxOne");
+			string erased = play.Run("wait 0.5", "press Submit", "wait 0.5", "press DownArrow", "wait 0.2", "hold Submit", "wait 2.5", "release Submit", "wait 0.5", "screen");
+			Assert.Contains("selected: Canvas/Content/SaveSlotsMenu_NonMobile/Slots/SaveSlot_0/Button_EraseSaveSlot_0", erased);
+			Assert.DoesNotContain("SaveSlot_0/SaveSlotButtonStats/Body/numStarsCollectedRegularText", erased);
+			Assert.Contains("SaveSlot_1/SaveSlotButtonStats/Body/numStarsCollectedRegularText: \"5\"", erased);
+		}
+
+		[Fact]
 		public void OnMobileHoldingTheEraseButtonLongEnoughErasesTheSlot()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
