@@ -59,6 +59,8 @@ namespace GameHostNS
 			Add<WorldUnveilEffect>(unveil.transform);
 			SpecialMusicFeedbackController special = Add<SpecialMusicFeedbackController>(controllers);
 			PropAdder propAdder = Add<PropAdder>(controllers);
+			LockstepController lockstep = Add<LockstepController>(controllers);
+			LockstepDanceChecker danceChecker = Add<LockstepDanceChecker>(controllers);
 			PropPrefabs.Fill(propAdder);
 
 			Background = Add<GameBackground>(SceneKit.Go("Background").transform);
@@ -76,6 +78,12 @@ namespace GameHostNS
 			mustReset.GetComponent<SmartLocalization.Editor.LocalizedText>().localizedKey = "Controls_Reset";
 			SceneKit.Set(hud, "go_mustResetNotice", mustReset);
 			Letterbox letterbox = SceneKit.Ui("Letterbox", Canvas, typeof(Letterbox)).GetComponent<Letterbox>();
+			// The help that LockstepDanceChecker shows when the player wiggles near lockstep enemies: its canvas group fades the content.
+			GameObject danceHelp = SceneKit.Ui("LockstepDancingHelpHUD", Canvas, typeof(CanvasGroup), typeof(LockstepDancingHelpHUD));
+			GameObject danceHelpContent = SceneKit.Ui("Content", danceHelp.transform);
+			MainMenuScene.Label(danceHelpContent.transform, "LockstepHelp");
+			SceneKit.Set(danceHelp.GetComponent<LockstepDancingHelpHUD>(), "canvasGroup", danceHelp.GetComponent<CanvasGroup>());
+			SceneKit.Set(danceHelp.GetComponent<LockstepDancingHelpHUD>(), "contentTF", danceHelpContent.transform);
 
 			// Debug: the typed phrase that unlocks debug commands, and the corner-tap debug panel with its world jumps.
 			SceneKit.Go("DebugControlsUnlocker", null, typeof(DebugControlsUnlocker));
@@ -99,7 +107,8 @@ namespace GameHostNS
 			Component[] pool =
 			{
 				Controller, CameraController, MainCamera, snapshots, Sequence, Music, ambient, Sfx, obedient, playerVictory,
-				friendVictories, unveil, special, propAdder, Background, gradients, PlayerFacadeRef, Scrim, hud, letterbox,
+				friendVictories, unveil, special, propAdder, lockstep, danceChecker, danceHelp.GetComponent<LockstepDancingHelpHUD>(),
+				Background, gradients, PlayerFacadeRef, Scrim, hud, letterbox,
 				musicGo.GetComponent<AudioLowPassFilter>(), musicGo.GetComponent<AudioReverbFilter>(),
 				cam.GetComponent<ColorCorrectionCurves>(), cam.GetComponent<BloomOptimized>(), cam.GetComponent<BlurOptimized>(),
 				cam.GetComponent<Fisheye>(), cam.GetComponent<ScreenOverlay>(), loading.GetComponent<LoadingOverlay>(),

@@ -30,6 +30,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ALockstepEnemyAdvancesWhileTheLockstepButtonIsHeldAndTheDancingHelpShowsWhenThePlayerWiggles()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(WakeUp);
+			Enemy enemy = Game.CurrentLevel.AddEnemy(new Vector2(0f, 150f), 2f, 100f, false, true);
+			play.Run("wait 0.2");
+			Vector2 start = enemy.Head.Pos();
+			for (int i = 0; i < 3; i++)
+			{
+				play.Run("hold UpArrow", "wait 0.1", "release UpArrow", "hold DownArrow", "wait 0.1", "release DownArrow");
+			}
+			Assert.Contains("LockstepDancingHelpHUD/Content/Label: \"Hold the lead button to move in lockstep\"", play.Run("wait 0.5", "screen"));
+			string held = play.Run("hold Space", "wait 2", "release Space", "screen");
+			Assert.DoesNotContain("LockstepDancingHelpHUD", held);
+			Assert.True(Vector2.Distance(start, enemy.Head.Pos()) > 50f);
+		}
+
+		[Fact]
 		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
 		{
 			// The joystick decides once, when its class loads, whether it is on: a fresh start on Android is set up here
