@@ -79,11 +79,11 @@ namespace GameHostNS
 			SceneKit.Set(hud, "go_mustResetNotice", mustReset);
 			Letterbox letterbox = SceneKit.Ui("Letterbox", Canvas, typeof(Letterbox)).GetComponent<Letterbox>();
 			// The help that LockstepDanceChecker shows when the player wiggles near lockstep enemies: its canvas group fades the content.
-			GameObject danceHelp = SceneKit.Ui("LockstepDancingHelpHUD", Canvas, typeof(CanvasGroup), typeof(LockstepDancingHelpHUD));
+			LockstepDancingHelpHUD danceHelp = SceneKit.Ui("LockstepDancingHelpHUD", Canvas, typeof(CanvasGroup), typeof(LockstepDancingHelpHUD)).GetComponent<LockstepDancingHelpHUD>();
 			GameObject danceHelpContent = SceneKit.Ui("Content", danceHelp.transform);
 			MainMenuScene.Label(danceHelpContent.transform, "LockstepHelp");
-			SceneKit.Set(danceHelp.GetComponent<LockstepDancingHelpHUD>(), "canvasGroup", danceHelp.GetComponent<CanvasGroup>());
-			SceneKit.Set(danceHelp.GetComponent<LockstepDancingHelpHUD>(), "contentTF", danceHelpContent.transform);
+			SceneKit.Set(danceHelp, "canvasGroup", danceHelp.GetComponent<CanvasGroup>());
+			SceneKit.Set(danceHelp, "contentTF", danceHelpContent.transform);
 
 			// Debug: the typed phrase that unlocks debug commands, and the corner-tap debug panel with its world jumps.
 			SceneKit.Go("DebugControlsUnlocker", null, typeof(DebugControlsUnlocker));
@@ -107,8 +107,8 @@ namespace GameHostNS
 			Component[] pool =
 			{
 				Controller, CameraController, MainCamera, snapshots, Sequence, Music, ambient, Sfx, obedient, playerVictory,
-				friendVictories, unveil, special, propAdder, lockstep, danceChecker, danceHelp.GetComponent<LockstepDancingHelpHUD>(),
-				Background, gradients, PlayerFacadeRef, Scrim, hud, letterbox,
+				friendVictories, unveil, special, propAdder, lockstep, danceChecker, danceHelp, Background,
+				gradients, PlayerFacadeRef, Scrim, hud, letterbox,
 				musicGo.GetComponent<AudioLowPassFilter>(), musicGo.GetComponent<AudioReverbFilter>(),
 				cam.GetComponent<ColorCorrectionCurves>(), cam.GetComponent<BloomOptimized>(), cam.GetComponent<BlurOptimized>(),
 				cam.GetComponent<Fisheye>(), cam.GetComponent<ScreenOverlay>(), loading.GetComponent<LoadingOverlay>(),
