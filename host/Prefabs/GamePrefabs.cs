@@ -192,14 +192,16 @@ namespace GameHostNS
 		[Prefab("Prefabs/Demo/DeveloperText")]
 		static GameObject TextMeshPrefab() { return One<TextMesh>("Text"); }
 
-		/// The demo's welcome sign, with its button into the demo's first level.
+		/// The demo's welcome sign, with its button into the demo's first level on a world-space canvas that takes pointer clicks.
 		[Prefab("Prefabs/Demo/WelcomeToDemo")]
 		static GameObject WelcomeToDemo()
 		{
 			return SceneKit.Prefab(() =>
 			{
 				GameObject go = SceneKit.Go("WelcomeToDemo", null, typeof(TextMesh));
-				GameObject button = SceneKit.Ui("Button_PlayDemo", go.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(DemoJumpToLevel));
+				GameObject canvas = SceneKit.Ui("Canvas", go.transform, typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster));
+				canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+				GameObject button = SceneKit.Ui("Button_PlayDemo", canvas.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(DemoJumpToLevel));
 				DemoJumpToLevel jump = button.GetComponent<DemoJumpToLevel>();
 				jump.worldIndex = 1;
 				jump.levelKey = "introGame";

@@ -11,7 +11,7 @@ namespace Game.Tests
 			Play play = new Play(SceneNames.LEVEL_JUMP);
 			play.Run("button welcomeToDemo", "wait 1");
 			Assert.Equal("welcomeToDemo", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
-			play.Run("button Button_PlayDemo", "wait 1");
+			play.Run("mouse 960 525", "click", "wait 1"); // a click on the sign's Button_PlayDemo, at the view's centre
 			GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
 			Assert.Equal(1, game.CurrentWorldIndex);
 			Assert.Equal("introGame", game.CurrentLevel.LevelKey);

@@ -197,7 +197,8 @@ namespace UnityEngine.EventSystems
 		}
 
 		// The last-drawn (latest in hierarchy order) active raycast-target Graphic under the screen point, on a canvas whose GraphicRaycaster is
-		// enabled; a canvas is a screen-space root whose local origin is the screen's centre, one unit a pixel.
+		// enabled; a canvas is a screen-space root whose local origin is the screen's centre, one unit a pixel, unless its Canvas renders in world space,
+		// where the main camera shows the screen point.
 		private static GameObject RaycastTopmost(Vector2 _screen)
 		{
 			GameObject hit = null;
@@ -206,7 +207,9 @@ namespace UnityEngine.EventSystems
 				if (raycaster.isActiveAndEnabled)
 				{
 					Transform canvas = raycaster.transform;
-					Vector3 world = canvas.TransformPoint(new Vector3(_screen.x - Screen.width / 2f, _screen.y - Screen.height / 2f, 0f));
+					Canvas c = raycaster.GetComponent<Canvas>();
+					Vector3 world = c != null && c.renderMode == RenderMode.WorldSpace && Camera.main != null ? Camera.main.ScreenToWorldPoint(_screen)
+						: canvas.TransformPoint(new Vector3(_screen.x - Screen.width / 2f, _screen.y - Screen.height / 2f, 0f));
 					Raycast(canvas, world, ref hit);
 				}
 			}
