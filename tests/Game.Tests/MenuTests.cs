@@ -1,5 +1,4 @@
 // Jobs 1 to 5: the start, the main menu, its options, the language and the save slots.
-using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -46,10 +45,7 @@ namespace Game.Tests
 		[Fact]
 		public void SaveSlotsShowProgressEraseAndPlay()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}");
-			Play play = new Play("MainMenuScene", dir);
+			Play play = new Play("MainMenuScene", Play.SaveWith("{\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}"));
 			Assert.Contains("SaveSlot_1/SaveSlotButtonStats/Body/numStarsCollectedRegularText: \"4\"", play.Run("wait 0.5", "press Submit", "wait 0.5", "screen"));
 			string erased = play.Run("press DownArrow", "wait 0.2", "press DownArrow", "wait 0.2", "press DownArrow", "wait 0.2", "hold Submit", "wait 2.5", "release Submit", "wait 0.2", "screen");
 			Assert.DoesNotContain("numStarsCollectedRegularText", erased);
@@ -59,10 +55,7 @@ namespace Game.Tests
 		[Fact]
 		public void OnAConsoleHoldingSubmitOnAnEraseButtonErasesThatSlotOnly()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4},\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":5}}");
-			Play play = new Play("MainMenuScene", dir, "XboxOne");
+			Play play = new Play("MainMenuScene", Play.SaveWith("{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4},\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":5}}"), "XboxOne");
 			string erased = play.Run("wait 0.5", "press Submit", "wait 0.5", "press DownArrow", "wait 0.2", "hold Submit", "wait 2.5", "release Submit", "wait 0.5", "screen");
 			Assert.Contains("selected: Canvas/Content/SaveSlotsMenu_NonMobile/Slots/SaveSlot_0/Button_EraseSaveSlot_0", erased);
 			Assert.DoesNotContain("SaveSlot_0/SaveSlotButtonStats/Body/numStarsCollectedRegularText", erased);
@@ -72,10 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void OnMobileHoldingTheEraseButtonLongEnoughErasesTheSlot()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}");
-			Play play = new Play("MainMenuScene", dir, "Android");
+			Play play = new Play("MainMenuScene", Play.SaveWith("{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}"), "Android");
 			play.Run("wait 0.5", "button Button_PlayMobile", "wait 0.5", "mouse 960 240");
 			Assert.Contains("numStarsCollectedRegularText: \"4\"", play.Run("down", "wait 1", "up", "wait 2", "screen"));
 			Assert.DoesNotContain("numStarsCollectedRegularText", play.Run("down", "wait 2.5", "up", "wait 0.5", "screen"));

@@ -20,10 +20,7 @@ namespace Game.Tests
 		[Fact]
 		public void WorldSelectTakesThePlayerToTheUnlockedWorldTwo()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"slot0_isWorldUnlocked_2\":{\"type\":\"int\",\"value\":1}}");
-			Play play = new Play(SceneNames.GAMEPLAY, dir);
+			Play play = new Play(SceneNames.GAMEPLAY, Play.SaveWith("{\"slot0_isWorldUnlocked_2\":{\"type\":\"int\",\"value\":1}}"));
 			play.Run("wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 6", "release RightArrow");
 			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 3");
 			Assert.Contains("WorldSelectMenu/Title: \"Worlds\"", play.Run("press RightArrow", "wait 0.5", "screen"));
@@ -46,10 +43,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnOptionChangedInThePauseScreenIsSavedAndADarkBrightnessKept()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"screenBrightness\":{\"type\":\"float\",\"value\":-0.81}}");
-			Play play = new Play(SceneNames.GAMEPLAY, dir);
+			Play play = new Play(SceneNames.GAMEPLAY, Play.SaveWith("{\"screenBrightness\":{\"type\":\"float\",\"value\":-0.81}}"));
 			play.Run("wait 2", "press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 0.5");
 			Assert.Contains("selected: PauseCanvas/PauseScreen/OptionsMenu/Button_ToggleMusic", play.Screen());
 			play.Run("press Submit", "wait 0.2");

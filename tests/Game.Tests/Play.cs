@@ -41,6 +41,15 @@ namespace Game.Tests
 
 		public string Screen() { return Run("screen"); }
 
+		/// A new save folder holding the given PlayerPrefs (JSON), to start on.
+		public static string SaveWith(string _prefsJson)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), _prefsJson);
+			return dir;
+		}
+
 		/// Starts the game again on the same save, as a player restarts it.
 		public Play Restart(string _scene = GameHost.DefaultScene) { return new Play(_scene, SaveDir); }
 	}
