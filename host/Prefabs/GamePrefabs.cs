@@ -172,7 +172,7 @@ namespace GameHostNS
 		[Prefab("Prefabs/Songs/Song_Silence")]
 		[Prefab("Prefabs/Songs/Song_Spring")]
 		[Prefab("Prefabs/Songs/Song_Generations")]
-		static GameObject Song() { return One<Song>("Song"); }
+		static GameObject Song(string _path) { return One<Song>(System.IO.Path.GetFileName(_path)); } // named as its asset, which names the song
 
 		[Prefab("Prefabs/Debug/StreetDebugDrawer")]
 		static GameObject StreetDebugDrawer()
@@ -192,14 +192,16 @@ namespace GameHostNS
 		[Prefab("Prefabs/Demo/DeveloperText")]
 		static GameObject TextMeshPrefab() { return One<TextMesh>("Text"); }
 
-		/// The demo's welcome sign, with its button into the demo's first level.
+		/// The demo's welcome sign, with its button into the demo's first level on a world-space canvas that takes pointer clicks.
 		[Prefab("Prefabs/Demo/WelcomeToDemo")]
 		static GameObject WelcomeToDemo()
 		{
 			return SceneKit.Prefab(() =>
 			{
 				GameObject go = SceneKit.Go("WelcomeToDemo", null, typeof(TextMesh));
-				GameObject button = SceneKit.Ui("Button_PlayDemo", go.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(DemoJumpToLevel));
+				GameObject canvas = SceneKit.Ui("Canvas", go.transform, typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster));
+				canvas.GetComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+				GameObject button = SceneKit.Ui("Button_PlayDemo", canvas.transform, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button), typeof(DemoJumpToLevel));
 				DemoJumpToLevel jump = button.GetComponent<DemoJumpToLevel>();
 				jump.worldIndex = 1;
 				jump.levelKey = "introGame";

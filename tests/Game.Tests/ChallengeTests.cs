@@ -1,6 +1,5 @@
 // Job 11, challenge mode: pick a challenge in the challenge menu, play it in GameScene to its results, best time kept.
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -18,10 +17,7 @@ namespace Game.Tests
 		/// A save in which the player has reached the ends of worlds 1 and 2, which unlocks their challenges.
 		static Play StartWithWorldsFinished()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"highestWorldEndEverReached\":{\"type\":\"int\",\"value\":2}}");
-			return new Play(SceneNames.CHALLENGE_MODE_MENU, dir);
+			return new Play(SceneNames.CHALLENGE_MODE_MENU, Play.SaveWith("{\"highestWorldEndEverReached\":{\"type\":\"int\",\"value\":2}}"));
 		}
 
 		[Fact]

@@ -69,6 +69,24 @@ namespace Game.Tests
 			Assert.Contains("MustResetNotice: \"Reset level\"", screen);
 		}
 
+		[Fact]
+		public void ALockstepEnemyAdvancesWhileTheLockstepButtonIsHeldAndTheDancingHelpShowsWhenThePlayerWiggles()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(WakeUp);
+			Enemy enemy = Game.CurrentLevel.AddEnemy(new Vector2(0f, 150f), 2f, 100f, false, true);
+			play.Run("wait 0.2");
+			Vector2 start = enemy.Head.Pos();
+			for (int i = 0; i < 3; i++)
+			{
+				play.Run("hold UpArrow", "wait 0.1", "release UpArrow", "hold DownArrow", "wait 0.1", "release DownArrow");
+			}
+			Assert.Contains("LockstepDancingHelpHUD/Content/Label: \"Hold the lead button to move in lockstep\"", play.Run("wait 0.5", "screen"));
+			string held = play.Run("hold Space", "wait 2", "release Space", "screen");
+			Assert.DoesNotContain("LockstepDancingHelpHUD", held);
+			Assert.True(Vector2.Distance(start, enemy.Head.Pos()) > 50f);
+		}
+
 		/// Runs a test on a fresh start on Android, up to the player's first move, with the given save folder (or an empty one).
 		static void OnAndroid(string _saveDir, System.Action<Play> _test)
 		{
@@ -111,10 +129,7 @@ namespace Game.Tests
 			float[] driven = new float[3];
 			foreach (int sensitivity in new[] { 0, 2 })
 			{
-				string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-				System.IO.Directory.CreateDirectory(dir);
-				System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "PlayerPrefs.json"), "{\"virtualJoystickSensitivity\":{\"type\":\"int\",\"value\":" + sensitivity + "}}");
-				OnAndroid(dir, play =>
+				OnAndroid(Play.SaveWith("{\"virtualJoystickSensitivity\":{\"type\":\"int\",\"value\":" + sensitivity + "}}"), play =>
 				{
 					float startX = Game.Player.Head.Pos().x;
 					play.Run("mouse 200 150", "down", "wait 0.2", "mouse 230 150", "wait 1", "up");
