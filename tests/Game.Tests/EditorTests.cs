@@ -107,7 +107,10 @@ namespace Game.Tests
 
 				Play again = new Play(SceneNames.LEVEL_JUMP);
 				Assert.Contains("zzsandwaves/LevelName", again.Screen());
-				Assert.Contains("scene: GameScene", again.Run("mouse 498 837", "click", "wait 0.5", "screen")); // a click on introGame's button
+				// A click on introGame's button (screen pixels are the canvas's units from the screen's centre).
+				UnityEngine.Vector3 button = UnityEngine.GameObject.Find("introGame").transform.position;
+				again.Run("mouse " + (button.x + 960f) + " " + (button.y + 540f), "click", "wait 0.5");
+				Assert.Equal("introGame", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
 			}
 			finally
 			{
