@@ -14,8 +14,9 @@ public static class GameProperties
 	public static bool AllowDebugCommands = false;
 	public static bool AllowEditMode = false;
 
-	// The bonus worlds (8 and 9) are not in this build.
-	public static bool areBonusWorldsEverAvailable = false;
+	// The bonus worlds (8 and 9) can be unveiled: once the friends' victories are done, world 8 is
+	// unveiled from world 6 (DataManager.IsBonusWorldAWaitingToBeUnveiled).
+	public static bool areBonusWorldsEverAvailable = true;
 	#endregion
 
 
@@ -62,25 +63,30 @@ public static class GameProperties
 
 
 	#region Levels
-	// Per world index: the level the world starts at, and the level at its end (by its WorldWarp).
-	// Only the shipped worlds have levels.
+	// Per world index: the level the world starts at, and the level at its end (by its WorldWarp;
+	// in world 6 the finale's entrance, where the warp leads on to the friends' world).
+	// A world without levels has empty names.
 	private static readonly string[] FIRST_LEVEL_NAMES = {
-		"creditsLevel", "introGame", "secondArrival", "thirdArrival", "", "", "", "", "", "", "", ""
+		"creditsLevel", "introGame", "secondArrival", "thirdArrival", "", "", "sixthArrival",
+		"friendsArrival", "bonusAArrival", "friendsHelp", "", ""
 	};
 
 	private static readonly string[] LAST_LEVEL_NAMES = {
-		"creditsLevel", "firstWarp", "secondWarp", "thirdArrival", "", "", "", "", "", "", "", ""
+		"creditsLevel", "firstWarp", "secondWarp", "thirdArrival", "", "", "sixthArrival",
+		"friendVictoryUnlockFriends", "bonusAArrival", "friendsReturn", "", ""
 	};
 
-	// Per world index: the finale's levels in the order they're played (none of the shipped worlds
-	// has a finale), and the level where the player frees themself (none ships).
+	// Per world index: the finale's levels in the order they're played (world 6's, entered from its
+	// last level; the whole finale starts over at its first level), and the level after the finale
+	// where the player frees themself (PlayerVictoryController).
 	private static readonly string[][] FINALE_LEVEL_NAMES = {
 		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0],
-		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0]
+		new string[] { "finaleMultiplicity", "finaleFourSyncUp1", "finaleFriendsObedient1" },
+		new string[0], new string[0], new string[0], new string[0], new string[0]
 	};
 
 	private static readonly string[] PLAYER_VICTORY_LEVEL_NAMES = {
-		"", "", "", "", "", "", "", "", "", "", "", ""
+		"", "", "", "", "", "", "playerVictory", "", "", "", "", ""
 	};
 	#endregion
 

@@ -107,7 +107,17 @@ namespace GameHostNS
 		}
 
 		[Prefab("Prefabs/Props/FreeCartBody")]
-		static GameObject FreeCartBody() { return One<FreeCartBody>("FreeCartBody"); }
+		static GameObject FreeCartBody()
+		{
+			// Its moving trigger is what GiantStar and FriendsStar feel (CartUtils.GetFreeCartFromCollider2D).
+			return SceneKit.Prefab(() =>
+			{
+				GameObject go = SceneKit.Go("FreeCartBody", null, typeof(FreeCartBody), typeof(CircleCollider2D), typeof(Rigidbody2D));
+				go.GetComponent<CircleCollider2D>().isTrigger = true;
+				Fill(go.GetComponent<FreeCartBody>());
+				return go;
+			});
+		}
 
 		[Prefab("Prefabs/Props/CharacterEyes")]
 		static GameObject CharacterEyes() { return One<SpriteRenderer>("CharacterEyes"); }

@@ -1,0 +1,56 @@
+// Job 10 (world end) from world 6 on: the finale, the player's victory, the friends' victories in world 7 and the
+// unveil of bonus world A; and the debug jumps into worlds 7, 8 and 9.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class EndGameTests
+	{
+		static GameController Game { get { return UnityEngine.Object.FindObjectOfType<GameController>(); } }
+
+		static string[] JumpToWorld(string _key) { return new[] { "wait 1", "type with great power", "hold LeftAlt", "press " + _key, "release LeftAlt", "wait 2" }; }
+
+		[Fact]
+		public void TheFinaleStartsOverWhenAFinaleFriendDies()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha6"));
+			Assert.Equal("sixthArrival", Game.CurrentLevel.LevelKey);
+			play.Run("hold RightArrow", "wait 4", "release RightArrow");
+			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
+			Assert.True(Game.CurrentLevel.IsFinaleLevel);
+			play.Run("hold RightArrow", "wait 1", "release RightArrow", "hold UpArrow", "wait 3", "release UpArrow");
+			Assert.Equal(0, Game.CurrentLevel.NumFinaleFriendsAlive);
+			Assert.Contains("MustResetNotice: \"Reset level\"", play.Screen());
+			play.Run("hold R", "wait 1.5", "release R", "wait 1");
+			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
+			Assert.Equal(new Vector2(920f, -20000f), Game.Player.GlobalPos);
+			Assert.Equal(1, Game.CurrentLevel.NumFinaleFriendsAlive);
+		}
+
+		/// Through the finale into playerVictory: the FadeOutStreet and the free player, then on to the giant star
+		/// (the ninth regular star), the aura of adventures to come, and the credits.
+		[Fact]
+		public void ThePlayerFreesThemselfCollectsTheGiantStarAndReachesTheCredits()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha6"));
+			play.Run("hold RightArrow", "wait 17");
+			PlayerVictoryController victory = UnityEngine.Object.FindObjectOfType<PlayerVictoryController>();
+			Assert.Equal("playerVictory", Game.CurrentLevel.LevelKey);
+			Assert.NotNull(victory.FreePlayer);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FadeOutStreet>());
+			play.Run("wait 52");
+			Assert.True(GameManagers.Instance.DataManager.starStatuses.IsGiantStarCollected);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FutureAdventureAura>());
+			play.Run("wait 14");
+			Assert.Equal("creditsLevel", Game.CurrentLevel.LevelKey);
+			Assert.True(GameManagers.Instance.DataManager.HasCompletedPlayerVictorySequence);
+			Assert.Equal(1, StarsStatuses.GetTotalStarsCollectedRegular(0));
+		}
+	}
+}
