@@ -25,7 +25,8 @@ public static class GameProperties
 
 	// The stars in the levels connected to each playable world's start, counted as DataManager's
 	// Developer_CountTotalStarsToManuallyUpdateGamePropertiesValue counts them: world 1 has 5
-	// regular stars and world 2 has 3, plus one for the Giant Star; world 3 has none; no secret stars.
+	// regular stars and world 2 has 3, plus one for the Giant Star (world 6's playerVictory); worlds 3 and
+	// 6 have none; no secret stars.
 	public const int NUM_TOTAL_STARS_REGULAR = 9;
 	public const int NUM_TOTAL_STARS_SECRET = 0;
 

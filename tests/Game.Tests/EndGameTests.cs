@@ -52,5 +52,18 @@ namespace Game.Tests
 			Assert.True(GameManagers.Instance.DataManager.HasCompletedPlayerVictorySequence);
 			Assert.Equal(1, StarsStatuses.GetTotalStarsCollectedRegular(0));
 		}
+
+		[Fact]
+		public void DebugJumpsLandInTheFirstLevelsOfWorldsSevenEightAndNine()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha7"));
+			Assert.Equal("friendsArrival", Game.CurrentLevel.LevelKey);
+			play.Run("hold LeftAlt", "press Alpha8", "release LeftAlt", "wait 2");
+			Assert.Equal("bonusAArrival", Game.CurrentLevel.LevelKey);
+			play.Run("hold LeftAlt", "press Alpha9", "release LeftAlt", "wait 2");
+			Assert.Equal("friendsHelp", Game.CurrentLevel.LevelKey);
+			Assert.DoesNotContain("Exception", play.Output.ToString());
+		}
 	}
 }
