@@ -53,6 +53,25 @@ namespace Game.Tests
 			Assert.Equal(1, StarsStatuses.GetTotalStarsCollectedRegular(0));
 		}
 
+		/// World 7 from its first level: friendVictoryRegular starts the friends' victories, covering the coverup in
+		/// friendVictoryUnlockFriends lets the regular and echo friends out through their teleporters (the echo is freed
+		/// and takes its star); back in friendVictoryRegular, covering channel 3 lets the regular friend through its
+		/// invisible gate to its star, and the credits open with the friends' victories saved.
+		[Fact]
+		public void TheFriendsVictoriesRunToTheCreditsAndAreSaved()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha7"));
+			play.Run("wait 6", "hold RightArrow", "hold UpArrow", "wait 20", "release UpArrow", "release RightArrow");
+			Assert.Equal("friendVictoryUnlockFriends", Game.CurrentLevel.LevelKey);
+			Assert.True(Game.CurrentWorld.GetLevel("friendVictoryEcho").FriendsStar.IsCollected);
+			play.Run("hold LeftArrow", "wait 8", "release LeftArrow", "wait 20");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
+			play.Run("wait 40");
+			Assert.Equal("creditsLevel", Game.CurrentLevel.LevelKey);
+			Assert.Contains("\"slot0_hasCompletedFriendsVictorySequence\":{\"type\":\"int\",\"value\":1}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));
+		}
+
 		[Fact]
 		public void DebugJumpsLandInTheFirstLevelsOfWorldsSevenEightAndNine()
 		{
