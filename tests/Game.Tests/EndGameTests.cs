@@ -72,6 +72,25 @@ namespace Game.Tests
 			Assert.Contains("\"slot0_hasCompletedFriendsVictorySequence\":{\"type\":\"int\",\"value\":1}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));
 		}
 
+		/// From the save that a host run of the friends' victories above wrote (Data/FriendsVictoriesDone.PlayerPrefs.json):
+		/// the main menu marks Play and that save slot with the bonus content sign, and playing the slot unveils bonus
+		/// world A and moves the player into its first level.
+		[Fact]
+		public void AfterTheFriendsVictoriesTheMenuSignsBonusContentAndPlayUnveilsWorldA()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "Data", "FriendsVictoriesDone.PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+			Play play = new Play(_saveDir: dir);
+			string signs = play.Run("wait 8", "find BonusContentSign(Clone)");
+			Assert.Contains("Button_Play/BonusContentSign(Clone)", signs);
+			Assert.Contains("Button_SaveSlot_0/BonusContentSign(Clone)", signs);
+			play.Run("press Submit", "wait 1", "press Submit", "wait 15");
+			Assert.Equal(8, Game.CurrentWorldIndex);
+			Assert.Equal("bonusAArrival", Game.CurrentLevel.LevelKey);
+			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
+		}
+
 		[Fact]
 		public void DebugJumpsLandInTheFirstLevelsOfWorldsSevenEightAndNine()
 		{
