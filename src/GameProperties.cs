@@ -14,8 +14,9 @@ public static class GameProperties
 	public static bool AllowDebugCommands = false;
 	public static bool AllowEditMode = false;
 
-	// The bonus worlds (8 and 9) are not in this build.
-	public static bool areBonusWorldsEverAvailable = false;
+	// The bonus worlds (8 and 9) can be unveiled: once the friends' victories are done, world 8 is
+	// unveiled from world 6 (DataManager.IsBonusWorldAWaitingToBeUnveiled).
+	public static bool areBonusWorldsEverAvailable = true;
 	#endregion
 
 
@@ -24,7 +25,8 @@ public static class GameProperties
 
 	// The stars in the levels connected to each playable world's start, counted as DataManager's
 	// Developer_CountTotalStarsToManuallyUpdateGamePropertiesValue counts them: world 1 has 5
-	// regular stars and world 2 has 3, plus one for the Giant Star; the other worlds have none; no secret stars.
+	// regular stars and world 2 has 3, plus one for the Giant Star (world 6's playerVictory); the other
+	// worlds have none; no secret stars.
 	public const int NUM_TOTAL_STARS_REGULAR = 9;
 	public const int NUM_TOTAL_STARS_SECRET = 0;
 
@@ -44,7 +46,7 @@ public static class GameProperties
 
 	#region Worlds
 	// World 0 holds the credits level; 1 to 6 are the main worlds; 7 is the friends' world;
-	// 8 and 9 the bonus worlds; 10 and 11 are empty.
+	// 8 and 9 the bonus worlds; 10 and 11 are hidden worlds.
 	private static readonly string[] WORLD_NAMES = {
 		"WorldCredits", "World1", "World2", "World3", "World4", "World5",
 		"World6", "WorldFriends", "WorldBonusA", "WorldBonusB", "World10", "World11"
@@ -62,27 +64,29 @@ public static class GameProperties
 
 
 	#region Levels
-	// Per world index: the level the world starts at, and the level at its end (by its WorldWarp).
-	// Only the shipped worlds have levels.
+	// Per world index: the level the world starts at, and the level at its end (by its WorldWarp;
+	// in world 6 the finale's entrance, where the warp leads on to the friends' world).
 	private static readonly string[] FIRST_LEVEL_NAMES = {
 		"creditsLevel", "introGame", "secondArrival", "thirdArrival", "fourthArrival", "fifthArrival",
-		"sixthArrival", "", "", "", "tenthArrival", "eleventhArrival"
+		"sixthArrival", "friendsArrival", "bonusAArrival", "friendsHelp", "tenthArrival", "eleventhArrival"
 	};
 
 	private static readonly string[] LAST_LEVEL_NAMES = {
 		"creditsLevel", "firstWarp", "secondWarp", "thirdArrival", "fourthArrival", "fifthArrival",
-		"sixthArrival", "", "", "", "tenthArrival", "eleventhArrival"
+		"sixthArrival", "friendVictoryUnlockFriends", "bonusAArrival", "friendsReturn", "tenthArrival", "eleventhArrival"
 	};
 
-	// Per world index: the finale's levels in the order they're played (none of the shipped worlds
-	// has a finale), and the level where the player frees themself (none ships).
+	// Per world index: the finale's levels in the order they're played (world 6's, entered from its
+	// last level; the whole finale starts over at its first level), and the level after the finale
+	// where the player frees themself (PlayerVictoryController).
 	private static readonly string[][] FINALE_LEVEL_NAMES = {
 		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0],
-		new string[0], new string[0], new string[0], new string[0], new string[0], new string[0]
+		new string[] { "finaleMultiplicity", "finaleFourSyncUp1", "finaleFriendsObedient1" },
+		new string[0], new string[0], new string[0], new string[0], new string[0]
 	};
 
 	private static readonly string[] PLAYER_VICTORY_LEVEL_NAMES = {
-		"", "", "", "", "", "", "", "", "", "", "", ""
+		"", "", "", "", "", "", "playerVictory", "", "", "", "", ""
 	};
 	#endregion
 

@@ -112,8 +112,8 @@ namespace Game.Tests
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run("wait 1", "type with great power");
-			string[] jumps = { "Alpha0", "Alpha1", "Alpha2", "Alpha3", "Alpha4", "Alpha5", "Alpha6", "", "", "", "Minus", "" };
-			foreach (int world in new[] { 0, 1, 2, 3, 4, 5, 6, 10, 11 })
+			string[] jumps = { "Alpha0", "Alpha1", "Alpha2", "Alpha3", "Alpha4", "Alpha5", "Alpha6", "Alpha7", "Alpha8", "Alpha9", "Minus", "" };
+			for (int world = 0; world < jumps.Length; world++)
 			{
 				play.Run(world == 11 ? OpenDebugHud.Append("button Button_ToggleDebugHUD").Append("button Button_NextWorld").ToArray() : new[] { "hold LeftAlt", "press " + jumps[world], "release LeftAlt" });
 				play.Run("wait 1");

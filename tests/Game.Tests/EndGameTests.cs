@@ -1,0 +1,91 @@
+// Job 10 (world end) from world 6 on: the finale, the player's victory, the friends' victories in world 7 and the
+// unveil of bonus world A.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class EndGameTests
+	{
+		static GameController Game { get { return UnityEngine.Object.FindObjectOfType<GameController>(); } }
+
+		static string[] JumpToWorld(string _key) { return new[] { "wait 1", "type with great power", "hold LeftAlt", "press " + _key, "release LeftAlt", "wait 2" }; }
+
+		[Fact]
+		public void TheFinaleStartsOverWhenAFinaleFriendDies()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha6"));
+			Assert.Equal("sixthArrival", Game.CurrentLevel.LevelKey);
+			play.Run("hold RightArrow", "wait 4", "release RightArrow");
+			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
+			Assert.True(Game.CurrentLevel.IsFinaleLevel);
+			play.Run("hold RightArrow", "wait 1", "release RightArrow", "hold UpArrow", "wait 3", "release UpArrow");
+			Assert.Equal(0, Game.CurrentLevel.NumFinaleFriendsAlive);
+			Assert.Contains("MustResetNotice: \"Reset level\"", play.Screen());
+			play.Run("hold R", "wait 1.5", "release R", "wait 1");
+			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
+			Assert.Equal(new Vector2(920f, -20000f), Game.Player.GlobalPos);
+			Assert.Equal(1, Game.CurrentLevel.NumFinaleFriendsAlive);
+		}
+
+		/// Through the finale into playerVictory: the FadeOutStreet and the free player, then on to the giant star
+		/// (the ninth regular star), the aura of adventures to come, and the credits.
+		[Fact]
+		public void ThePlayerFreesThemselfCollectsTheGiantStarAndReachesTheCredits()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha6"));
+			play.Run("hold RightArrow", "wait 17");
+			PlayerVictoryController victory = UnityEngine.Object.FindObjectOfType<PlayerVictoryController>();
+			Assert.Equal("playerVictory", Game.CurrentLevel.LevelKey);
+			Assert.NotNull(victory.FreePlayer);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FadeOutStreet>());
+			play.Run("wait 52");
+			Assert.True(GameManagers.Instance.DataManager.starStatuses.IsGiantStarCollected);
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FutureAdventureAura>());
+			play.Run("wait 14");
+			Assert.Equal("creditsLevel", Game.CurrentLevel.LevelKey);
+			Assert.True(GameManagers.Instance.DataManager.HasCompletedPlayerVictorySequence);
+			Assert.Equal(1, StarsStatuses.GetTotalStarsCollectedRegular(0));
+		}
+
+		/// World 7 from its first level: friendVictoryRegular starts the friends' victories, covering the coverup in
+		/// friendVictoryUnlockFriends lets the regular and echo friends out through their teleporters (the echo is freed
+		/// and takes its star); back in friendVictoryRegular, covering channel 3 lets the regular friend through its
+		/// invisible gate to its star, and the credits open with the friends' victories saved.
+		[Fact]
+		public void TheFriendsVictoriesRunToTheCreditsAndAreSaved()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha7"));
+			play.Run("wait 6", "hold RightArrow", "hold UpArrow", "wait 20", "release UpArrow", "release RightArrow");
+			Assert.Equal("friendVictoryUnlockFriends", Game.CurrentLevel.LevelKey);
+			Assert.True(Game.CurrentWorld.GetLevel("friendVictoryEcho").FriendsStar.IsCollected);
+			play.Run("hold LeftArrow", "wait 8", "release LeftArrow", "wait 20");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
+			play.Run("wait 40");
+			Assert.Equal("creditsLevel", Game.CurrentLevel.LevelKey);
+			Assert.Contains("\"slot0_hasCompletedFriendsVictorySequence\":{\"type\":\"int\",\"value\":1}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));
+		}
+
+		/// From the save that a host run of the friends' victories above wrote (Data/FriendsVictoriesDone.PlayerPrefs.json):
+		/// the main menu marks Play and that save slot with the bonus content sign, and playing the slot unveils bonus
+		/// world A and moves the player into its first level.
+		[Fact]
+		public void AfterTheFriendsVictoriesTheMenuSignsBonusContentAndPlayUnveilsWorldA()
+		{
+			Play play = new Play(_saveDir: Play.SaveWith(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "FriendsVictoriesDone.PlayerPrefs.json"))));
+			string signs = play.Run("wait 8", "find BonusContentSign(Clone)");
+			Assert.Contains("Button_Play/BonusContentSign(Clone)", signs);
+			Assert.Contains("Button_SaveSlot_0/BonusContentSign(Clone)", signs);
+			play.Run("press Submit", "wait 1", "press Submit", "wait 15");
+			Assert.Equal(8, Game.CurrentWorldIndex);
+			Assert.Equal("bonusAArrival", Game.CurrentLevel.LevelKey);
+			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
+		}
+	}
+}
