@@ -2,7 +2,6 @@
 // unveil of bonus world A.
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
