@@ -26,14 +26,15 @@ public class FriendsStar : MonoBehaviour
 	public bool IsCollected { get { return isCollected; } }
 
 	// Where each friend's star waits: where that friend's path begins once it has the star
-	// (FreeFinaleFriend_*.DefineMyPathPoints), turned a quarter for the mobile levels as they are.
+	// (FreeFinaleFriend_*.DefineMyPathPoints); the lockstep friend goes its path from the moment it is
+	// freed, so its star lies along it, before the spiral. Turned a quarter for the mobile levels.
 	private static Vector2 GetStarPos(int _friendsStarType)
 	{
 		Vector2 pos;
 		switch (_friendsStarType)
 		{
 			case FinaleFriendTypes.LOCKSTEP:
-				pos = new Vector2(-160f, -240f);
+				pos = new Vector2(180f, -240f);
 				break;
 			case FinaleFriendTypes.OBEDIENT:
 				pos = new Vector2(-80f, 240f);
