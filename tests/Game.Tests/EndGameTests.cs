@@ -1,5 +1,5 @@
-// Job 10 (world end) from world 6 on: the finale, the player's victory, the friends' victories in world 7 and the
-// unveil of bonus world A.
+// Job 10 (world end) from world 6 on: the finale, the player's victory, the friends' victories in world 7, the
+// unveil of bonus world A and world 9's friendsHelp.
 using System;
 using System.IO;
 using UnityEngine;
@@ -93,6 +93,23 @@ namespace Game.Tests
 			Assert.Equal(8, Game.CurrentWorldIndex);
 			Assert.Equal("bonusAArrival", Game.CurrentLevel.LevelKey);
 			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
+		}
+
+		/// World 9's friendsHelp: covering its coverup opens the locks in front of its three finale friends, and each goes
+		/// through an invisible gate that frees it onto its way out (the regular one on its own, the lockstep one at the
+		/// player's pace, the obedient one pulled) while the player goes on into friendsReturn.
+		[Fact]
+		public void FriendsHelpFreesItsFriends()
+		{
+			Play play = new Play(SceneNames.GAMEPLAY);
+			play.Run(JumpToWorld("Alpha9"));
+			Assert.Equal("friendsHelp", Game.CurrentLevel.LevelKey);
+			play.Run("hold RightArrow", "wait 5.5");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Lockstep>());
+			play.Run("release RightArrow", "hold Space", "wait 1");
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Obedient>());
+			Assert.Equal("friendsReturn", Game.CurrentLevel.LevelKey);
 		}
 	}
 }
