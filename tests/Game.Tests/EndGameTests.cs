@@ -55,9 +55,9 @@ namespace Game.Tests
 		/// World 7 from its first level: friendVictoryRegular starts the friends' victories, covering the coverup in
 		/// friendVictoryUnlockFriends lets the regular and echo friends out through their teleporters (the echo is freed
 		/// and takes its star), and holding the pull button brings the lockstep and obedient friends out too; the
-		/// lockstep friend, freed in its level, goes its way at the player's pace to its star, and the obedient one,
-		/// freed in its level, is pulled to its star. Back in friendVictoryRegular, covering channel 3 lets the regular
-		/// friend through its invisible gate to its star, and the credits open with the friends' victories saved.
+		/// lockstep friend, freed in its level, goes its way at the player's pace and reaches its star along it, and the
+		/// obedient one, freed in its level, is pulled to its star. Back in friendVictoryRegular, covering channel 3 lets
+		/// the regular friend through its invisible gate to its star, and the credits open with the friends' victories saved.
 		[Fact]
 		public void TheFriendsVictoriesRunToTheCreditsAndAreSaved()
 		{
@@ -69,6 +69,7 @@ namespace Game.Tests
 			play.Run("hold Space", "wait 1", "release Space", "hold RightArrow", "wait 6", "hold UpArrow", "wait 3", "release UpArrow", "release RightArrow");
 			Assert.Equal("friendVictoryObedient", Game.CurrentLevel.LevelKey);
 			Assert.False(Game.CurrentWorld.GetLevel("friendVictoryObedient").FriendsStar.IsCollected);
+			Assert.False(Game.CurrentWorld.GetLevel("friendVictoryLockstep").FriendsStar.IsCollected);
 			play.Run("hold Space", "wait 4", "release Space");
 			Assert.True(Game.CurrentWorld.GetLevel("friendVictoryObedient").FriendsStar.IsCollected);
 			Assert.True(Game.CurrentWorld.GetLevel("friendVictoryLockstep").FriendsStar.IsCollected);
