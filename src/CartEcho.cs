@@ -181,14 +181,13 @@ public class CartEcho : Cart, ISerializableData <CartData>
 		base.Initialize( _levelRef, _data );
 		UpdateColorsFromSourceCartInitialData();
 		
-		sourceCartRef = LevelUtils.GetCartByGuid( levelRef.WorldRef, _data.sourceCartGuid );
+		// JSON keeps no Guid, so an echo from a level file mimics player A, as those that Level adds do.
+		sourceCartGuid = ( _data.sourceCartGuid == System.Guid.Empty ? Player.HackGetPlayerADefaultGuid( 0 ) : _data.sourceCartGuid );
+		sourceCartRef = LevelUtils.GetCartByGuid( levelRef.WorldRef, sourceCartGuid );
 		if ( sourceCartRef != null )
 			SetSourceCartRef( sourceCartRef );
 		else
-		{
 			GameManagers.Instance.EventManager.CartInitializedEvent += OnACartInitialized;
-			sourceCartGuid = _data.sourceCartGuid;
-		}
 		
 		AddEventListeners();
 	}

@@ -23,7 +23,7 @@ namespace Game.Tests
 			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
 			Assert.True(Game.CurrentLevel.IsFinaleLevel);
 			play.Run("hold RightArrow", "wait 1", "release RightArrow", "hold UpArrow", "wait 3", "release UpArrow");
-			Assert.Equal(0, Game.CurrentLevel.NumFinaleFriendsAlive);
+			Assert.Equal(1, Game.CurrentLevel.NumFinaleFriendsAlive); // the echo friend, which follows the player
 			Assert.Contains("MustResetNotice: \"Reset level\"", play.Screen());
 			play.Run("hold R", "wait 1.5", "release R", "wait 1");
 			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
@@ -96,9 +96,10 @@ namespace Game.Tests
 			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
 		}
 
-		/// World 9's friendsHelp: covering its coverup opens the locks in front of its three finale friends, and each goes
+		/// World 9's friendsHelp: covering its coverup opens the locks in front of its four finale friends, and each goes
 		/// through an invisible gate that frees it onto its way out (the regular one on its own, the lockstep one at the
-		/// player's pace, the obedient one pulled) while the player goes on into friendsReturn.
+		/// player's pace, the echo one replaying the player's moves, the obedient one pulled) while the player goes on
+		/// into friendsReturn.
 		[Fact]
 		public void FriendsHelpFreesItsFriends()
 		{
@@ -108,6 +109,7 @@ namespace Game.Tests
 			play.Run("hold RightArrow", "wait 5.5");
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Lockstep>());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Echo>());
 			play.Run("release RightArrow", "hold Space", "wait 1");
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Obedient>());
 			Assert.Equal("friendsReturn", Game.CurrentLevel.LevelKey);
