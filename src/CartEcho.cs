@@ -181,13 +181,14 @@ public class CartEcho : Cart, ISerializableData <CartData>
 		base.Initialize( _levelRef, _data );
 		UpdateColorsFromSourceCartInitialData();
 		
-		// JSON keeps no Guid, so an echo from a level file mimics player A, as those that Level adds do.
-		sourceCartGuid = ( _data.sourceCartGuid == System.Guid.Empty ? Player.HackGetPlayerADefaultGuid( 0 ) : _data.sourceCartGuid );
-		sourceCartRef = LevelUtils.GetCartByGuid( levelRef.WorldRef, sourceCartGuid );
+		sourceCartRef = LevelUtils.GetCartByGuid( levelRef.WorldRef, _data.sourceCartGuid );
 		if ( sourceCartRef != null )
 			SetSourceCartRef( sourceCartRef );
 		else
+		{
 			GameManagers.Instance.EventManager.CartInitializedEvent += OnACartInitialized;
+			sourceCartGuid = _data.sourceCartGuid;
+		}
 		
 		AddEventListeners();
 	}

@@ -96,10 +96,10 @@ namespace Game.Tests
 			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
 		}
 
-		/// World 9's friendsHelp: covering its coverup opens the locks in front of its four finale friends, and each goes
-		/// through an invisible gate that frees it onto its way out (the regular one on its own, the lockstep one at the
-		/// player's pace, the echo one replaying the player's moves, the obedient one pulled) while the player goes on
-		/// into friendsReturn.
+		/// World 9's friendsHelp: covering its coverup opens the locks in front of its three finale friends, and its echo
+		/// spawner makes an echo friend that follows the player; each goes through an invisible gate that frees it onto its
+		/// way out (the regular one on its own, the lockstep one at the player's pace, the echo one replaying the player's
+		/// moves, the obedient one pulled) while the player goes on into friendsReturn.
 		[Fact]
 		public void FriendsHelpFreesItsFriends()
 		{
