@@ -1,5 +1,6 @@
 // Job 7 (props in play) and job 17 (mobile play) in GameScene: props placed in world 1's first level through its Add*
-// methods, as edit mode's PropAdder places them, then met by the player's cart; and the virtual joystick on Android.
+// methods, as edit mode's PropAdder places them, then met by the player's cart; and on Android the virtual joystick
+// and the free player's joystick.
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -90,15 +91,17 @@ namespace Game.Tests
 		/// Runs a test on a fresh start on Android, up to the player's first move, with the given save folder (or an empty one).
 		static void OnAndroid(string _saveDir, System.Action<Play> _test)
 		{
-			// The joystick decides once, when its class loads, whether it is on: a fresh start on Android is set up here
+			// The joysticks decide once, when their classes load, whether they are on: a fresh start on Android is set up here
 			// (and the process's settings put back afterwards, for the tests that run on a PC player).
 			FieldInfo vjEnabled = typeof(VirtualJoystick).GetField("isEnabled", BindingFlags.Static | BindingFlags.NonPublic);
-			object wasEnabled = vjEnabled.GetValue(null);
+			FieldInfo freeEnabled = typeof(FreePlayerJoystickController).GetField("isEnabled", BindingFlags.Static | BindingFlags.NonPublic);
+			object wasEnabled = vjEnabled.GetValue(null), wasFreeEnabled = freeEnabled.GetValue(null);
 			RuntimePlatform wasPlatform = Application.platform;
 			try
 			{
 				Application.platform = RuntimePlatform.Android;
 				vjEnabled.SetValue(null, PlatformManager.IsPlatformMobile());
+				freeEnabled.SetValue(null, PlatformManager.IsPlatformMobile());
 				Play play = new Play(SceneNames.GAMEPLAY, _saveDir, "Android");
 				play.Run(WakeUp);
 				_test(play);
@@ -107,6 +110,7 @@ namespace Game.Tests
 			{
 				Application.platform = wasPlatform;
 				vjEnabled.SetValue(null, wasEnabled);
+				freeEnabled.SetValue(null, wasFreeEnabled);
 			}
 		}
 
@@ -137,6 +141,19 @@ namespace Game.Tests
 				});
 			}
 			Assert.True(driven[2] > 2f * driven[0]);
+		}
+	
+		[Fact]
+		public void OnAndroidTheJoystickSteersTheFreePlayerAfterTheFinale()
+		{
+			OnAndroid(null, play =>
+			{
+				play.Run("type with great power", "hold LeftAlt", "press Alpha6", "release LeftAlt", "wait 2", "hold RightArrow", "wait 17", "release RightArrow", "wait 2");
+				Transform free = Object.FindObjectOfType<PlayerVictoryController>().FreePlayer.transform;
+				float startY = free.localPosition.y;
+				play.Run("mouse 900 500", "down", "wait 0.2", "mouse 900 600", "wait 3", "up");
+				Assert.True(free.localPosition.y > startY + 500f);
+			});
 		}
 	}
 }
