@@ -471,9 +471,10 @@ public class MapEditor : MonoBehaviour
 			// Pan speed is in map units a second at map scale 1, so the view moves a steady amount of
 			// screen whatever the zoom.
 			Vector2 panWorld = panDir * CAMERA_PAN_SPEED / mapScale * MAP_LAYER_SCALE * Time.deltaTime;
-			mapEditorCamera.transform.localPosition = new Vector3(camPos.x + panWorld.x, camPos.y + panWorld.y, camPos.z);
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X, camPos.x + panWorld.x);
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y, camPos.y + panWorld.y);
+			camPos += new Vector3(panWorld.x, panWorld.y, 0f);
+			mapEditorCamera.transform.localPosition = camPos;
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X, camPos.x);
+			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y, camPos.y);
 		}
 
 		if (Input.GetKeyDown(KeyCode.Equals) || Input.GetKeyDown(KeyCode.KeypadPlus))
