@@ -77,7 +77,7 @@ namespace Game.Tests
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
 			play.Run("wait 58");
 			Assert.Equal("creditsLevel", Game.CurrentLevel.LevelKey);
-			Assert.Contains("\"slot0_hasCompletedFriendsVictorySequence\":{\"type\":\"int\",\"value\":1}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""));
+			Assert.Contains("\"slot0_hasCompletedFriendsVictorySequence\":{\"type\":\"int\",\"value\":1}", play.SavedPrefs());
 		}
 
 		/// From the save that a host run of the friends' victories above wrote (Data/FriendsVictoriesDone.PlayerPrefs.json):

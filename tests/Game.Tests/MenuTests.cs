@@ -1,5 +1,4 @@
 // Jobs 1 to 5: the start, the main menu, its options, the language and the save slots.
-using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -31,7 +30,7 @@ namespace Game.Tests
 			string shown = play.Restart("MainMenuScene").Run("wait 0.5", "button Button_Options", "wait 0.5", "find CheckboxTick", "screen");
 			Assert.Contains("Button_QualityLevel/ValueText: \"(Very low)\"", shown);
 			Assert.Matches(new Regex("Button_ToggleMusic/CheckboxTick .*Image\\(disabled\\)"), shown);
-			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")));
+			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", play.SavedPrefs());
 		}
 
 		[Fact]

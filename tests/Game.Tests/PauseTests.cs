@@ -1,5 +1,4 @@
 // Job 9, the pause screen in GameScene: its menu and stars count, options saved, level select, world select, and back to the main menu.
-using System.IO;
 using Xunit;
 
 namespace Game.Tests
@@ -60,7 +59,7 @@ namespace Game.Tests
 			play.Run("wait 2", "press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press DownArrow", "wait 0.3", "press Submit", "wait 0.5");
 			Assert.Contains("selected: PauseCanvas/PauseScreen/OptionsMenu/Button_ToggleMusic", play.Screen());
 			play.Run("press Submit", "wait 0.2");
-			string saved = File.ReadAllText(Path.Combine(play.SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", "");
+			string saved = play.SavedPrefs();
 			Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", saved);
 			Assert.Contains("\"screenBrightness\":{\"type\":\"float\",\"value\":-0.81}", saved);
 			Assert.True(UnityEngine.Object.FindObjectOfType<UnityStandardAssets.ImageEffects.ColorCorrectionCurves>().enabled);

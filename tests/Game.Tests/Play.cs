@@ -18,7 +18,7 @@ namespace Game.Tests
 		/// Starts the game in the scene with an empty save (or the given save folder, to restart on it).
 		public Play(string _scene = GameHost.DefaultScene, string _saveDir = null, string _platform = null)
 		{
-			SaveDir = _saveDir ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			SaveDir = _saveDir ?? NewSaveDir();
 			Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
 			Environment.SetEnvironmentVariable("GAME_PLATFORM", _platform);
 			// What a new process starts with: the debug switches that the typed phrase turns on are locked.
@@ -41,10 +41,15 @@ namespace Game.Tests
 
 		public string Screen() { return Run("screen"); }
 
+		/// The saved PlayerPrefs (JSON) as the game last wrote them, without white space.
+		public string SavedPrefs() { return File.ReadAllText(Path.Combine(SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""); }
+
+		static string NewSaveDir() { return Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")); }
+
 		/// A new save folder holding the given PlayerPrefs (JSON), to start on.
 		public static string SaveWith(string _prefsJson)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			string dir = NewSaveDir();
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), _prefsJson);
 			return dir;
