@@ -15,7 +15,7 @@ public static class GameProperties
 	public static bool AllowEditMode = false;
 
 	// The bonus worlds (8 and 9) can be unveiled: once the friends' victories are done, world 8 is
-	// unveiled from world 6 (DataManager.IsBonusWorldAWaitingToBeUnveiled).
+	// unveiled on entering any world but world 0 (DataManager.IsBonusWorldAWaitingToBeUnveiled).
 	public static bool areBonusWorldsEverAvailable = true;
 	#endregion
 
@@ -115,14 +115,14 @@ public static class GameProperties
 		return WORLD_NAMES_PLAYER_FACING[_worldIndex];
 	}
 
-	// A world is playable when its levels ship and it isn't the credits world.
+	// Every world is playable but the credits world.
 	public static bool GetIsWorldPlayable(int _worldIndex)
 	{
 		if (_worldIndex < 0 || _worldIndex >= FIRST_LEVEL_NAMES.Length)
 		{
 			return false;
 		}
-		return _worldIndex != CREDITS_WORLD_INDEX && FIRST_LEVEL_NAMES[_worldIndex] != string.Empty;
+		return _worldIndex != CREDITS_WORLD_INDEX;
 	}
 
 	public static bool GetIsWorldHidden(int _worldIndex)

@@ -106,10 +106,10 @@ namespace GameHostNS
 			});
 		}
 
+		/// Its moving trigger is what GiantStar and FriendsStar feel (CartUtils.GetFreeCartFromCollider2D).
 		[Prefab("Prefabs/Props/FreeCartBody")]
 		static GameObject FreeCartBody()
 		{
-			// Its moving trigger is what GiantStar and FriendsStar feel (CartUtils.GetFreeCartFromCollider2D).
 			return SceneKit.Prefab(() =>
 			{
 				GameObject go = SceneKit.Go("FreeCartBody", null, typeof(FreeCartBody), typeof(CircleCollider2D), typeof(Rigidbody2D));
@@ -167,6 +167,7 @@ namespace GameHostNS
 		[Prefab("Prefabs/Effects/FutureAdventureAura")]
 		static GameObject FutureAdventureAura() { return One<FutureAdventureAura>("FutureAdventureAura"); }
 
+		/// Named as its asset, which names the song.
 		[Prefab("Prefabs/Songs/Song_ALightInTheDark")]
 		[Prefab("Prefabs/Songs/Song_ANewMorning")]
 		[Prefab("Prefabs/Songs/Song_Adventure")]
@@ -182,7 +183,7 @@ namespace GameHostNS
 		[Prefab("Prefabs/Songs/Song_Silence")]
 		[Prefab("Prefabs/Songs/Song_Spring")]
 		[Prefab("Prefabs/Songs/Song_Generations")]
-		static GameObject Song(string _path) { return One<Song>(System.IO.Path.GetFileName(_path)); } // named as its asset, which names the song
+		static GameObject Song(string _path) { return One<Song>(System.IO.Path.GetFileName(_path)); }
 
 		[Prefab("Prefabs/Debug/StreetDebugDrawer")]
 		static GameObject StreetDebugDrawer()

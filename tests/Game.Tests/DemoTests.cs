@@ -12,7 +12,7 @@ namespace Game.Tests
 			Play play = new Play(SceneNames.LEVEL_JUMP);
 			play.Run("button welcomeToDemo", "wait 1");
 			Assert.Equal("welcomeToDemo", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
-			play.Run("mouse 960 525", "click", "wait 1"); // a click on the sign's Button_PlayDemo, at the view's centre
+			play.Run("mouse 960 525", "click", "wait 1"); // a click on the sign's Button_PlayDemo, which lies half a unit below the camera's focus
 			GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
 			Assert.Equal(1, game.CurrentWorldIndex);
 			Assert.Equal("introGame", game.CurrentLevel.LevelKey);

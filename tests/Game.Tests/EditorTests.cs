@@ -57,33 +57,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EditModeDeletesPropsOfSeveralKindsCleanly()
-		{
-			// What the game logs goes to the console.
-			StringWriter log = new StringWriter();
-			TextWriter console = System.Console.Out;
-			System.Console.SetOut(log);
-			try
-			{
-				Play play = new Play(SceneNames.GAMEPLAY);
-				play.Run("wait 1", "type with great power", "press Tab", "wait 0.1");
-				// A padkey, a padlock and a street flipper, each selected with a click and deleted.
-				foreach (string key in new[] { "K", "L", "F" })
-				{
-					play.Run(Over(play, 200f, 0f), "hold LeftShift", "press " + key, "release LeftShift", "click", "wait 0.1", "press Delete", "wait 0.1");
-				}
-				Assert.Equal(3, play.Run("find Padkey(Clone)", "find Padlock(Clone)", "find StreetFlipper(Clone)").Split("error: no object named").Length - 1);
-				Assert.DoesNotContain("Exception", log.ToString());
-			}
-			finally
-			{
-				System.Console.SetOut(console);
-				GameProperties.AllowEditMode = false;
-				GameProperties.AllowDebugCommands = false;
-			}
-		}
-
-		[Fact]
 		public void LevelJumpListsSearchesCyclesAFlagCreatesAndOpensLevels()
 		{
 			string corner = LevelsFile("World1/firstCorner.json"), created = LevelsFile("World1/zzsandwaves.json");

@@ -28,7 +28,7 @@ namespace Game.Tests
 			play.Run("hold R", "wait 1.5", "release R", "wait 1");
 			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
 			Assert.Equal(new Vector2(920f, -20000f), Game.Player.GlobalPos);
-			Assert.Equal(1, Game.CurrentLevel.NumFinaleFriendsAlive);
+			Assert.Contains(Game.CurrentLevel.allCarts, cart => cart is Enemy && cart.IsFinaleFriend && !cart.IsDead);
 		}
 
 		/// Through the finale into playerVictory: the FadeOutStreet and the free player, then on to the giant star

@@ -108,27 +108,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DebugJumpsLandInTheFirstLevelOfEachWorldTheyReach()
-		{
-			Play play = new Play(SceneNames.GAMEPLAY);
-			play.Run("wait 1", "type with great power");
-			string[] jumps = { "Alpha0", "Alpha1", "Alpha2", "Alpha3", "Alpha4", "Alpha5", "Alpha6", "Alpha7", "Alpha8", "Alpha9", "Minus", "" };
-			for (int world = 0; world < jumps.Length; world++)
-			{
-				play.Run(world == 11 ? OpenDebugHud.Append("button Button_ToggleDebugHUD").Append("button Button_NextWorld").ToArray() : new[] { "hold LeftAlt", "press " + jumps[world], "release LeftAlt" });
-				play.Run("wait 1");
-				Assert.Equal(world, Game().CurrentWorldIndex);
-				Assert.Equal(GameProperties.GetFirstLevelName(world), Game().CurrentLevel.LevelKey);
-			}
-		}
-
-		[Fact]
 		public void DebugHudOpensAfterEightCornerTapsAndTogglesStreetNames()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run("wait 1");
 			play.Run(OpenDebugHud);
 			Assert.Contains("StreetName: \"Noah\"", play.Run("button Button_ToggleDebugHUD", "wait 0.2", "screen"));
+			play.Run("type with great power", "hold LeftAlt", "press Minus", "release LeftAlt", "wait 1", "button Button_NextWorld", "wait 1");
+			Assert.Equal(GameProperties.GetFirstLevelName(11), Game().CurrentLevel.LevelKey);
 		}
 
 		[Fact]

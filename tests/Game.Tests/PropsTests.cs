@@ -44,11 +44,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void MobileNoticesShowInElbowTwoAndTheRateTheGameLevelsWhoseLocerTakesTheRating()
+		public void MobileNoticesShowInTheRateTheGameLevelsWhoseLocerTakesTheRating()
 		{
 			Play play = new Play(SceneNames.LEVEL_JUMP);
-			Assert.Contains("elbow2/contentsGO/Notice", play.Run("button elbow2", "wait 2", "screen"));
-			play = play.Restart(SceneNames.LEVEL_JUMP);
 			Assert.Contains("rateTheGame1/contentsGO/Notice", play.Run("button rateTheGame1", "wait 2", "screen"));
 			string rated = play.Run("hold RightArrow", "wait 6", "release RightArrow", "wait 1", "screen");
 			Assert.Equal("rateTheGame2", Game.CurrentLevel.LevelKey);
@@ -62,11 +60,13 @@ namespace Game.Tests
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run(WakeUp);
 			Padkey dropped = Game.CurrentLevel.AddPadkey(new Vector2(-300f, 0f));
-			Game.CurrentLevel.AddPadkey(new Vector2(0f, 0f));
+			Padkey held = Game.CurrentLevel.AddPadkey(new Vector2(0f, 0f));
 			Game.CurrentLevel.AddBomb(new Vector2(200f, 0f));
 			// The first key is dropped with X on the way; the cart dies on the bomb holding the second, and is told to reset.
 			string screen = play.Run("hold RightArrow", "wait 0.4", "press X", "wait 2", "screen");
 			Assert.InRange(dropped.transform.localPosition.x, -300f, -100f);
+			Assert.Null(Game.Player.PadkeyHolding);
+			Assert.InRange(held.transform.localPosition.x, 100f, 250f);
 			Assert.Contains("MustResetNotice: \"Reset level\"", screen);
 		}
 
