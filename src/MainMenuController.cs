@@ -142,6 +142,9 @@ public class MainMenuController : BaseMenuController {
 		if (currentMenu() == saveSlotsMenu) {
 			saveSlotsMenu.CancelSaveSlotErase();
 		}
+		if (currentMenu() is MainMenu_SaveSlotsBase slotsMenu) {
+			slotsMenu.CancelSaveSlotErase();
+		}
 	}
 	void OnButtonDown_Cancel() {
 		if (menuStack.Count > 1) {

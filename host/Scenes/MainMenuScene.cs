@@ -58,7 +58,7 @@ namespace GameHostNS
 			Button credits = MakeButton("Button_Credits", primary.transform, "MainMenu_Credits");
 			Button quit = MakeButton("Button_Quit", primary.transform, "MainMenu_Quit", typeof(PlatformSpecificButton));
 			Platforms(quit, true, false, false, false);
-			SceneKit.Set(primary, "playButton", play);
+			SceneKit.Set(primary, "playButton", PlatformManager.IsPlatformMobile() ? playMobile : PlatformManager.IsRuntimePlatformPC() ? play : playConsole);
 			SceneKit.Set(primary, "selectables", new Selectable[] { play, playMobile, playConsole, challenge, options, credits, quit });
 			challenge.onClick.AddListener(controller.OpenChallengeModeMenu);
 			credits.onClick.AddListener(controller.OpenCreditsLevel);

@@ -81,12 +81,13 @@ namespace Game.Tests
 		}
 
 		/// From the save that a host run of the friends' victories above wrote (Data/FriendsVictoriesDone.PlayerPrefs.json):
-		/// the main menu marks Play and that save slot with the bonus content sign, and playing the slot unveils bonus
-		/// world A and moves the player into its first level.
+		/// the main menu marks Play (the Play button that the platform shows) and that save slot with the bonus content sign,
+		/// and playing the slot unveils bonus world A and moves the player into its first level.
 		[Fact]
 		public void AfterTheFriendsVictoriesTheMenuSignsBonusContentAndPlayUnveilsWorldA()
 		{
-			Play play = new Play(_saveDir: Play.SaveWith(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "FriendsVictoriesDone.PlayerPrefs.json"))));
+			string save = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "FriendsVictoriesDone.PlayerPrefs.json"));
+			Play play = new Play(_saveDir: Play.SaveWith(save));
 			string signs = play.Run("wait 8", "find BonusContentSign(Clone)");
 			Assert.Contains("Button_Play/BonusContentSign(Clone)", signs);
 			Assert.Contains("Button_SaveSlot_0/BonusContentSign(Clone)", signs);
@@ -94,6 +95,8 @@ namespace Game.Tests
 			Assert.Equal(8, Game.CurrentWorldIndex);
 			Assert.Equal("bonusAArrival", Game.CurrentLevel.LevelKey);
 			Assert.False(GameManagers.Instance.DataManager.IsBonusWorldAWaitingToBeUnveiled(0));
+			Assert.Contains("Button_PlayMobile/BonusContentSign(Clone)", new Play(_saveDir: Play.SaveWith(save), _platform: "Android").Run("wait 8", "find BonusContentSign(Clone)"));
+			Assert.Contains("Button_PlayConsole/BonusContentSign(Clone)", new Play(_saveDir: Play.SaveWith(save), _platform: "XboxOne").Run("wait 8", "find BonusContentSign(Clone)"));
 		}
 
 		/// World 9's friendsHelp: covering its coverup opens the locks in front of its three finale friends, and its echo

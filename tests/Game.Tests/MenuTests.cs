@@ -55,7 +55,8 @@ namespace Game.Tests
 		public void OnAConsoleHoldingSubmitOnAnEraseButtonErasesThatSlotOnly()
 		{
 			Play play = new Play("MainMenuScene", Play.SaveWith("{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4},\"slot1_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":5}}"), "XboxOne");
-			string erased = play.Run("wait 0.5", "press Submit", "wait 0.5", "press DownArrow", "wait 0.2", "hold Submit", "wait 2.5", "release Submit", "wait 0.5", "screen");
+			Assert.Contains("SaveSlot_0/SaveSlotButtonStats/Body/numStarsCollectedRegularText: \"4\"", play.Run("wait 0.5", "press Submit", "wait 0.5", "press DownArrow", "wait 0.2", "hold Submit", "wait 1", "release Submit", "wait 3", "screen"));
+			string erased = play.Run("hold Submit", "wait 2.5", "release Submit", "wait 0.5", "screen");
 			Assert.Contains("selected: Canvas/Content/SaveSlotsMenu_NonMobile/Slots/SaveSlot_0/Button_EraseSaveSlot_0", erased);
 			Assert.DoesNotContain("SaveSlot_0/SaveSlotButtonStats/Body/numStarsCollectedRegularText", erased);
 			Assert.Contains("SaveSlot_1/SaveSlotButtonStats/Body/numStarsCollectedRegularText: \"5\"", erased);
