@@ -29,6 +29,15 @@ namespace Game.Tests
 			Assert.Equal("finaleMultiplicity", Game.CurrentLevel.LevelKey);
 			Assert.Equal(new Vector2(920f, -20000f), Game.Player.GlobalPos);
 			Assert.Equal(1, Game.CurrentLevel.NumFinaleFriendsAlive);
+			// The regular friend goes along its street; the lockstep friend in finaleFourSyncUp1 waits for the lockstep button.
+			Cart regular = Game.CurrentLevel.allCarts.Find(c => c is Enemy);
+			Enemy lockstep = Game.CurrentWorld.GetLevel("finaleFourSyncUp1").GetLockstepFinaleFriendInMe();
+			Vector2 regularAt = regular.HeadPos(), lockstepAt = lockstep.HeadPos();
+			play.Run("wait 1");
+			Assert.NotEqual(regularAt, regular.HeadPos());
+			Assert.Equal(lockstepAt, lockstep.HeadPos());
+			play.Run("hold Space", "wait 1", "release Space");
+			Assert.NotEqual(lockstepAt, lockstep.HeadPos());
 		}
 
 		/// Through the finale into playerVictory: the FadeOutStreet and the free player, then on to the giant star
