@@ -39,8 +39,12 @@ namespace Game.Tests
 			play.Run("hold RightArrow", "wait 3", "release RightArrow", "wait 4");
 			Assert.True(npc.Head.GlobalPos().x > 400f);
 			Assert.True(GameManagers.Instance.DataManager.HasReleasedOneOffOtherPlayerNPC(0));
-			play.Restart(SceneNames.LEVEL_JUMP).Run("button oneOffOtherPlayerNPCStar", "wait 2");
+			play = play.Restart(SceneNames.LEVEL_JUMP);
+			play.Run("button oneOffOtherPlayerNPCStar", "wait 2");
 			Assert.Equal("oneOffOtherPlayerNPCStar", Object.FindObjectOfType<OtherPlayerNPC>().Head.Street.GetLevelRef().LevelKey);
+			// The player crosses the street flipper and back: the moving street takes the NPC from its street to the star's.
+			play.Run("hold RightArrow", "wait 2", "release RightArrow", "wait 2", "hold LeftArrow", "wait 2", "release LeftArrow", "wait 3");
+			Assert.Equal(1, Game.CurrentWorld.NumStarsCollectedNotYours);
 		}
 
 		[Fact]
