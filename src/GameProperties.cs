@@ -277,8 +277,8 @@ public static class GameProperties
 			return ResetButtonActions.None;
 		}
 
-		// Inside a finale, the whole finale starts over.
-		if (_isFinaleFriendDead || _currentLevel.IsFinaleLevel)
+		// Inside a finale, or when a finale friend dies in a world that has one, the whole finale starts over.
+		if ((_isFinaleFriendDead && FINALE_LEVEL_NAMES[_worldIndex].Length > 0) || _currentLevel.IsFinaleLevel)
 		{
 			return ResetButtonActions.ResetEntireFinale;
 		}

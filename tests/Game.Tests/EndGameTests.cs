@@ -63,7 +63,9 @@ namespace Game.Tests
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run(JumpToWorld("Alpha7"));
-			play.Run("wait 6", "hold RightArrow", "hold UpArrow", "wait 20", "release UpArrow", "release RightArrow");
+			play.Run("wait 6", "hold RightArrow", "hold UpArrow", "wait 11", "release UpArrow", "release RightArrow", "hold LeftArrow", "wait 4", "release LeftArrow");
+			Assert.True(Game.CurrentLevel.coverupChannels[3].IsLocked); // its coverup is out of reach until the regular friend comes
+			play.Run("hold RightArrow", "hold UpArrow", "wait 9.6", "release UpArrow", "release RightArrow");
 			Assert.Equal("friendVictoryUnlockFriends", Game.CurrentLevel.LevelKey);
 			Assert.True(Game.CurrentWorld.GetLevel("friendVictoryEcho").FriendsStar.IsCollected);
 			play.Run("hold Space", "wait 1", "release Space", "hold RightArrow", "wait 6", "hold UpArrow", "wait 3", "release UpArrow", "release RightArrow");
@@ -99,13 +101,16 @@ namespace Game.Tests
 		/// World 9's friendsHelp: covering its coverup opens the locks in front of its three finale friends, and its echo
 		/// spawner makes an echo friend that follows the player; each goes through an invisible gate that frees it onto its
 		/// way out (the regular one on its own, the lockstep one at the player's pace, the echo one replaying the player's
-		/// moves, the obedient one pulled) while the player goes on into friendsReturn.
+		/// moves, the obedient one pulled) while the player goes on into friendsReturn. A reset after the echo friend runs
+		/// into the player starts friendsHelp over, its friends behind their locks.
 		[Fact]
 		public void FriendsHelpFreesItsFriends()
 		{
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run(JumpToWorld("Alpha9"));
+			play.Run("hold RightArrow", "wait 0.9", "release RightArrow", "wait 3", "hold R", "wait 1.5", "release R", "wait 1");
 			Assert.Equal("friendsHelp", Game.CurrentLevel.LevelKey);
+			Assert.True(Game.CurrentLevel.coverupChannels[0].IsLocked);
 			play.Run("hold RightArrow", "wait 5.5");
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Regular>());
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<FreeFinaleFriend_Lockstep>());
