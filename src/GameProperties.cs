@@ -171,14 +171,10 @@ public static class GameProperties
 		return false;
 	}
 
-	// The finale's first level; a world without a finale restarts it at its entrance.
+	// The finale's first level, where the finale starts over.
 	public static string GetFinaleStartLevelKey(int _worldIndex)
 	{
-		if (FINALE_LEVEL_NAMES[_worldIndex].Length > 0)
-		{
-			return FINALE_LEVEL_NAMES[_worldIndex][0];
-		}
-		return GetFinaleEntranceLevelKey(_worldIndex);
+		return FINALE_LEVEL_NAMES[_worldIndex][0];
 	}
 
 	// Where a world is resumed once it's finished, or when the player was saved inside its finale:
