@@ -54,7 +54,13 @@ namespace GameHostNS
 		[Prefab("Prefabs/Editor/LevelJump/LevelJumpWorldHeader")]
 		static GameObject LevelJumpWorldHeader()
 		{
-			return SceneKit.Prefab(() => SceneKit.Ui("LevelJumpWorldHeader", null, typeof(Text)));
+			// A title that only draws: the next world's header lies over this world's add button, which takes the click.
+			return SceneKit.Prefab(() =>
+			{
+				GameObject go = SceneKit.Ui("LevelJumpWorldHeader", null, typeof(Text));
+				go.GetComponent<Text>().raycastTarget = false;
+				return go;
+			});
 		}
 
 		[Prefab("Prefabs/Editor/LevelJump/LevelJumpCreateLevelButton")]

@@ -17,6 +17,7 @@ namespace GameHostNS
 			GameObject countdownGO = SceneKit.Ui("ChallengeModeCountdownHUD", Canvas, typeof(ChallengeModeCountdownHUD));
 			ChallengeModeCountdownHUD countdown = countdownGO.GetComponent<ChallengeModeCountdownHUD>();
 			SceneKit.Set(countdown, "countdownText", SceneKit.Ui("CountdownText", countdownGO.transform, typeof(Text)).GetComponent<Text>());
+			countdown.GetComponentInChildren<Text>().raycastTarget = false;
 
 			// The challenge HUD: the running value, the stats before the countdown, the results.
 			GameObject hudGO = SceneKit.Ui("ChallengeModeHUD", Canvas, typeof(ChallengeModeHUD));

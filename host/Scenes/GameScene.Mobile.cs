@@ -17,6 +17,7 @@ namespace GameHostNS
 			SceneKit.Set(touchDownHere, "myCanvasGroup", touchDownHere.GetComponent<CanvasGroup>());
 			SceneKit.Blank(touchDownHere);
 			SceneKit.Set(vjfue, "canvasGroup", vjfue.GetComponent<CanvasGroup>());
+			vjfue.GetComponent<CanvasGroup>().blocksRaycasts = false; // it only draws: touches go through to the joystick and the buttons
 			SceneKit.Set(vjfue, "touchDownHere", touchDownHere);
 			SceneKit.Set(vjfue, "gameControllerRef", Controller);
 			SceneKit.Set(Sequence, "vjfueRef", vjfue);
@@ -28,6 +29,7 @@ namespace GameHostNS
 			for (int i = 0; i < images.Length; i++)
 			{
 				images[i] = SceneKit.Ui("TriggerIcon" + i, icons, typeof(Image)).GetComponent<Image>();
+				images[i].raycastTarget = false;
 			}
 			SceneKit.Set(drawer, "is_joystickTriggerIcons", images);
 
@@ -38,7 +40,9 @@ namespace GameHostNS
 			{
 				GameObject go = SceneKit.Ui("Button_ShowMobileAchievements", pauseMenu.transform, typeof(Image), typeof(MenuButton), typeof(PlatformSpecificButton), typeof(Button_ShowMobileAchievements));
 				SceneKit.Set(go.GetComponent<PlatformSpecificButton>(), "isOnMobile", true);
+				go.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f); // a row, as MenuButton makes it
 				GameObject label = SceneKit.Ui("Text", go.transform, typeof(Text), typeof(LocalizedText));
+				label.GetComponent<Text>().raycastTarget = false;
 				label.GetComponent<LocalizedText>().localizedKey = "Achievements";
 				go.GetComponent<Button>().onClick.AddListener(go.GetComponent<Button_ShowMobileAchievements>().ShowAchievements);
 				go.transform.SetSiblingIndex(Mathf.Max(0, pauseMenu.transform.childCount - 2));

@@ -103,6 +103,7 @@ namespace GameHostNS
 			GameObject starsGO = SceneKit.Ui("StarsCollectedHUD", pause.transform, typeof(CanvasGroup), typeof(StarsCollectedHUD));
 			StarsCollectedHUD stars = starsGO.GetComponent<StarsCollectedHUD>();
 			SceneKit.Set(stars, "canvasGroup", starsGO.GetComponent<CanvasGroup>());
+			starsGO.GetComponent<CanvasGroup>().blocksRaycasts = false; // a count to read: touches go through to the menus
 			MainMenuScene.Label(starsGO.transform, "Pause_Stars", "Title");
 			SceneKit.Set(stars, "text_numStarsRegular", SceneKit.Ui("Text_NumStarsRegular", SceneKit.Ui("Row_Regular", starsGO.transform).transform, typeof(Text)).GetComponent<Text>());
 			GameObject rowSecret = SceneKit.Ui("Row_Secret", starsGO.transform);
@@ -181,11 +182,13 @@ namespace GameHostNS
 			return SceneKit.Ui(_name, _parent, typeof(CanvasGroup), typeof(T)).GetComponent<T>();
 		}
 
-		/// A menu button with its localized label; the click calls the method (the editor's persistent call).
+		/// A menu button with its localized label, one row high (BaseMenu_Game steps 30 units a row, and 16 more between rows on mobile); the
+		/// label only draws, so the button takes the touch. The click calls the method (the editor's persistent call).
 		static Button MenuButton(Transform _menu, string _name, string _key, UnityAction _onClick)
 		{
 			Button button = SceneKit.Ui(_name, _menu, typeof(Image), typeof(MenuButton)).GetComponent<Button>();
-			MainMenuScene.Label(button.transform, _key, "Text");
+			button.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f);
+			MainMenuScene.Label(button.transform, _key, "Text").raycastTarget = false;
 			if (_onClick != null)
 			{
 				button.onClick.AddListener(_onClick);

@@ -98,10 +98,13 @@ namespace Game.Tests
 				play.Run("button DesignerFlagButton");
 				Assert.Contains("\"designerFlag\": 1", File.ReadAllText(corner));
 
-				// Create: the name field left of world 1's add button (the search hides world 0's), then the add button; the
-				// focused field keeps the a, d, w and s of the name from the navigation axes.
-				string opened = play.Run("press Escape", "type first", "button CreateLevelButton", "press LeftArrow", "wait 0.1",
-					"type zzsandwaves", "press Return", "button CreateLevelButton", "wait 0.5", "screen");
+				// Create: a click in world 1's name field (the search hides world 0's and keeps world 2's header, which lies over the
+				// right part of world 1's add button), the name, then a click at the add button's centre; the focused field keeps the
+				// a, d, w and s of the name from the navigation axes.
+				play.Run("press Escape", "type padlock");
+				UnityEngine.Vector3 field = UnityEngine.GameObject.Find("NewLevelNameField").transform.position, add = UnityEngine.GameObject.Find("CreateLevelButton").transform.position;
+				string opened = play.Run("mouse " + (field.x + 960f) + " " + (field.y + 540f), "click", "type zzsandwaves",
+					"mouse " + (add.x + 960f) + " " + (add.y + 540f), "click", "wait 0.5", "screen");
 				Assert.True(File.Exists(created));
 				Assert.Contains("scene: GameScene", opened);
 

@@ -134,11 +134,14 @@ namespace Game.Tests
 		[Fact]
 		public void CreditsOpenFromTheMainMenuAndTheirButtonLeavesThem()
 		{
-			Play play = new Play(SceneNames.MAIN_MENU_SCENE);
-			string credits = play.Run("wait 1", "button Button_Credits", "wait 3", "screen");
-			Assert.Equal("creditsLevel", Game().CurrentLevel.LevelKey);
-			Assert.Contains("CreditsDisplay(Clone)/    Credits: \"    Credits\"", credits);
-			Assert.Contains("scene: MainMenuScene", play.Run("button Button_ExitCredits", "wait 3", "screen"));
+			// On Android, where the exit button takes touches: one at the screen's centre.
+			PropsTests.OnAndroid(null, play =>
+			{
+				string credits = play.Run("wait 1", "button Button_Credits", "wait 3", "screen");
+				Assert.Equal("creditsLevel", Game().CurrentLevel.LevelKey);
+				Assert.Contains("CreditsDisplay(Clone)/    Credits: \"    Credits\"", credits);
+				Assert.Contains("scene: MainMenuScene", play.Run("mouse 960 540", "down", "wait 0.1", "up", "wait 4", "screen"));
+			}, SceneNames.MAIN_MENU_SCENE);
 		}
 
 		[Fact]

@@ -88,8 +88,8 @@ namespace Game.Tests
 			Assert.True(Vector2.Distance(start, enemy.Head.Pos()) > 50f);
 		}
 
-		/// Runs a test on a fresh start on Android, up to the player's first move, with the given save folder (or an empty one).
-		static void OnAndroid(string _saveDir, System.Action<Play> _test)
+		/// Runs a test on a fresh start on Android, up to the player's first move (or in the scene named), with the given save folder (or an empty one).
+		internal static void OnAndroid(string _saveDir, System.Action<Play> _test, string _scene = null)
 		{
 			// The joysticks decide once, when their classes load, whether they are on: a fresh start on Android is set up here
 			// (and the process's settings put back afterwards, for the tests that run on a PC player).
@@ -102,8 +102,8 @@ namespace Game.Tests
 				Application.platform = RuntimePlatform.Android;
 				vjEnabled.SetValue(null, PlatformManager.IsPlatformMobile());
 				freeEnabled.SetValue(null, PlatformManager.IsPlatformMobile());
-				Play play = new Play(SceneNames.GAMEPLAY, _saveDir, "Android");
-				play.Run(WakeUp);
+				Play play = new Play(_scene ?? SceneNames.GAMEPLAY, _saveDir, "Android");
+				play.Run(_scene == null ? WakeUp : new string[0]);
 				_test(play);
 			}
 			finally
@@ -124,6 +124,9 @@ namespace Game.Tests
 				Assert.True(Game.Player.Head.Pos().x > 0f);
 				Assert.Equal(0f, Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha);
 				Assert.Contains("Button_ShowMobileAchievements/Text: \"Achievements\"", play.Run("press Escape", "wait 1", "screen"));
+				// Touches at the centres of the achievements button (the pause menu stays) and of Resume (46 × 1.6 pixels a row).
+				Assert.Contains("PauseMenu/Button_Resume/Text", play.Run("mouse 910 237.6", "down", "wait 0.1", "up", "wait 1", "screen"));
+				Assert.DoesNotContain("PauseMenu/Button_Resume/Text", play.Run("mouse 910 532", "down", "wait 0.1", "up", "wait 1", "screen"));
 			});
 		}
 
