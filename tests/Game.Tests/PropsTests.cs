@@ -115,6 +115,7 @@ namespace Game.Tests
 				Application.platform = wasPlatform;
 				vjEnabled.SetValue(null, wasEnabled);
 				freeEnabled.SetValue(null, wasFreeEnabled);
+				GameVisualProperties.SetPropertiesByCurrentPlatform(); // which the main menu's ProgramPropertySetter set for Android
 			}
 		}
 
