@@ -16,8 +16,9 @@ namespace GameHostNS
 			// The countdown's "Go!".
 			GameObject countdownGO = SceneKit.Ui("ChallengeModeCountdownHUD", Canvas, typeof(ChallengeModeCountdownHUD));
 			ChallengeModeCountdownHUD countdown = countdownGO.GetComponent<ChallengeModeCountdownHUD>();
-			SceneKit.Set(countdown, "countdownText", SceneKit.Ui("CountdownText", countdownGO.transform, typeof(Text)).GetComponent<Text>());
-			countdown.GetComponentInChildren<Text>().raycastTarget = false;
+			Text countdownText = SceneKit.Ui("CountdownText", countdownGO.transform, typeof(Text)).GetComponent<Text>();
+			countdownText.raycastTarget = false; // it only draws, over the credits' exit button too
+			SceneKit.Set(countdown, "countdownText", countdownText);
 
 			// The challenge HUD: the running value, the stats before the countdown, the results.
 			GameObject hudGO = SceneKit.Ui("ChallengeModeHUD", Canvas, typeof(ChallengeModeHUD));

@@ -38,14 +38,10 @@ namespace GameHostNS
 			BaseMenu_Game pauseMenu = pause == null ? null : (BaseMenu_Game)typeof(PauseScreen).GetField("pauseMenu_regular", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(pause);
 			if (pauseMenu != null)
 			{
-				GameObject go = SceneKit.Ui("Button_ShowMobileAchievements", pauseMenu.transform, typeof(Image), typeof(MenuButton), typeof(PlatformSpecificButton), typeof(Button_ShowMobileAchievements));
-				SceneKit.Set(go.GetComponent<PlatformSpecificButton>(), "isOnMobile", true);
-				go.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f); // a row, as MenuButton makes it
-				GameObject label = SceneKit.Ui("Text", go.transform, typeof(Text), typeof(LocalizedText));
-				label.GetComponent<Text>().raycastTarget = false;
-				label.GetComponent<LocalizedText>().localizedKey = "Achievements";
-				go.GetComponent<Button>().onClick.AddListener(go.GetComponent<Button_ShowMobileAchievements>().ShowAchievements);
-				go.transform.SetSiblingIndex(Mathf.Max(0, pauseMenu.transform.childCount - 2));
+				Button button = MenuButton(pauseMenu.transform, "Button_ShowMobileAchievements", "Achievements", null);
+				SceneKit.Set(button.gameObject.AddComponent<PlatformSpecificButton>(), "isOnMobile", true);
+				button.onClick.AddListener(button.gameObject.AddComponent<Button_ShowMobileAchievements>().ShowAchievements);
+				button.transform.SetSiblingIndex(Mathf.Max(0, pauseMenu.transform.childCount - 2));
 			}
 		}
 	}

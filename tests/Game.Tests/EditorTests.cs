@@ -9,6 +9,13 @@ namespace Game.Tests
 	{
 		static string LevelsFile(string _path) { return Path.Combine(UnityEngine.Application.dataPath, "Resources", "Levels", _path); }
 
+		/// The screen point (as a `mouse` argument) over a UI object: screen pixels are the canvas's units from the screen's centre.
+		static string MouseOver(string _name)
+		{
+			UnityEngine.Vector3 position = UnityEngine.GameObject.Find(_name).transform.position;
+			return "mouse " + (position.x + 960f) + " " + (position.y + 540f);
+		}
+
 		/// The screen point (as a `mouse` argument) over a point of the current level, from where the mouse at two points falls in the level.
 		static string Over(Play _play, float _x, float _y)
 		{
@@ -75,17 +82,13 @@ namespace Game.Tests
 				// right part of world 1's add button), the name, then a click at the add button's centre; the focused field keeps the
 				// a, d, w and s of the name from the navigation axes.
 				play.Run("press Escape", "type padlock");
-				UnityEngine.Vector3 field = UnityEngine.GameObject.Find("NewLevelNameField").transform.position, add = UnityEngine.GameObject.Find("CreateLevelButton").transform.position;
-				string opened = play.Run("mouse " + (field.x + 960f) + " " + (field.y + 540f), "click", "type zzsandwaves",
-					"mouse " + (add.x + 960f) + " " + (add.y + 540f), "click", "wait 0.5", "screen");
+				string opened = play.Run(MouseOver("NewLevelNameField"), "click", "type zzsandwaves", MouseOver("CreateLevelButton"), "click", "wait 0.5", "screen");
 				Assert.True(File.Exists(created));
 				Assert.Contains("scene: GameScene", opened);
 
 				Play again = new Play(SceneNames.LEVEL_JUMP);
 				Assert.Contains("zzsandwaves/LevelName", again.Screen());
-				// A click on introGame's button (screen pixels are the canvas's units from the screen's centre).
-				UnityEngine.Vector3 button = UnityEngine.GameObject.Find("introGame").transform.position;
-				again.Run("mouse " + (button.x + 960f) + " " + (button.y + 540f), "click", "wait 0.5");
+				again.Run(MouseOver("introGame"), "click", "wait 0.5");
 				Assert.Equal("introGame", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
 			}
 			finally
