@@ -75,7 +75,9 @@ namespace GameHostNS
 				GameObject go = SceneKit.Ui("ChallengesMenu_ChallengeRow", null, typeof(ChallengesMenu_ChallengeRow));
 				ChallengesMenu_ChallengeRow row = go.GetComponent<ChallengesMenu_ChallengeRow>();
 				SceneKit.Set(row, "rectTransform", go.GetComponent<RectTransform>());
-				SceneKit.Set(row, "t_trackName", SceneKit.Ui("TrackName", go.transform, typeof(Text)).GetComponent<Text>());
+				Text trackName = SceneKit.Ui("TrackName", go.transform, typeof(Text)).GetComponent<Text>();
+				trackName.raycastTarget = false; // the name only draws: the row's tiles take the touches
+				SceneKit.Set(row, "t_trackName", trackName);
 				SceneKit.Set(row, "go_tilePrefab", tilePrefab);
 				return go;
 			});
@@ -86,9 +88,19 @@ namespace GameHostNS
 			return SceneKit.Prefab(() =>
 			{
 				GameObject go = SceneKit.Ui("ChallengesMenu_ChallengeTile", null, typeof(Image), typeof(ChallengesMenu_ChallengeTile));
+				go.GetComponent<RectTransform>().sizeDelta = new Vector2(24f, 24f); // within a column (25 units) and a row (26) of the world boxes
 				ChallengesMenu_ChallengeTile tile = go.GetComponent<ChallengesMenu_ChallengeTile>();
 				SceneKit.Set(tile, "rectTransform", go.GetComponent<RectTransform>());
 				SceneKit.Set(tile, "medal", Medal("Medal", go.transform));
+				foreach (Graphic graphic in go.GetComponentsInChildren<Graphic>(true))
+				{
+					graphic.raycastTarget = false; // the tile and its medal only draw
+				}
+				// The tile's button over it takes the touch, and its click calls the tile; keys and pads navigate the tiles themselves.
+				GameObject button = SceneKit.Ui("Button", go.transform, typeof(Image), typeof(Button));
+				button.GetComponent<RectTransform>().sizeDelta = new Vector2(24f, 24f);
+				button.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
+				button.GetComponent<Button>().onClick.AddListener(tile.OnClicked);
 				return go;
 			});
 		}

@@ -21,7 +21,7 @@ namespace GameHostNS
 			GameBackground background = SceneKit.Go("GameBackground", null, typeof(GameBackground)).GetComponent<GameBackground>();
 			SceneKit.Set(background, "cameraRef", camera);
 
-			Transform canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler)).transform;
+			Transform canvas = SceneKit.MenuCanvas("Canvas");
 
 			GameObject menuGO = SceneKit.Ui("Menu_ChallengeModeMenu", canvas, typeof(CanvasGroup), typeof(Menu_ChallengeModeMenu));
 			Menu_ChallengeModeMenu menu = menuGO.GetComponent<Menu_ChallengeModeMenu>();
@@ -57,6 +57,7 @@ namespace GameHostNS
 
 			GameObject highlightGO = SceneKit.Ui("SelectionHighlight", menuGO.transform, typeof(ChallengesMenu_SelectionHighlight));
 			ChallengesMenu_SelectionHighlight highlight = SceneKit.Blank(highlightGO.GetComponent<ChallengesMenu_SelectionHighlight>());
+			highlightGO.GetComponentInChildren<Image>().raycastTarget = false; // it only draws around the selected box or tile, which takes the touch
 
 			GameObject scrimGO = SceneKit.Ui("FullScrim", canvas, typeof(Image), typeof(FullScrim));
 			FullScrim scrim = scrimGO.GetComponent<FullScrim>();

@@ -21,8 +21,8 @@ namespace GameHostNS
 			WorldSelectController worldSelect = SceneKit.Go("WorldSelectController", null, typeof(WorldSelectController)).GetComponent<WorldSelectController>();
 
 			// The pause screen and its menus, on a canvas of their own that wakes after the scene's EventSystem (the menus select on Awake).
-			Transform canvas = SceneKit.Ui("PauseCanvas", null, typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(GameMenuCanvas)).transform;
-			PauseScreen pause = SceneKit.Ui("PauseScreen", canvas, typeof(PauseScreen)).GetComponent<PauseScreen>();
+			Transform canvas = SceneKit.MenuCanvas("PauseCanvas");
+			PauseScreen pause = SceneKit.Fill(SceneKit.Ui("PauseScreen", canvas, typeof(PauseScreen))).GetComponent<PauseScreen>();
 			Image scrim = SceneKit.Ui("Scrim", pause.transform, typeof(Image)).GetComponent<Image>();
 			scrim.color = new Color(0f, 0f, 0f, 0f);
 
@@ -56,7 +56,8 @@ namespace GameHostNS
 			SceneKit.Set(levelSelect, "gameControllerRef", Controller);
 			SceneKit.Set(levelSelect, "playerFacadeRef", playerFacade);
 
-			// World select: the scroll arrows and the tap-to-choose area are for touch screens; keys and pads go through WorldSelectController.
+			// World select: the scroll arrows at the screen's sides and the tap-to-choose area between them are for touch screens; keys and pads go
+			// through WorldSelectController.
 			PauseScreen_WorldSelectMenu worldSelectMenu = Menu<PauseScreen_WorldSelectMenu>("WorldSelectMenu", pause.transform);
 			SceneKit.Set(worldSelectMenu, "doAutomaticallyPositionSelectables", false);
 			SceneKit.Set(worldSelectMenu, "worldSelectControllerRef", worldSelect);
@@ -65,6 +66,9 @@ namespace GameHostNS
 			{
 				GameObject scroll = SceneKit.Ui(dir < 0 ? "WorldSelectScrollButton_Left" : "WorldSelectScrollButton_Right", worldSelectMenu.transform,
 					typeof(Image), typeof(Button), typeof(WorldSelectScrollButton), typeof(PlatformSpecificButton));
+				RectTransform scrollRect = scroll.GetComponent<RectTransform>();
+				scrollRect.anchoredPosition = new Vector2(dir * 800f, 0f);
+				scrollRect.sizeDelta = new Vector2(240f, 400f);
 				WorldSelectScrollButton scrollButton = scroll.GetComponent<WorldSelectScrollButton>();
 				SceneKit.Set(scrollButton, "scrollDir", dir);
 				SceneKit.Set(scrollButton, "worldSelectControllerRef", worldSelect);
@@ -73,6 +77,7 @@ namespace GameHostNS
 			}
 			GameObject choose = SceneKit.Ui("WorldSelectChooseWorldButton", worldSelectMenu.transform,
 				typeof(Image), typeof(Button), typeof(WorldSelectChooseWorldButton), typeof(PlatformSpecificButton));
+			choose.GetComponent<RectTransform>().sizeDelta = new Vector2(1200f, 800f);
 			WorldSelectChooseWorldButton chooseButton = choose.GetComponent<WorldSelectChooseWorldButton>();
 			SceneKit.Set(chooseButton, "worldSelectControllerRef", worldSelect);
 			SceneKit.Set(choose.GetComponent<PlatformSpecificButton>(), "isOnMobile", true);
@@ -130,6 +135,7 @@ namespace GameHostNS
 			SceneKit.Set(worldNames, "textsGO", texts);
 			SceneKit.Set(worldNames, "sourceText", SceneKit.Ui("WorldNameText", texts.transform, typeof(Text)).GetComponent<Text>());
 
+			SceneKit.TouchOnlySelectables(canvas);
 			SceneKit.Set(Controller, "pauseScreenRef", pause);
 			SceneKit.Set(Controller, "worldSelectController", worldSelect);
 		}
@@ -139,13 +145,13 @@ namespace GameHostNS
 		{
 			Button_ToggleMusic music = ToggleOption<Button_ToggleMusic>(_menu, "Button_ToggleMusic", "Options_Music");
 			music.GetComponent<Button>().onClick.AddListener(music.ToggleMusic);
-			MainMenuScene.Slider<Slider_MusicVolume>(_menu, "Options_MusicVolume", 0f, 1f, 1f);
+			Row(MainMenuScene.Slider<Slider_MusicVolume>(_menu, "Options_MusicVolume", 0f, 1f, 1f));
 			Button_ToggleSfx sfx = ToggleOption<Button_ToggleSfx>(_menu, "Button_ToggleSfx", "Options_Sfx");
 			sfx.GetComponent<Button>().onClick.AddListener(sfx.ToggleSfx);
-			MainMenuScene.Slider<Slider_SfxVolume>(_menu, "Options_SfxVolume", 0f, 1f, 1f);
-			Slider_ScreenBrightness brightness = MainMenuScene.Slider<Slider_ScreenBrightness>(_menu, "Options_ScreenBrightness", -1f, 0f, 1f);
+			Row(MainMenuScene.Slider<Slider_SfxVolume>(_menu, "Options_SfxVolume", 0f, 1f, 1f));
+			Slider_ScreenBrightness brightness = Row(MainMenuScene.Slider<Slider_ScreenBrightness>(_menu, "Options_ScreenBrightness", -1f, 0f, 1f));
 			SceneKit.Set(brightness, "cameraControllerRef", _camera);
-			MainMenuScene.Slider<StreetOpacitySlider>(_menu, "Options_StreetOpacity", 0f, 1f, 1f);
+			Row(MainMenuScene.Slider<StreetOpacitySlider>(_menu, "Options_StreetOpacity", 0f, 1f, 1f));
 			Button_ToggleFullscreen fullscreen = ToggleOption<Button_ToggleFullscreen>(_menu, "Button_ToggleFullscreen", "Options_Fullscreen");
 			fullscreen.GetComponent<Button>().onClick.AddListener(fullscreen.ToggleFullscreen);
 			Platforms(fullscreen.gameObject, true, false);
@@ -159,12 +165,14 @@ namespace GameHostNS
 			GameObject controllerType = SceneKit.Ui("Button_ToggleControllerType", _menu, typeof(Button), typeof(Button_ToggleControllerType));
 			Button_ToggleControllerType controllerTypeButton = controllerType.GetComponent<Button_ToggleControllerType>();
 			SceneKit.Set(controllerTypeButton, "buttonText", SceneKit.Ui("Text", controllerType.transform, typeof(Text)).GetComponent<Text>());
+			Row(controllerTypeButton);
 			controllerType.GetComponent<Button>().onClick.AddListener(Controller.CycleControllerType);
 			Platforms(controllerType, true, false);
 
 			GameObject vj = SceneKit.Ui("Button_VJSensitivity", _menu, typeof(Button), typeof(Button_VJSensitivity));
 			Button_VJSensitivity vjButton = vj.GetComponent<Button_VJSensitivity>();
 			SceneKit.Set(vjButton, "text", SceneKit.Ui("Text", vj.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+			Row(vjButton);
 			vj.GetComponent<Button>().onClick.AddListener(vjButton.CycleVJSensitivity);
 			Platforms(vj, false, true);
 
@@ -182,13 +190,24 @@ namespace GameHostNS
 			return SceneKit.Ui(_name, _parent, typeof(CanvasGroup), typeof(T)).GetComponent<T>();
 		}
 
-		/// A menu button with its localized label, one row high (BaseMenu_Game steps 30 units a row, and 16 more between rows on mobile); the
-		/// label only draws, so the button takes the touch. The click calls the method (the editor's persistent call).
+		/// Makes a built row (its label and texts centred in it) a row of a menu: one row high (BaseMenu_Game steps 30 units a row, 38 with
+		/// sliders, and 16 more between rows on mobile), hanging from the top-left corner of the menu's rect, where BaseMenu_Game lays the rows
+		/// out from the top down and sizes the menu to them.
+		static T Row<T>(T _row) where T : Component
+		{
+			RectTransform rt = _row.GetComponent<RectTransform>();
+			rt.sizeDelta = new Vector2(100f, 30f);
+			rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0f, 1f);
+			return _row;
+		}
+
+		/// A menu button with its localized label, a row; the label only draws, so the button takes the touch. The click calls the method (the
+		/// editor's persistent call).
 		static Button MenuButton(Transform _menu, string _name, string _key, UnityAction _onClick)
 		{
 			Button button = SceneKit.Ui(_name, _menu, typeof(Image), typeof(MenuButton)).GetComponent<Button>();
-			button.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f);
 			MainMenuScene.Label(button.transform, _key, "Text").raycastTarget = false;
+			Row(button);
 			if (_onClick != null)
 			{
 				button.onClick.AddListener(_onClick);
@@ -202,7 +221,7 @@ namespace GameHostNS
 			GameObject go = SceneKit.Ui(_name, _menu, typeof(Button), typeof(T));
 			MainMenuScene.Label(go.transform, _key, "Label");
 			SceneKit.Set(go.GetComponent<T>(), "buttonText", SceneKit.Ui("ButtonText", go.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-			return go.GetComponent<T>();
+			return Row(go.GetComponent<T>());
 		}
 
 		static void Platforms(GameObject _go, bool _pcAndConsoles, bool _mobile)

@@ -41,7 +41,7 @@ namespace GameHostNS
 			cam.transform.SetParent(gameWorld, false); // the camera moves in the scaled world's units (its localPosition is the view's centre)
 			Transform auras = SceneKit.Go("WorldsAuras", gameWorld).transform;
 
-			Canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler), typeof(GameMenuCanvas)).transform;
+			Canvas = SceneKit.MenuCanvas("Canvas");
 			EventSystem events = SceneKit.Go("EventSystem", null, typeof(EventSystem)).GetComponent<EventSystem>();
 			events.sendNavigationEvents = false;
 

@@ -167,6 +167,7 @@ namespace GameHostNS
 			slotsMenu.fullScrimRef = scrim;
 			slotsMobile.fullScrimRef = scrim;
 			slotsConsole.fullScrimRef = scrim;
+			SceneKit.TouchOnlySelectables(content.parent);
 		}
 
 		static MainMenu_SaveSlotsMenu SaveSlotsMenu(Transform _content, MainMenuController _controller)
@@ -370,8 +371,7 @@ namespace GameHostNS
 		/// The UI canvas and the content that turns with the device; returns the content.
 		internal static Transform Canvas()
 		{
-			GameObject canvas = SceneKit.Ui("Canvas", null, typeof(CanvasScaler), typeof(GraphicRaycaster), typeof(GameMenuCanvas));
-			return SceneKit.Ui("Content", canvas.transform, typeof(DeviceOrientationMatcher)).transform;
+			return SceneKit.Ui("Content", SceneKit.MenuCanvas("Canvas"), typeof(DeviceOrientationMatcher)).transform;
 		}
 
 		/// The full-screen scrim, last on the canvas, with its loading text.
@@ -397,6 +397,7 @@ namespace GameHostNS
 			types[0] = typeof(Button);
 			Array.Copy(_components, 0, types, 1, _components.Length);
 			Button button = SceneKit.Ui(_name, _parent, types).GetComponent<Button>();
+			button.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f); // a row high
 			if (_key != null)
 			{
 				Label(button.transform, _key);
@@ -406,7 +407,7 @@ namespace GameHostNS
 
 		static T Menu<T>(string _name, Transform _parent) where T : BaseMenu
 		{
-			return SceneKit.Ui(_name, _parent, typeof(CanvasGroup), typeof(T)).GetComponent<T>();
+			return SceneKit.Fill(SceneKit.Ui(_name, _parent, typeof(CanvasGroup), typeof(T))).GetComponent<T>();
 		}
 
 		static Button Back(BaseMenu _menu, MainMenuController _controller)
@@ -448,6 +449,7 @@ namespace GameHostNS
 		internal static T Slider<T>(Transform _parent, string _key, float _min, float _default, float _max) where T : BaseSlider
 		{
 			GameObject go = SceneKit.Ui(typeof(T).Name, _parent, typeof(T));
+			go.GetComponent<RectTransform>().sizeDelta = new Vector2(100f, 30f);
 			Label(go.transform, _key);
 			T slider = go.GetComponent<T>();
 			SceneKit.Set(slider, "sliderValueMin", _min);

@@ -63,12 +63,45 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OnMobileHoldingTheEraseButtonLongEnoughErasesTheSlot()
+		public void OnMobileTouchesWorkTheMenusAndHoldingTheEraseButtonLongEnoughErasesTheSlot()
 		{
-			Play play = new Play("MainMenuScene", Play.SaveWith("{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4}}"), "Android");
-			play.Run("wait 0.5", "button Button_PlayMobile", "wait 0.5", "mouse 960 240");
-			Assert.Contains("numStarsCollectedRegularText: \"4\"", play.Run("down", "wait 1", "up", "wait 2", "screen"));
-			Assert.DoesNotContain("numStarsCollectedRegularText", play.Run("down", "wait 2.5", "up", "wait 0.5", "screen"));
+			// Touches at the centres of the buttons on the 1920×1080 screen, held in landscape, so the main menu's content stands turned a
+			// quarter to the right in the middle 1024×576 pixels: its top at the right, its bottom-left corner (the Back buttons) at the top-left.
+			PropsTests.OnAndroid(Play.SaveWith("{\"slot0_totalStarsCollectedRegular\":{\"type\":\"int\",\"value\":4},\"highestWorldEndEverReached\":{\"type\":\"int\",\"value\":2}}"), play =>
+			{
+				try
+				{
+					// Options: Music, the first row, turns the music off; Back.
+					play.Run("wait 1");
+					play.Touch(960f, 550f);
+					play.Run("wait 1");
+					play.Touch(1400f, 458f);
+					Assert.Contains("\"volumeMusic\":{\"type\":\"float\",\"value\":0}", play.SavedPrefs());
+					play.Touch(514f, 706f);
+					Assert.DoesNotContain("Button_ToggleMusic", play.Run("wait 1", "screen"));
+					// Play opens the save slots, whose Back goes back; Play again, and the erase button held briefly keeps the slot, held long erases it.
+					play.Touch(1350f, 680f);
+					Assert.Contains("numStarsCollectedRegularText: \"4\"", play.Run("wait 1", "screen"));
+					play.Touch(514f, 706f);
+					Assert.DoesNotContain("numStarsCollectedRegularText", play.Run("wait 1", "screen"));
+					play.Touch(1350f, 680f);
+					play.Run("wait 1", "mouse 710 550");
+					Assert.Contains("numStarsCollectedRegularText: \"4\"", play.Run("down", "wait 1", "up", "wait 2", "screen"));
+					Assert.DoesNotContain("numStarsCollectedRegularText", play.Run("down", "wait 2.5", "up", "wait 0.5", "screen"));
+					// Back, challenge mode, and a touch on world 1's first challenge starts it.
+					play.Touch(514f, 706f);
+					play.Run("wait 1");
+					play.Touch(1220f, 680f);
+					play.Run("wait 2");
+					play.Touch(550f, 690f);
+					Assert.Contains("ChallengeModeHUD/Stats/NameDisplay/TrackName: \"1.1.\"", play.Run("wait 2", "screen"));
+				}
+				finally
+				{
+					ChallengeModeController.NullifyCurrentChallenge();
+					ChallengeModeController.DEBUG_SetLastPlayedChallenge(null);
+				}
+			}, SceneNames.MAIN_MENU_SCENE);
 		}
 	}
 }

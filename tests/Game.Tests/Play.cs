@@ -41,6 +41,9 @@ namespace Game.Tests
 
 		public string Screen() { return Run("screen"); }
 
+		/// A touch (on mobile, the mouse's left button) at the screen point, in pixels from the bottom-left corner, as a player taps.
+		public string Touch(float _x, float _y) { return Run(FormattableString.Invariant($"mouse {_x} {_y}"), "down", "wait 0.1", "up"); }
+
 		/// The saved PlayerPrefs (JSON) as the game last wrote them, without white space.
 		public string SavedPrefs() { return File.ReadAllText(Path.Combine(SaveDir, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", ""); }
 

@@ -120,7 +120,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenuOffersAchievements()
+		public void OnAndroidTheVirtualJoystickDrivesTheCartWithItsExplanationAndThePauseMenusTakeTouches()
 		{
 			OnAndroid(null, play =>
 			{
@@ -129,9 +129,24 @@ namespace Game.Tests
 				Assert.True(Game.Player.Head.Pos().x > 0f);
 				Assert.Equal(0f, Object.FindObjectOfType<VJFUE>().GetComponent<CanvasGroup>().alpha);
 				Assert.Contains("Button_ShowMobileAchievements/Text: \"Achievements\"", play.Run("press Escape", "wait 1", "screen"));
-				// Touches at the centres of the achievements button (the pause menu stays) and of Resume (46 × 1.6 pixels a row).
-				Assert.Contains("PauseMenu/Button_Resume/Text", play.Run("mouse 910 237.6", "down", "wait 0.1", "up", "wait 1", "screen"));
-				Assert.DoesNotContain("PauseMenu/Button_Resume/Text", play.Run("mouse 910 532", "down", "wait 0.1", "up", "wait 1", "screen"));
+				// Touches at the centres of the pause menus' rows, which stand at the screen's left edge from 42 pixels up, 46 × 1.6 pixels a row
+				// (54 × 1.6 in the options, which have sliders): the achievements button (the pause menu stays), then Resume.
+				play.Touch(80f, 139.6f);
+				Assert.Contains("PauseMenu/Button_Resume/Text", play.Run("wait 1", "screen"));
+				play.Touch(80f, 434f);
+				Assert.DoesNotContain("PauseMenu/Button_Resume/Text", play.Run("wait 1", "screen"));
+				// Options, then Controls at their bottom.
+				play.Run("press Escape", "wait 1");
+				play.Touch(80f, 213.2f);
+				play.Run("wait 1");
+				play.Touch(80f, 66f);
+				Assert.Contains("ControlsDisplay/AllContents/Title: \"Controls\"", play.Run("wait 1", "screen"));
+				// World select, whose right arrow at the screen's right side moves the highlight on to world 2.
+				play.Run("press Escape", "wait 1", "press Escape", "wait 1");
+				play.Touch(80f, 286.8f);
+				Assert.DoesNotContain("WorldNameText_2", play.Run("wait 2", "screen"));
+				play.Touch(1760f, 540f);
+				Assert.Contains("WorldNameText_2: \"2\"", play.Run("wait 1", "screen"));
 			});
 		}
 

@@ -148,7 +148,11 @@ namespace UnityEngine
 			throw new ArgumentException("Index out of bounds.");
 		}
 
-		public static DeviceOrientation deviceOrientation { get { return DeviceOrientation.Unknown; } }
+		/// A handheld device is held as its screen's shape gives: in landscape on a wide screen. Elsewhere (a PC player, a console) Unknown.
+		public static DeviceOrientation deviceOrientation
+		{
+			get { return !Application.isMobilePlatform ? DeviceOrientation.Unknown : Screen.width > Screen.height ? DeviceOrientation.LandscapeLeft : DeviceOrientation.Portrait; }
+		}
 
 		#endregion
 

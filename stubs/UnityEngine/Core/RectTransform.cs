@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's RectTransform: anchors, pivot, size and anchored position, laid out against the parent's rect.
+// As in Unity, a change of a rect's anchors, pivot or size keeps the anchored positions of the rects below it, so they follow its edges.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,25 +17,50 @@ namespace UnityEngine
 		public Vector2 anchorMin
 		{
 			get { return m_AnchorMin; }
-			set { Vector2 a = anchoredPosition; m_AnchorMin = value; anchoredPosition = a; }
+			set { KeepingLayout(() => m_AnchorMin = value); }
 		}
 
 		public Vector2 anchorMax
 		{
 			get { return m_AnchorMax; }
-			set { Vector2 a = anchoredPosition; m_AnchorMax = value; anchoredPosition = a; }
+			set { KeepingLayout(() => m_AnchorMax = value); }
 		}
 
 		public Vector2 pivot
 		{
 			get { return m_Pivot; }
-			set { m_Pivot = value; }
+			set { KeepingLayout(() => m_Pivot = value); }
 		}
 
 		public Vector2 sizeDelta
 		{
 			get { return m_SizeDelta; }
-			set { m_SizeDelta = value; }
+			set { KeepingLayout(() => m_SizeDelta = value); }
+		}
+
+		/// Makes the change, then puts back the anchored positions of this rect and of every rect below it.
+		private void KeepingLayout(Action _change)
+		{
+			List<KeyValuePair<RectTransform, Vector2>> kept = new List<KeyValuePair<RectTransform, Vector2>>();
+			Collect(this, kept);
+			_change();
+			foreach (KeyValuePair<RectTransform, Vector2> pair in kept)
+			{
+				pair.Key.anchoredPosition = pair.Value;
+			}
+		}
+
+		private static void Collect(Transform _t, List<KeyValuePair<RectTransform, Vector2>> _kept)
+		{
+			RectTransform rt = _t as RectTransform;
+			if (rt != null)
+			{
+				_kept.Add(new KeyValuePair<RectTransform, Vector2>(rt, rt.anchoredPosition));
+			}
+			foreach (Transform child in _t.m_Children)
+			{
+				Collect(child, _kept);
+			}
 		}
 
 		/// The rect of the parent RectTransform in its local space, or an empty rect at the origin.
