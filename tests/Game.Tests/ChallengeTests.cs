@@ -8,7 +8,9 @@ namespace Game.Tests
 	public class ChallengeTests : IDisposable
 	{
 		/// A new run of the program starts with no challenge chosen; so do the tests after these.
-		public void Dispose()
+		public void Dispose() { ForgetTheChallenge(); }
+
+		internal static void ForgetTheChallenge()
 		{
 			ChallengeModeController.NullifyCurrentChallenge();
 			ChallengeModeController.DEBUG_SetLastPlayedChallenge(null);

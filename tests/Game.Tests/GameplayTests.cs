@@ -127,7 +127,8 @@ namespace Game.Tests
 				string credits = play.Run("wait 1", "button Button_Credits", "wait 3", "screen");
 				Assert.Equal("creditsLevel", Game().CurrentLevel.LevelKey);
 				Assert.Contains("CreditsDisplay(Clone)/    Credits: \"    Credits\"", credits);
-				Assert.Contains("scene: MainMenuScene", play.Run("mouse 960 540", "down", "wait 0.1", "up", "wait 4", "screen"));
+				play.Touch(960f, 540f);
+				Assert.Contains("scene: MainMenuScene", play.Run("wait 4", "screen"));
 			}, SceneNames.MAIN_MENU_SCENE);
 		}
 

@@ -98,8 +98,7 @@ namespace Game.Tests
 				}
 				finally
 				{
-					ChallengeModeController.NullifyCurrentChallenge();
-					ChallengeModeController.DEBUG_SetLastPlayedChallenge(null);
+					ChallengeTests.ForgetTheChallenge();
 				}
 			}, SceneNames.MAIN_MENU_SCENE);
 		}
