@@ -226,7 +226,9 @@ public class BGWallpaperGradients : MonoBehaviour {
         if (masterAlpha != masterAlphaTarget) {
             // Moves a sixteenth of the remaining gap each frame, so the fade depends on frame
             // rate: from 0 toward 1 it reaches about 0.06 after one frame and 0.12 after two.
-            masterAlpha += (masterAlphaTarget - masterAlpha) / 16;
+            float nextAlpha = masterAlpha + (masterAlphaTarget - masterAlpha) / 16;
+            // Once a step no longer changes the value, land exactly on the target.
+            masterAlpha = (nextAlpha == masterAlpha) ? masterAlphaTarget : nextAlpha;
         }
     }
 
