@@ -62,9 +62,9 @@ public class BaseMenuController : MonoBehaviour
     public void BackOutOfCurrentMenu()
     {
         currentMenu().Close(false);
-        // List.Remove takes out the first matching entry, so a menu pushed twice leaves its lower
+        // RemoveAt takes out the top entry, so a menu pushed twice leaves its lower
         // copy in the stack.
-        menuStack.Remove(currentMenu());
+        menuStack.RemoveAt(menuStack.Count - 1);
 
         if (currentMenu() != null)
         {
