@@ -967,9 +967,9 @@ public class Cart : Prop, ISerializableData<CartData>
                             HeadUnitPassAcrossIntersection(j, intersection, myConnectionUsed, mayModifyJoints);
 
                             //If we're at at END of an intersection, we should retroactively check the intersection again, but only after we've sort of crossed the entire thing.
-                            for (k++; k < thisManySegmentIndices; k++)
+                            for (; k + 1 < thisManySegmentIndices; k++)
                             {
-                                Locer locer2 = Head.Street.GetLocer(phantomIndex + dirTowards);
+                                Locer locer2 = Head.Street.GetLocer(prevSegmentIndex + (k + 1) * dirTowards + (dirTowards < 0 ? -1 : 0));
                                 if (locer2 == null)
                                     break;
                                 if (!(locer2 is StreetConnection))
