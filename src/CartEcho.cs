@@ -377,7 +377,7 @@ public class CartEcho : Cart, ISerializableData <CartData>
 		if ( isDead )
 			return;
 		
-		if ( propThatExpiredMe is CartEchoSpawnerSwitch )
+		if ( _propThatExpiredMe is CartEchoSpawnerSwitch )
 		{
 			AddSnuffedEchoEffect();
 		}
