@@ -89,7 +89,9 @@ public class ChallengeModeHUD : MonoBehaviour {
 	}
 
 	void UpdateBeginChallengeButtonGO () {
+		bool wasActive = false;
 		if (go_beginChallengeButton != null) {
+			wasActive = go_beginChallengeButton.activeSelf;
 			Destroy(go_beginChallengeButton);
 		}
 		string controllerKey;
@@ -109,6 +111,7 @@ public class ChallengeModeHUD : MonoBehaviour {
 		go_beginChallengeButton = Instantiate(prefab);
 		go_beginChallengeButton.transform.SetParent(transform);
 		go_beginChallengeButton.GetComponent<RectTransform>().anchoredPosition = new Vector3(0, -126f, 0);
+		go_beginChallengeButton.SetActive(wasActive);
 	}
 
 	void PositionFinishLineFacade () {
