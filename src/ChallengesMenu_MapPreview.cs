@@ -65,7 +65,7 @@ public class ChallengesMenu_MapPreview : MonoBehaviour
 
 	public void PositionAndScalePlacematsGO()
 	{
-		if (this.currentlySelectedWorldIndex > 0)
+		if (this.currentlySelectedWorldIndex >= 0)
 		{
 			Rect bounds_levels = this.worldPlacemats[this.currentlySelectedWorldIndex].BoundsRectPlayableLevels;
 			Rect bounds_placematContainer = this.rt_levelsDisplayBounds.rect;
