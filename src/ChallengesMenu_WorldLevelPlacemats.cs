@@ -92,7 +92,8 @@ public class ChallengesMenu_WorldLevelPlacemats : MonoBehaviour
 		{
 			foreach (string levelKey in challenge.AllLevelKeys)
 			{
-				levelPlacemats[levelKey].SetColor(this.trackPlacematColors[challenge.TrackIndex], true);
+				if (levelPlacemats.ContainsKey(levelKey))
+					levelPlacemats[levelKey].SetColor(this.trackPlacematColors[challenge.TrackIndex], true);
 			}
 			
 		}
@@ -107,6 +108,7 @@ public class ChallengesMenu_WorldLevelPlacemats : MonoBehaviour
 					if (!levelPlacemats.ContainsKey(levelKey))
 					{
 						Debug.LogError("Oops! Level is in challenge file, but not a known level: world " + this.worldIndex + ", " + levelKey);
+						continue;
 					}
 					levelPlacemats[levelKey].SetColor(placematColor);
 				}
