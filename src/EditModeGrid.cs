@@ -158,7 +158,7 @@ public class EditModeGrid : MonoBehaviour
 	// SHOW GRID
 	public void ShowGrid (Level _levelRef)
 	{
-		if (lineCols == null)
+		if (lineCols == null || lineCols.Length != (Screen.width / gridSize) + (numSmallUnitsPerLargeUnit * 2) || lineRows.Length != (Screen.height / gridSize) + (numSmallUnitsPerLargeUnit * 2))
 			CreateGrid();
 
 		levelRef = _levelRef;
