@@ -42,7 +42,7 @@ public class FreePlayerJoystickController
 
   private Vector2 GetTouchPos()
   {
-    return Input.touchSupported ? 
+    return Input.touchCount > 0 ? 
       Input.touches[0].position : 
       new Vector2(Input.mousePosition.x, Input.mousePosition.y);
   }
