@@ -1203,9 +1203,9 @@ public class GameCameraController : BaseCameraController
 		screenShakeVolumeVel = screenShakeVolumeVel + (0 - screenShakeVolume) / 8 * frameTimeScaleLocal;
 		screenShakeVolumeVel = screenShakeVolumeVel * Mathf.Pow(0.9f, frameTimeScaleLocal);
 
-		if (screenShakeVolume != 0f && Mathf.Abs(screenShakeVolume - FISHEYE_STRENGTH_NORMAL) < VSL_SPEED_VERY_SLOW && Mathf.Abs(screenShakeVolumeVel) < VSL_SPEED_VERY_SLOW)
+		if (screenShakeVolume != 0f && Mathf.Abs(screenShakeVolume) < VSL_SPEED_VERY_SLOW && Mathf.Abs(screenShakeVolumeVel) < VSL_SPEED_VERY_SLOW)
 		{
-			screenShakeVolume = FISHEYE_STRENGTH_NORMAL;
+			screenShakeVolume = 0f;
 			screenShakeVolumeVel = 0;
 		}
 
