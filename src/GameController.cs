@@ -998,7 +998,11 @@ public class GameController : MonoBehaviour
         timeHeldResetButton += Time.unscaledDeltaTime;
         GameManagers.Instance.EventManager.OnResetButtonHeld(timeHeldResetButton);
         if (timeHeldResetButton > RESET_LEVEL_BUTTON_HOLD_DURATION)
+        {
+            isButtonHeld_ResetLevel = false;
+            timeHeldResetButton = -1f;
             ApplyResetButtonAction();
+        }
     }
 
     void ApplyResetButtonAction()

@@ -68,7 +68,13 @@ namespace Game.Tests
 			play.Run(IntroToFirstCorner);
 			play.Run("hold UpArrow", "wait 2", "release UpArrow", "wait 1");
 			Assert.Equal("Ethan", Game().Player.Head.Street.name);
-			play.Run("hold R", "wait 1.5", "release R", "wait 1");
+			// The hold resets once: the world reloads, and logs the saving of its snapshot, a single time.
+			System.IO.TextWriter standardOutput = Console.Out;
+			System.IO.StringWriter log = new System.IO.StringWriter();
+			Console.SetOut(log);
+			try { play.Run("hold R", "wait 1.5", "release R", "wait 1"); }
+			finally { Console.SetOut(standardOutput); }
+			Assert.Single(log.ToString().Split("Saving queued world snapshot").Skip(1));
 			Assert.Equal("firstCorner", Game().CurrentLevel.LevelKey);
 			Assert.Equal(new Vector2(920f, 0f), Game().Player.GlobalPos);
 		}
