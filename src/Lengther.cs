@@ -158,12 +158,12 @@ public class Lengther : LocerOwner, ISerializableData<LengtherData>
 		}
 
 		// Clamp lengthToTransfer if it would cause lengthLeft to exceed its bounds,
-		// otherwise clamp it if it would cause cart length to be negative
+		// and also clamp it if it would cause cart length to be negative
 		if (lengthToTransfer > lengthLeft)
 			lengthToTransfer = lengthLeft;
 		else if (lengthToTransfer < lengthLeft - lengthCapacity)
 			lengthToTransfer = lengthLeft - lengthCapacity;
-		else if (lengthToTransfer < -cartOnMe.Length)
+		if (lengthToTransfer < -cartOnMe.Length)
 			lengthToTransfer = -cartOnMe.Length;
 
 		if (lengthToTransfer != 0)
