@@ -297,6 +297,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		facade.InitializeBasics(this);
 
 		hasPlayerBeenHere = levelDataRef.hasPlayerBeenHere;
+		hasPlayerPassedThroughMe = levelDataRef.hasPlayerPassedThroughMe;
 		oneWayStreetsPushDir = levelDataRef.oneWayStreetsPushDir;
 		isOneWayStreetsDirReversed = levelDataRef.isOneWayStreetsDirReversed;
 
@@ -1561,7 +1562,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 		data.isOneWayStreetsDirReversed = isOneWayStreetsDirReversed;
 		data.isOnlyVisibleInGameplay = levelDataRef.isOnlyVisibleInGameplay;
 		data.isSecretLevel = levelDataRef.isSecretLevel;
-		data.oneWayStreetsPushDir = levelDataRef.oneWayStreetsPushDir;
+		data.oneWayStreetsPushDir = oneWayStreetsPushDir;
 		data.songName = levelDataRef.SongName;
 		data.timeSpentInLevel = levelDataRef.timeSpentInLevel;
 		data.timeSpentInLevelBeforeCollectedStar = levelDataRef.timeSpentInLevelBeforeCollectedStar;
