@@ -255,7 +255,7 @@ public class LevelJump : MonoBehaviour
 		float curX = boxPos.x;
 		float curY = boxPos.y - topGap;
 		int prevI = -1;
-		int[] countVisInWorld = new int[12];
+		int[] countVisInWorld = new int[worldHeaders.Length];
 		for (int j = 0; j < countVisInWorld.Length; ++j)
 		{
 			countVisInWorld[j] = 0;
@@ -315,6 +315,11 @@ public class LevelJump : MonoBehaviour
 		{
 			worldHeaders[worldHeaders.Length - 1].gameObject.SetActive(false);
 			createLevelButtons[worldHeaders.Length - 1].gameObject.SetActive(false);
+		}
+		else
+		{
+			worldHeaders[worldHeaders.Length - 1].gameObject.SetActive(true);
+			createLevelButtons[worldHeaders.Length - 1].gameObject.SetActive(true);
 		}
 
 		// Get scroll bounds

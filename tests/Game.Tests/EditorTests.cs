@@ -78,10 +78,12 @@ namespace Game.Tests
 				play.Run("button DesignerFlagButton");
 				Assert.Contains("\"designerFlag\": 1", File.ReadAllText(corner));
 
+				// Escape clears the search, and the last world's header, hidden by it, shows again.
+				Assert.Contains("LevelJumpWorldHeader(Clone): \"World11\"", play.Run("press Escape", "screen"));
 				// Create: a click in world 1's name field (the search hides world 0's and keeps world 2's header, which lies over the
 				// right part of world 1's add button), the name, then a click at the add button's centre; the focused field keeps the
 				// a, d, w and s of the name from the navigation axes.
-				play.Run("press Escape", "type padlock");
+				play.Run("type padlock");
 				string opened = play.Run(MouseOver("NewLevelNameField"), "click", "type zzsandwaves", MouseOver("CreateLevelButton"), "click", "wait 0.5", "screen");
 				Assert.True(File.Exists(created));
 				Assert.Contains("scene: GameScene", opened);
