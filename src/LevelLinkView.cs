@@ -151,6 +151,7 @@ public class LevelLinkView : MonoBehaviour
 	{
 		connectionCircleA.StopDraggingMe();
 		connectionCircleB.StopDraggingMe();
+		linkLine.SetAlpha(lineColor.a);
 	}
 
 	public void DisplayAsIncompleteIfBrokenConnection()
