@@ -51,7 +51,7 @@ public class LevelTilePropIcons : MonoBehaviour {
 		if (levelDataRef.cartEchoSpawnerDatas.Count > 0) {
 			// Only the first spawner's source cart picks the colour, and one icon stands for any
 			// number of spawners.
-			AddIcon(this.enemySprite, Colors.GetCartEchoHeadColor(levelDataRef.cartEchoSpawnerDatas[0].sourceCartInitialData));
+			AddIcon(this.cartEchoSpawnerSprite, Colors.GetCartEchoHeadColor(levelDataRef.cartEchoSpawnerDatas[0].sourceCartInitialData));
 		}
 
 		// Enemies Use Player Input
