@@ -77,7 +77,7 @@ public class Locer
 
 	public void SetIsPassable(bool _isPassableF, bool _isPassableR)
 	{
-		IsPassableF = _isPassableF;
+		isPassableF = _isPassableF;
 		isPassableR = _isPassableR;
 
 		if (myLocerOwner != null)
