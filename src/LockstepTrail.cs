@@ -179,7 +179,7 @@ public class LockstepTrail : MonoBehaviour {
 
 	void UpdateSpriteLinesActive () {
 		for (int i = 0; i < spriteLines.Count; i ++) {
-			spriteLines[i].IsVisible = (i < vertexLocers.Count) && isLitUp;
+			spriteLines[i].IsVisible = (i < vertexLocers.Count / 2) && isLitUp;
 		}
 	}
 	#endregion
@@ -359,6 +359,8 @@ public class LockstepTrail : MonoBehaviour {
 			int spriteLineIndex = (int)(i * 0.5f);
 			if (spriteLineIndex >= spriteLines.Count) {
 				AddSpriteLine();
+				spriteLines[spriteLineIndex].SetColors(lineColor, lineColor);
+				spriteLines[spriteLineIndex].IsVisible = isLitUp;
 			}
 			GradientSpriteLine currentSpriteLine = spriteLines[spriteLineIndex];
 
