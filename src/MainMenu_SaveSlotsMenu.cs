@@ -161,6 +161,7 @@ public class MainMenu_SaveSlotsMenu : BaseMenu_MainMenu
 
 	void OnConfirmEraseSaveSlot ()
 	{
+		isConfirmingSaveSlotErase = false;
         StartCoroutine ( EraseSaveSlotWithFeedbackCoroutine ( saveSlotErasingIndex ) );
     }
 
