@@ -93,6 +93,7 @@ public class MainMenu_SaveSlots_Mobile : MainMenu_SaveSlotsBase {
 			
 			// Trigger EraseSaveSlot() coroutine.
 			if (this.timeHeldDownEraseButton >= 2f) {
+				this.isConfirmingSaveSlotErase = false;
 				OnConfirmEraseSaveSlot();
 			}
 
