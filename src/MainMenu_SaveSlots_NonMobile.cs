@@ -71,6 +71,7 @@ public class MainMenu_SaveSlots_NonMobile : MainMenu_SaveSlotsBase {
 			
 			// Trigger EraseSaveSlot() coroutine.
 			if (this.timeHeldDownEraseButton >= 2f) {
+				this.isConfirmingSaveSlotErase = false;
 				OnConfirmEraseSaveSlot();
 			}
 
