@@ -228,6 +228,7 @@ public class MovingStreet : Street, ISerializableData<MovingStreetData> {
 		endPosB = Vector3.Scale(endPosB, multVector);
 
 		PositionHandles ();
+		UpdateAngleLengthPosition ();
 		UpdatePosFromMovingChannel ();
 	}
 	public override void RotateAllCoordinatesAroundOrigin(float degrees){
