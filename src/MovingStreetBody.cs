@@ -41,7 +41,7 @@ public class MovingStreetBody : StreetBody {
 	private void UpdateVibratingEndPoints(){
 		// New simple algorithm: Sin wave at regular frequency * motion scale reducing to 0
 		float amount = Mathf.Sin(timeLeftVibratingEndPoints*22f) * (timeLeftVibratingEndPoints * 24f);
-		Vector2 perpAmount = new Vector2 ( Mathf.Sin(Mathf.Deg2Rad * movingStreetRef.Angle), Mathf.Cos(Mathf.Deg2Rad * movingStreetRef.Angle)) * amount;
+		Vector2 perpAmount = new Vector2 (-Mathf.Sin(Mathf.Deg2Rad * movingStreetRef.Angle), Mathf.Cos(Mathf.Deg2Rad * movingStreetRef.Angle)) * amount;
 		startPosDisplay = movingStreetRef.StartPos + perpAmount;
 		endPosDisplay = movingStreetRef.EndPos + perpAmount;
 		UpdateLinePoints ();
