@@ -199,7 +199,7 @@ public class MusicController : MonoBehaviour {
                 _keyDiffFromEOverride = currentSong == null ? 0 : currentSong.CurrentKeyDifferenceFromE;
             }
 		}
-		if (lastSongID == AFTER_THE_STORM || nextSongID == A_LIGHT_IN_THE_DARK) {
+		if (lastSongID == AFTER_THE_STORM || lastSongID == A_LIGHT_IN_THE_DARK) {
 			fadeIn = 5f;
 			fadeOut = 3f;
 		}
