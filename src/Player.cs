@@ -192,8 +192,8 @@ public class Player : Cart
         if(Head != null && Head.Street != null)
 		{
 			GameManagers.Instance.DataManager.playerVelocity = new Vector2(
-					Mathf.Cos(Head.Street.Angle) * Speed,
-					Mathf.Sin(Head.Street.Angle) * Speed
+					Mathf.Cos(Head.Street.Angle * Mathf.Deg2Rad) * Speed,
+					Mathf.Sin(Head.Street.Angle * Mathf.Deg2Rad) * Speed
 			);
 		}
 		if(!isDead)
