@@ -51,7 +51,7 @@ public class PropertyField
         }
         else
         {
-			displayValueString = field.GetValue(myObj).ToString(); // default at first
+			displayValueString = field.GetValue(myObj)?.ToString() ?? ""; // default at first
 
 			// BOOL, SMALLER BOX
 
