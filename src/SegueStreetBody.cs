@@ -31,13 +31,13 @@ public class SegueStreetBody : StreetBody {
 	}
 
 	private void HandOffSubsequentContentSignToOtherSegueStreet () {
-		if (IsOtherStreetToHandSubsequentContentSignTo ()){
+		if (IsOtherStreetToHandSubsequentContentSignTo () && (streetRef as SegueStreet).GetOtherSegueStreet() != null){
 			SegueStreetBody otherBody = (streetRef as SegueStreet).GetOtherSegueStreet().Body as SegueStreetBody;
 			if (otherBody.LightUpState == 0){
 				otherBody.SetMaxLightEndLoc (1f);
 				otherBody.SetMinLightEndLoc (1f);
 				otherBody.LightUpWithDelay(0,1,true);
-				otherBody.AddSubsequentContentSign(subsequentContentSign.SignNumber);
+				if (subsequentContentSign != null) otherBody.AddSubsequentContentSign(subsequentContentSign.SignNumber);
 			}
 			DestroySubsequentContentSign ();
 		} else {
