@@ -1103,6 +1103,7 @@ public class Street : Prop, ISerializableData<StreetData> {
 		for (int i = 0; i < locersOnMe.Count; i++) {
 			locersOnMe[i].Loc = -locersOnMe[i].Loc + 1;
 		}
+		locersOnMe.Reverse();
 
 		// swap start and end pos
 		Vector2 temp = EndPos;
