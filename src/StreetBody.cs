@@ -233,6 +233,7 @@ public class StreetBody : MonoBehaviour
         {
             SetAllLinesActive(false);
             timeUntilBeginLightingUp = -1;
+            DestroyLightUpGrindParticleSystems(0);
         }
         else if (lightUpState == 1)
         {
@@ -486,6 +487,9 @@ public class StreetBody : MonoBehaviour
 
     protected virtual void OnDestroy()
     {
+        DestroyLightUpGrindParticleSystems(1);
+        if (streetDebugDrawer != null) Destroy(streetDebugDrawer.gameObject);
+
         if (streetRef == null) return;
 
         RemoveEventListeners();
