@@ -90,7 +90,10 @@ public class StreetEndSelectionRect : MonoBehaviour
 	{
 		this.currentLevelRef = _level;
 
-		StopSelecting();
+		if (isSelecting)
+		{
+			StopSelecting();
+		}
 	}
 
 	private void OnMouseDown()
