@@ -29,5 +29,6 @@ public class StreetOpacitySlider : BaseSlider
 	void ApplyOpacityAlpha()
 	{
 		GameUtils.SetUIGraphicAlpha( streetImage, sliderValue );
+		GameUtils.SetUIGraphicAlpha( dashImage, sliderValue );
 	}
 }
