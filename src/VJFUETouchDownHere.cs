@@ -61,6 +61,11 @@ public class VJFUETouchDownHere : MonoBehaviour {
 		yield break;
 	}
 
+	private void OnDisable()
+	{
+		hacky_isFlashingTouchHere = false;
+	}
+
 	private void OscillateCGAlpha(CanvasGroup cg)
 	{
 		cg.alpha = 0.7f + (Mathf.Sin(Time.unscaledTime * 6f) * 0.3f);
