@@ -328,6 +328,7 @@ public class VirtualJoystick
             {
                 axesInhibitionThreshold = 0;
                 ResetCenter();
+                joystickAxes = Vector2.zero;
             }
         }
     }
