@@ -95,6 +95,10 @@ public class WorldSelectMenuController : MonoBehaviour
 	{
 		for (int i = 0; i < this.worldButtons.Length; i++)
 		{
+			if (this.worldButtons[i] == null)
+			{
+				continue;
+			}
 			this.worldButtons[i].gameObject.SetActive(true);
 			this.worldButtons[i].interactable = true;
 		}
