@@ -70,7 +70,7 @@ public class MainMenu_SaveSlots_NonMobile : MainMenu_SaveSlotsBase {
 			this.timeHeldDownEraseButton += Time.deltaTime;	
 			
 			// Trigger EraseSaveSlot() coroutine.
-			if (this.timeHeldDownEraseButton >= 2f) {
+			if (this.timeHeldDownEraseButton >= ERASE_SAVE_SLOT_BUTTON_HOLD_DURATION) {
 				this.isConfirmingSaveSlotErase = false;
 				OnConfirmEraseSaveSlot();
 			}
@@ -83,7 +83,7 @@ public class MainMenu_SaveSlots_NonMobile : MainMenu_SaveSlotsBase {
 	private void UpdateEraseSaveSlotBar() {
 		// This is a semi-confusing math problem, but essentially we want to turn the intervalue of [0.1, 2] into [0, 1] so we can use it as a scaling factor for the erase save slot bar.
 		// We also want the resulting motion to be exponential, using Mathf.Pow allows us to achieve that.
-		float fillScalar = Mathf.Pow((this.timeHeldDownEraseButton - 0.1f) / (2f - 0.1f), 0.7f);
+		float fillScalar = Mathf.Pow((this.timeHeldDownEraseButton - 0.1f) / (ERASE_SAVE_SLOT_BUTTON_HOLD_DURATION - 0.1f), 0.7f);
 		if (float.IsNaN(fillScalar)) { fillScalar = 0f; }
 		float currWidth = ERASE_SAVE_SLOT_BAR_WIDTH_FULL * Mathf.Max(0, fillScalar);
 
