@@ -1,4 +1,4 @@
-// Issue 8: the game's rules that the jobs rest on. Plain classes are built as the game builds them;
+// The game's rules that the jobs rest on. Plain classes are built as the game builds them;
 // MonoBehaviours live on a fresh engine or in the host's GameScene; every test saves into a fresh temp folder.
 using System;
 using System.Collections.Generic;
