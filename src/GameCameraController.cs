@@ -402,7 +402,7 @@ public class GameCameraController : BaseCameraController
 		GetViewRectTargetGameplay = GetViewRectTargetGameplay_Player;
 		viewRect = viewRectTarget = GetViewRectTargetGameplay();
 
-		Vector2 changeRect = viewRect.size * (BLOOM_THRESHOLD_WORLD_VIEW);
+		Vector2 changeRect = viewRect.size * 0.15f;
 		viewRect.size -= changeRect;
 		viewRect.position += changeRect * 0.5f;
 
@@ -517,7 +517,7 @@ public class GameCameraController : BaseCameraController
 		float viewStateLocAdjusted = Mathf.InverseLerp(0.4f, 1f, viewStateLoc);
 		viewStateLocAdjusted = GameMathUtils.EaseInOutQuad(viewStateLocAdjusted);
 		
-		SetBlurSizeTarget(Mathf.Lerp(BLUR_SIZE_PLAYER_KILLED, BLUR_SIZE_CHALLENGE_MODE_RESULTS, viewStateLocAdjusted), 1f);
+		SetBlurSizeTarget(Mathf.Lerp(0f, BLUR_SIZE_CHALLENGE_MODE_RESULTS, viewStateLocAdjusted), 1f);
 	}
 
 	protected override void UpdateColorCorrection()
@@ -1150,7 +1150,7 @@ public class GameCameraController : BaseCameraController
 		if (PlayerRef != null)
 		{
 			float zoomAmount = GetZoomAmountForViewRect(viewRect);
-			float zoomAmountLoc = Mathf.InverseLerp(1f, BLUR_SIZE_CHALLENGE_MODE_RESULTS, zoomAmount);
+			float zoomAmountLoc = Mathf.InverseLerp(1f, 2.5f, zoomAmount);
 			if (zoomAmount > 1)
 			{
 				posCurrent.x += PlayerRef.HeadPos().x * zoomAmountLoc;
@@ -1235,7 +1235,7 @@ public class GameCameraController : BaseCameraController
 			handheldNoiseSeed += Time.deltaTime * 0.3f * handheldEffectSpeed;
 			
 			float s = handheldNoiseSeed;
-			transform.localPosition += new Vector3(Mathf.PerlinNoise(s, s), Mathf.PerlinNoise(s + VIEW_RECT_EASING_GAMEPLAY_DEFAULT, s + 30)) * 10f * handheldEffectAmount;
+			transform.localPosition += new Vector3(Mathf.PerlinNoise(s, s), Mathf.PerlinNoise(s + 20, s + 30)) * 10f * handheldEffectAmount;
 			primaryCamera.orthographicSize *= 1 + Mathf.PerlinNoise(s + 60, s + 60) * 0.03f * handheldEffectAmount;
 		}
 	}
