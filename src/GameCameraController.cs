@@ -525,7 +525,7 @@ public class GameCameraController : BaseCameraController
 		if (screenBrightnessBoost != screenBrightnessBoostTarget)
 		{
 			screenBrightnessBoost += (screenBrightnessBoostTarget - screenBrightnessBoost) / 100f;
-			if (Mathf.Abs(screenBrightnessBoost - screenBrightnessBoostTarget) < VSL_SPEED_VERY_SLOW)
+			if (Mathf.Abs(screenBrightnessBoost - screenBrightnessBoostTarget) < 0.001f)
 			{
 				screenBrightnessBoost = screenBrightnessBoostTarget;
 			}
@@ -557,7 +557,7 @@ public class GameCameraController : BaseCameraController
 				fisheyeStrengthVel = fisheyeStrengthVel * Mathf.Pow(0.93f, frameTimeScale);
 				fisheyeStrengthVel = fisheyeStrengthVel + (FISHEYE_STRENGTH_NORMAL - fisheyeStrength) / 60f * frameTimeScale;
 
-				if (Mathf.Abs(fisheyeStrength - FISHEYE_STRENGTH_NORMAL) < VSL_SPEED_VERY_SLOW && Mathf.Abs(fisheyeStrengthVel) < VSL_SPEED_VERY_SLOW)
+				if (Mathf.Abs(fisheyeStrength - FISHEYE_STRENGTH_NORMAL) < 0.001f && Mathf.Abs(fisheyeStrengthVel) < 0.001f)
 				{
 					fisheyeStrength = FISHEYE_STRENGTH_NORMAL;
 					fisheyeStrengthVel = 0;
@@ -578,7 +578,7 @@ public class GameCameraController : BaseCameraController
 		if (screenOverlayIntensity != screenOverlayIntensityTarget)
 		{
 			screenOverlayIntensity = screenOverlayIntensity + (screenOverlayIntensityTarget - screenOverlayIntensity) / 12f;
-			if (Mathf.Abs(screenOverlayIntensity - screenOverlayIntensityTarget) < VSL_SPEED_VERY_SLOW)
+			if (Mathf.Abs(screenOverlayIntensity - screenOverlayIntensityTarget) < 0.001f)
 			{
 				screenOverlayIntensity = screenOverlayIntensityTarget;
 			}
@@ -1203,7 +1203,7 @@ public class GameCameraController : BaseCameraController
 		screenShakeVolumeVel = screenShakeVolumeVel + (0 - screenShakeVolume) / 8 * frameTimeScaleLocal;
 		screenShakeVolumeVel = screenShakeVolumeVel * Mathf.Pow(0.9f, frameTimeScaleLocal);
 
-		if (screenShakeVolume != 0f && Mathf.Abs(screenShakeVolume) < VSL_SPEED_VERY_SLOW && Mathf.Abs(screenShakeVolumeVel) < VSL_SPEED_VERY_SLOW)
+		if (screenShakeVolume != 0f && Mathf.Abs(screenShakeVolume) < 0.001f && Mathf.Abs(screenShakeVolumeVel) < 0.001f)
 		{
 			screenShakeVolume = 0f;
 			screenShakeVolumeVel = 0;
