@@ -1440,7 +1440,7 @@ public class GameCameraController : BaseCameraController
 	{
 		screenShakeVolumeVel = 2;
 		blurSize = BLUR_SIZE_PLAYER_KILLED;
-		SetBlurSizeTarget(BLUR_SIZE_PLAYER_KILLED, 5f);
+		SetBlurSizeTarget(BLUR_SIZE_PLAYER_KILLED, BLUR_EASING_NORMAL);
 		fisheyeStrengthVel = FISHEYE_STRENGTH_VEL_PLAYER_DIED;
 	}
 	#endregion
