@@ -1110,7 +1110,7 @@ public class GameCameraController : BaseCameraController
 			Rect focusPropsRect = new Rect(viewRect);
 			for (int i = 0; i < focusProps.Count; i++)
 			{
-				if (focusProps[i].CamFocusType == 2 && CurrentLevelRef.IsFinaleLevel == false)
+				if (focusProps[i].CamFocusType == Prop.CamFocusType_OnlyFinale && CurrentLevelRef.IsFinaleLevel == false)
 				{
 					continue;
 				}
@@ -1408,7 +1408,7 @@ public class GameCameraController : BaseCameraController
 	private void OnPropSetCamFocusType(Prop _prop)
 	{
 		bool containsProp = focusProps.Contains(_prop);
-		if (_prop.CamFocusType == 1 || _prop.CamFocusType == 2)
+		if (_prop.CamFocusType == Prop.CamFocusType_Always || _prop.CamFocusType == Prop.CamFocusType_OnlyFinale)
 		{
 			if (containsProp == false)
 			{
