@@ -344,7 +344,7 @@ public class SequenceController : MonoBehaviour
 					// If the camera is looking at the center.
 					float targetZoomAmountForIntroSequence = (Screen.width > Screen.height ? 50f : 30f);
 					this.cameraControllerRef.SetSpecialTargetValues(this.PlayerRef.GlobalPos, targetZoomAmountForIntroSequence, 0f);
-					this.cameraControllerRef.SetSpecialTargetViewLocSpeed(0.0032f, true);
+					this.cameraControllerRef.SetSpecialTargetViewLocSpeed(GameCameraController.VSL_SPEED_MEDIUM, true);
 					
 					// Time to wait.
 					this.timeUntilNextStep = 5.5f;

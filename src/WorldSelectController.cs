@@ -53,7 +53,7 @@ public class WorldSelectController : MonoBehaviour
     {
         get
         {
-            if (cameraViewState != 2)
+            if (cameraViewState != GameCameraController.VIEW_WORLD_SELECT)
             { return false; }
 
             return true;
@@ -143,7 +143,7 @@ public class WorldSelectController : MonoBehaviour
 
         // Rebuilds the lists only when view state 2 is fully reached, not at every step of the
         // camera transition.
-        if (_viewState == 2 &&
+        if (_viewState == GameCameraController.VIEW_WORLD_SELECT &&
           _viewStateLoc == 1)
         {
             OnAllWorldsViewFullyZoomedOut();
