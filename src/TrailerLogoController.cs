@@ -82,19 +82,19 @@ public class TrailerLogoController : MonoBehaviour
 
 	private void ResetIndependentSprites()
 	{
-		TrailerLogoSprite[] array = Object.FindObjectsOfType<TrailerLogoSprite>();
-		for (int i = 0; i < array.Length; i++)
+		TrailerLogoSprite[] sprites = Object.FindObjectsOfType<TrailerLogoSprite>();
+		for (int i = 0; i < sprites.Length; i++)
 		{
-			array[i].Reset();
+			sprites[i].Reset();
 		}
 	}
 
 	private void FadeOutIndependentSprites()
 	{
-		TrailerLogoSprite[] array = Object.FindObjectsOfType<TrailerLogoSprite>();
-		for (int i = 0; i < array.Length; i++)
+		TrailerLogoSprite[] sprites = Object.FindObjectsOfType<TrailerLogoSprite>();
+		for (int i = 0; i < sprites.Length; i++)
 		{
-			array[i].BeginFadeOut();
+			sprites[i].BeginFadeOut();
 		}
 	}
 
@@ -157,15 +157,14 @@ public class TrailerLogoController : MonoBehaviour
 	{
 		breathCycle += breathCycleVel * (Time.deltaTime * GameVisualProperties.WorldTimeScale);
 		// Wrapping keeps breathCycle within one period so the half test below stays valid.
-		if (breathCycle > (float)System.Math.PI * 2f)
+		if (breathCycle > Mathf.PI * 2f)
 		{
-			breathCycle -= (float)System.Math.PI * 2f;
+			breathCycle -= Mathf.PI * 2f;
 		}
 		breathCycleEffect = (Mathf.Cos(breathCycle) + 1f) * 0.5f;
 		// In the first half of the period the value is still falling from 1 to 0, and raising it
 		// to 1.7 makes it drop faster; for example, 0.5 becomes about 0.31.
-		float num = ((breathCycle < (float)System.Math.PI) ? 1.7f : 1f);
-		breathCycleEffect = Mathf.Pow(breathCycleEffect, num);
+		breathCycleEffect = Mathf.Pow(breathCycleEffect, (breathCycle < Mathf.PI) ? 1.7f : 1f);
 	}
 
 	private void UpdateDashAwakeness()
@@ -199,11 +198,8 @@ public class TrailerLogoController : MonoBehaviour
 		{
 			dashStreetGO.transform.localScale = Vector3.one * (1.5f - logoOpenness * 0.2f);
 		}
-		float a = logoOpenness;
-		float num = Mathf.Max(0f, dashAwakeness);
-		float num2 = Mathf.Max(0f, dashAwakeness);
-		sprite_logo.color = new Color(1f, 1f, 1f, a);
-		sprite_dashAura.color = new Color(1f, 1f, 1f, num);
-		sprite_street.color = new Color(1f, 1f, 1f, num2);
+		sprite_logo.color = new Color(1f, 1f, 1f, logoOpenness);
+		sprite_dashAura.color = new Color(1f, 1f, 1f, Mathf.Max(0f, dashAwakeness));
+		sprite_street.color = new Color(1f, 1f, 1f, Mathf.Max(0f, dashAwakeness));
 	}
 }
