@@ -140,7 +140,7 @@ namespace GameHostNS
 			SceneKit.Set(Controller, "worldSelectController", worldSelect);
 		}
 
-		/// The options of the pause screen (job 3's buttons and sliders); those a platform lacks are dropped by the menu.
+		/// The options of the pause screen, its buttons and sliders; those a platform lacks are dropped by the menu.
 		static Button BuildOptions(Transform _menu, GameCameraController _camera)
 		{
 			Button_ToggleMusic music = ToggleOption<Button_ToggleMusic>(_menu, "Button_ToggleMusic", "Options_Music");

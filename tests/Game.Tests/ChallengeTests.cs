@@ -1,4 +1,4 @@
-// Job 11, challenge mode: pick a challenge in the challenge menu, play it in GameScene to its results, best time kept.
+// Challenge mode: pick a challenge in the challenge menu, play it in GameScene to its results, best time kept.
 using System;
 using UnityEngine;
 using Xunit;

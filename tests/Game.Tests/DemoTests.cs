@@ -1,4 +1,4 @@
-// Job 18, what the demo and trailer builds run: LevelJumpScene opens world 0's welcomeToDemo, whose Button_PlayDemo starts world 1's first
+// What the demo and trailer builds run: LevelJumpScene opens world 0's welcomeToDemo, whose Button_PlayDemo starts world 1's first
 // level, and world 1's introGame_forTrailer, which runs the trailer's intro.
 using Xunit;
 

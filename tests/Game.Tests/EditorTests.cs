@@ -1,4 +1,4 @@
-// Jobs 12, 14 and 15, the editors: edit mode in GameScene, LevelJumpScene and MapEditorScene. The level files that they write
+// The editors: edit mode in GameScene, LevelJumpScene and MapEditorScene. The level files that they write
 // into the build output's Resources are put back as they were (or removed) at the end of each test.
 using System.IO;
 using Xunit;

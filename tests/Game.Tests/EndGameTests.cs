@@ -1,4 +1,4 @@
-// Job 10 (world end) from world 6 on: the finale, the player's victory, the friends' victories in world 7, the
+// The world's end from world 6 on: the finale, the player's victory, the friends' victories in world 7, the
 // unveil of bonus world A and world 9's friendsHelp.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 6, 8, 10, 13 and 16 in GameScene: play a level, progress and snapshots, world end, debug commands, credits.
+// In GameScene: play a level, progress and snapshots, world end, debug commands, credits.
 using System;
 using System.Collections.Generic;
 using System.Linq;

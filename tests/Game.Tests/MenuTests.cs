@@ -1,4 +1,4 @@
-// Jobs 1 to 5: the start, the main menu, its options, the language and the save slots.
+// The start, the main menu, its options, the language and the save slots.
 using System.Text.RegularExpressions;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 9, the pause screen in GameScene: its menu and stars count, options saved, level select, world select, and back to the main menu.
+// The pause screen in GameScene: its menu and stars count, options saved, level select, world select, and back to the main menu.
 using Xunit;
 
 namespace Game.Tests

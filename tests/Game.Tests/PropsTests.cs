@@ -1,4 +1,4 @@
-// Job 7 (props in play) and job 17 (mobile play) in GameScene: props placed in world 1's first level through its Add*
+// Props in play and mobile play in GameScene: props placed in world 1's first level through its Add*
 // methods, as edit mode's PropAdder places them, then met by the player's cart; and on Android the virtual joystick
 // and the free player's joystick.
 using System.Reflection;
