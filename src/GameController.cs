@@ -378,9 +378,9 @@ public class GameController : MonoBehaviour
             SetNextLevel(null);
 
         bool wasOnSegueStreet = previousStreet is SegueStreet;
-        bool leftSegueStreetIntoNonSegueSegueStreet = wasOnSegueStreet && !(street is SegueStreet);
+        bool leftSegueStreetIntoNonSegueStreet = wasOnSegueStreet && !(street is SegueStreet);
 
-        if (leftSegueStreetIntoNonSegueSegueStreet)
+        if (leftSegueStreetIntoNonSegueStreet)
         {
             SegueStreet previousSegueStreet = previousStreet as SegueStreet;
             Level nextLevel = GetLevel(previousSegueStreet.OtherWorldIndex, previousSegueStreet.OtherLevelKey);
@@ -1199,14 +1199,14 @@ public class GameController : MonoBehaviour
 
     void Debug_JumpToConnectingLevelInDirection(int dirX, int dirY)
     {
-        string charKey = currentLevel.LevelKey;
+        string levelKey = currentLevel.LevelKey;
         for (int i = 0; i < CurrentWorldData.LevelLinkDatas.Count; i++)
         {
             LevelLinkData levelLink = CurrentWorldData.LevelLinkDatas[i];
-            if (levelLink.DoesLinkLevel(charKey))
+            if (levelLink.DoesLinkLevel(levelKey))
             {
-                string otherLevelKey = levelLink.OtherKey(charKey);
-                Vector2 srcLevelPos = CurrentWorldData.LevelDatas[charKey].AbsolutePos;
+                string otherLevelKey = levelLink.OtherKey(levelKey);
+                Vector2 srcLevelPos = CurrentWorldData.LevelDatas[levelKey].AbsolutePos;
                 Vector2 otherLevelPos = CurrentWorldData.LevelDatas[otherLevelKey].AbsolutePos;
                 Vector2 dif = otherLevelPos - srcLevelPos;
 
