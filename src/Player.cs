@@ -48,7 +48,7 @@ public class Player : Cart
 
 	public override float ConnectionDesireRadius{ get { return (myController.IsVirtualJoystickDown ? CONNECTION_DESIRE_RADIUS_VJ_DOWN : CONNECTION_DESIRE_RADIUS_VJ_UP); } }
 	protected override float TyHaltPerpThreshold{ get { return (myController.IsVirtualJoystickDown ? 20f : 1f); } }
-	protected override float PushingAngleRaw{ get{ return LineUtils.GetAngle_Degrees((Vector2)myController.InputAxesRaw); } }
+	protected override float PushingAngleRaw{ get{ return LineUtils.GetAngle_Degrees(myController.InputAxesRaw); } }
 	protected override bool HasVirtualJoystickAndItIsDown{ get{ return myController.IsVirtualJoystickDown; } }
 
 	public static Guid HackGetPlayerADefaultGuid(int _playerIndex)
