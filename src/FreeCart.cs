@@ -194,12 +194,12 @@ public class FreeCart : MonoBehaviour
         angle += Mathf.PI;
         fVel = -fVel;
 
-        Vector2[] highestHeadTrailPoses = new Vector2[headTrailPoses.Length];
+        Vector2[] reversedHeadTrailPoses = new Vector2[headTrailPoses.Length];
         for (int i = 0; i < headTrailPoses.Length; i++)
         {
-            highestHeadTrailPoses[headTrailPoses.Length - i - 1] = headTrailPoses[i];
+            reversedHeadTrailPoses[headTrailPoses.Length - i - 1] = headTrailPoses[i];
         }
-        headTrailPoses = highestHeadTrailPoses;
+        headTrailPoses = reversedHeadTrailPoses;
         transform.localPosition = headTrailPoses[0];
     }
 }
