@@ -144,20 +144,20 @@ public class WorldUnveilController : MonoBehaviour {
 		{
 			viewAmountGameplay = _viewAmountGameplay;
 
-			// Only an exact 1.0 location counts. View state 2 ends both the zoom-out and the pan,
-			// and view state 0 ends the zoom-in.
+			// Only an exact 1.0 location counts. The world select view ends both the zoom-out and the pan,
+			// and the gameplay view ends the zoom-in.
 			if (currentState == STATE_ZOOMING_OUT_TO_CURRENT_WORLD &&
-				_viewState == 2 &&
+				_viewState == GameCameraController.VIEW_WORLD_SELECT &&
 				_viewStateLoc == 1.0f) {
 				OnFinishZoomToCurrentWorld();
 			}
 			else if (currentState == STATE_PANNING_TO_NEXT_WORLD &&
-				_viewState == 2 &&
+				_viewState == GameCameraController.VIEW_WORLD_SELECT &&
 				_viewStateLoc == 1.0f) {
 				OnFinishPanToNextWorld();
 			}
 			else if (currentState == STATE_ZOOMING_IN_TO_NEXT_WORLD &&
-				_viewState == 0 &&
+				_viewState == GameCameraController.VIEW_GAMEPLAY &&
 				_viewStateLoc == 1.0f) {
 
 				EndWholeSequence();
