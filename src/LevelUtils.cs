@@ -287,7 +287,6 @@ public static class LevelUtils
 		return closest;
 	}
 
-	/// <summary>The different streets that meet at the intersection.</summary>
 	/// <summary>
 	/// The level's intersection nearest to a local position, within a distance, and a street that meets it there;
 	/// null when none is that close.
@@ -318,6 +317,7 @@ public static class LevelUtils
 	}
 
 
+	/// <summary>The different streets that meet at the intersection.</summary>
 	public static List<Street> GetStreetsTouchingConnection(StreetIntersection _intersection)
 	{
 		List<Street> streets = new List<Street>();
