@@ -136,10 +136,10 @@ public class PlayerFacade : MonoBehaviour {
 			isActive = false;
 		} else if (playerRef == null || playerRef.IsDead) {
 			isActive = false;
-		} else if (cachedCameraViewState == 0 && cachedCameraViewStateLoc == 1f) {
+		} else if (cachedCameraViewState == GameCameraController.VIEW_GAMEPLAY && cachedCameraViewStateLoc == 1f) {
 			isActive = false;
 		}
-		if (isForcedHidden && viewState == 0 && viewAmountGameplay == 1f) {
+		if (isForcedHidden && viewState == GameCameraController.VIEW_GAMEPLAY && viewAmountGameplay == 1f) {
 			IsForcedHidden = false;
 		}
 		if (playerRef == null) {
