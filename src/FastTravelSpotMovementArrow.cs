@@ -38,22 +38,22 @@ public class FastTravelSpotMovementArrow : MonoBehaviour
 	private void UpdatePos()
 	{
 		base.transform.localPosition = this.spotPos;
-		float d = Mathf.Abs(Mathf.Sin(Time.time * 6f));
-		base.transform.localPosition += Vector3.Lerp(this.posOffsetClose, this.posOffsetFar, Mathf.Sqrt(d)) / this.cameraZoomAmount;
+		float bounceLoc = Mathf.Abs(Mathf.Sin(Time.time * bounceSpeed));
+		base.transform.localPosition += Vector3.Lerp(this.posOffsetClose, this.posOffsetFar, Mathf.Sqrt(bounceLoc)) / this.cameraZoomAmount;
 	}
 
 	private void UpdateArrowSpriteSize()
 	{
-		GameUtils.SizeSprite(this.arrowSprite, 26f / this.cameraZoomAmount, 26f / this.cameraZoomAmount, false);
+		GameUtils.SizeSprite(this.arrowSprite, width / this.cameraZoomAmount, height / this.cameraZoomAmount, false);
 	}
 
 	public void OnSetSelectedFastTravelSpot(Vector3 _spotPos, int arrowIndex, bool isAvailable)
 	{
-		float d = (float)arrowIndex * 3.14159274f * 0.5f;
+		float angle = arrowIndex * Mathf.PI * 0.5f;
 		this.spotPos = _spotPos;
-		this.posOffsetClose = new Vector3(Mathf.Sin(d) * 34f, Mathf.Cos(d) * 34f);
-		this.posOffsetFar = new Vector3(Mathf.Sin(d) * 40f, Mathf.Cos(d) * 40f);
-		base.transform.localEulerAngles = new Vector3(0f, 0f, -d * 57.29578f);
+		this.posOffsetClose = new Vector3(Mathf.Sin(angle) * distClose, Mathf.Cos(angle) * distClose);
+		this.posOffsetFar = new Vector3(Mathf.Sin(angle) * distFar, Mathf.Cos(angle) * distFar);
+		base.transform.localEulerAngles = new Vector3(0f, 0f, -angle * Mathf.Rad2Deg);
 		this.UpdatePos();
 		this.arrowSprite.enabled = isAvailable;
 	}
