@@ -95,11 +95,11 @@ public class LevelJump : MonoBehaviour
 			Dictionary<string, LevelData>.ValueCollection levelDataValues = worldData.LevelDatas.Values;
 			foreach (LevelData levelData in levelDataValues)
 			{
-				bool levelDataIsSecretLevel = worldData.DoesLevelLinkToAnotherLevel(levelData.levelKey);
+				bool doesLevelLinkToAnotherLevel = worldData.DoesLevelLinkToAnotherLevel(levelData.levelKey);
 
 				LevelJumpButton button = Instantiate(buttonPrefab).GetComponent<LevelJumpButton>();
 				button.transform.SetParent(scrollLayerGO.transform);
-				button.Initialize(buttonW, buttonH, i, levelData.LevelKey, levelDataIsSecretLevel);
+				button.Initialize(buttonW, buttonH, i, levelData.LevelKey, doesLevelLinkToAnotherLevel);
 
 				levelButtons.Add(button);
 			}
