@@ -193,7 +193,7 @@ public class CreditsDisplay : MonoBehaviour
         TextMesh headerText = AddText(headerName, 0f, -height, headerFontSize, this.headerColor);
         this.headerTexts.Add(headerText);
 
-        height += (float)(headerFontSize + CreditsDisplay.NAME_GAP_Y);
+        height += headerFontSize + NAME_GAP_Y;
 
         for (int i = 0; i < names.Length; i++)
         {

@@ -56,7 +56,7 @@ public class Joint {
 
     public StreetIntersection myIntersection {
         get {
-            if ((object)MyConnection == null) {
+            if (MyConnection == null) {
                 return null;
             }
 
@@ -69,11 +69,11 @@ public class Joint {
             return myConnection;
         }
         set {
-            if ((object)myConnection != null && (object)myConnection.MyIntersection.JointOnMe == this) {
+            if (myConnection != null && myConnection.MyIntersection.JointOnMe == this) {
                 myConnection.MyIntersection.JointOnMe = null;
             }
             myConnection = value;
-            if ((object)myConnection != null) {
+            if (myConnection != null) {
                 myConnection.MyIntersection.JointOnMe = this;
             }
         }
