@@ -35,17 +35,14 @@ public class CartUtils
 		
 		int dirTowardsNeck = GetHeadDirTowardsNeck(cart);
 		int dirTowardsHip = GetTailDirTowardsHip(cart);
-		int result = -dirTowardsNeck * dirTowardsHip;
-		return result;
+		return -dirTowardsNeck * dirTowardsHip;
 	}
 	
 	public static int GetHeadDirTowardsNeck(Cart cart)
 	{
 		if (cart.joints.Count <= 1)
 		{
-			int dir = cart.SpeedSign;
-			
-			return dir;
+			return cart.SpeedSign;
 		}
 		else
 		{

@@ -327,11 +327,11 @@ public class LevelPlacemat : MonoBehaviour
 	{
 		if (isHighlighted)
 		{
-			wallLinesAlphaScale1 += ((1f) - wallLinesAlphaScale1) / 7f;
+			wallLinesAlphaScale1 += (1f - wallLinesAlphaScale1) / 7f;
 
 			if (levelRef.WorldDataRef.IsWorldUnlocked)
 			{
-				wallLinesAlpha = 0.2f + Mathf.PerlinNoise(Time.unscaledTime * 1f + wallLinesAlphaFluctuationSeedX, Time.unscaledTime * 1f + wallLinesAlphaFluctuationSeedY) * 0.86f;
+				wallLinesAlpha = 0.2f + Mathf.PerlinNoise(Time.unscaledTime + wallLinesAlphaFluctuationSeedX, Time.unscaledTime + wallLinesAlphaFluctuationSeedY) * 0.86f;
 				wallLineColorHighlighted = wallLineColorHighlightedUnlocked;
 			}
 			else
@@ -344,7 +344,7 @@ public class LevelPlacemat : MonoBehaviour
 		}
 		else if (wallLinesLayerGO.activeInHierarchy)
 		{
-			wallLinesAlphaScale1 += ((0f) - wallLinesAlphaScale1) / 7f;
+			wallLinesAlphaScale1 += (0f - wallLinesAlphaScale1) / 7f;
 			ApplyWallLinesColor();
 		}
 	}
