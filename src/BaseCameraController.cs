@@ -77,7 +77,7 @@ public class BaseCameraController : MonoBehaviour
 	protected virtual void UpdateColorCorrection ()
 	{
 		// Brightness 0 gives 0.5 (the neutral midpoint), 1 gives 1.0 and -1 gives 0.
-		float rgbValue = 0.5f + GetAppliedBrightness() * (0.5f);
+		float rgbValue = 0.5f + GetAppliedBrightness() * 0.5f;
 		colorCorrectionRGBKeys[1].value = rgbValue;
 		colorCorrectionScript.redChannel.keys = colorCorrectionRGBKeys;
 		colorCorrectionScript.redChannel.SmoothTangents(0, 1f);

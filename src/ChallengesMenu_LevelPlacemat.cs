@@ -38,7 +38,7 @@ public class ChallengesMenu_LevelPlacemat : MonoBehaviour
 	{
 		if (this.doOscillateHighlight)
 		{
-			float loc = Mathf.Sin((-transform.localPosition.x + transform.localPosition.y)/3000f + Time.unscaledTime * 2.7f) * 1f;
+			float loc = Mathf.Sin((-transform.localPosition.x + transform.localPosition.y)/3000f + Time.unscaledTime * 2.7f);
 			this.i_placemat.color = Color.Lerp(this.c_placemat, this.c_placematHighlight, loc);
 		}
 		else

@@ -144,7 +144,7 @@ public class StreetBody : MonoBehaviour
             float lightingUpLocEnd = GetLightingUpLocEnd();
 
             float worldDeltaTime = GameVisualProperties.WorldTimeScaleFixed * Time.deltaTime;
-            float locDeltaSpeed = GameProperties.LevelLightUpSpeed / streetRef.Length * worldDeltaTime * 1;
+            float locDeltaSpeed = GameProperties.LevelLightUpSpeed / streetRef.Length * worldDeltaTime;
 
             lightingUpSpreadS += locDeltaSpeed;
             lightingUpSpreadE += locDeltaSpeed;
