@@ -62,7 +62,7 @@ public class CartBody : MonoBehaviour {
 		breathCycle = 0f;
 		breathCycleVel = BREATH_CYCLE_VEL_RESTING;
 		echoColorVolume = 0f;
-		lightUpState = 3;
+		lightUpState = LightUpStates.LIT_FULL;
 		IsHoldingBreath = false;
 
 		CreateCartBodyHead();
@@ -430,7 +430,7 @@ public class CartBody : MonoBehaviour {
 	}
 
 	public virtual void LightOff() {
-		lightUpState = 0;
+		lightUpState = LightUpStates.OFF;
 		transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, -100);
 		if (bodyLine != null) {
 			bodyLine.SetActive(false);
@@ -440,7 +440,7 @@ public class CartBody : MonoBehaviour {
 	}
 	
 	protected virtual void LightUp() {
-		lightUpState = 3;
+		lightUpState = LightUpStates.LIT_FULL;
 		transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y, 0);
 		if (bodyLine != null) {
 			bodyLine.SetActive(true);
@@ -449,14 +449,14 @@ public class CartBody : MonoBehaviour {
 	}
 
 	public void LightUpWithDelay(float delay) {
-		if (timeUntilBeginLightingUp > delay || lightUpState == 0) {
+		if (timeUntilBeginLightingUp > delay || lightUpState == LightUpStates.OFF) {
 			timeUntilBeginLightingUp = delay;
-			lightUpState = 1;
+			lightUpState = LightUpStates.DELAYED_LIGHT_UP;
 		}
 	}
 
 	private void UpdateLightingUp() {
-		if (lightUpState == 1 && timeUntilBeginLightingUp >= 0) {
+		if (lightUpState == LightUpStates.DELAYED_LIGHT_UP && timeUntilBeginLightingUp >= 0) {
 			timeUntilBeginLightingUp -= Time.deltaTime;
 			if (timeUntilBeginLightingUp <= 0) {
 				LightUp();
@@ -465,7 +465,7 @@ public class CartBody : MonoBehaviour {
 	}
 
 	public void OnEditModeEnabledOrDisabled(bool isEditMode) {
-		if (isEditMode && lightUpState != 3) {
+		if (isEditMode && lightUpState != LightUpStates.LIT_FULL) {
 			LightUp();
 		}
 	}

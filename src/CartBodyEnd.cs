@@ -139,7 +139,7 @@ public class CartBodyEnd : MonoBehaviour {
 
 		if (!isShowing) { return; }
 
-		if (cartBodyRef.LightUpState != 2 && cartBodyRef.LightUpState != 3) { return; }
+		if (cartBodyRef.LightUpState != LightUpStates.LIGHTING_UP && cartBodyRef.LightUpState != LightUpStates.LIT_FULL) { return; }
 		
 		Joint joint = (isHeadEnd) ? cartRef.Head : cartRef.Tail;
 		if (joint.Street == null) {
@@ -273,7 +273,7 @@ public class CartBodyEnd : MonoBehaviour {
 	private void SetLinesActive(bool _isActive) {
 		if (lineSprites == null) { return; }
 		
-		if (cartBodyRef.LightUpState == 0) { _isActive = false; }
+		if (cartBodyRef.LightUpState == LightUpStates.OFF) { _isActive = false; }
 		if (cartBodyRef.MyCart.IsDead) { _isActive = false; }
 
 		for (int i=0; i<lineSprites.Length; i++) {

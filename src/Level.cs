@@ -1419,7 +1419,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 	}
 
 	public void LightUpLevel (Street sourceStreet, float sourceLoc) {
-		if (sourceStreet.Body.LightUpState == 0 || (sourceStreet.GetBestFitConnectionStart(null) != null && sourceStreet.GetBestFitConnectionStart(null).OtherStreet.Body.LightUpState == 0)) {
+		if (sourceStreet.Body.LightUpState == LightUpStates.OFF || (sourceStreet.GetBestFitConnectionStart(null) != null && sourceStreet.GetBestFitConnectionStart(null).OtherStreet.Body.LightUpState == LightUpStates.OFF)) {
 			sfxControllerRef.PlaySound(lightUpLevelSfx, 0.08f, 0f, UnityEngine.Random.Range(0.75f, 1.3f), 0f, false);			
 		}
 		sourceStreet.LightUpWithDelay(0f, this, sourceLoc, LightUpSourceTypes.CART_ENTRY_DIRECT, false);
@@ -1439,7 +1439,7 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 	private List<StreetCluster> GetNonLitStreetClustersInThisLevel () {
 		List<StreetCluster> clusters = new List<StreetCluster>();
 		for (int i = 0; i < streets.Count; i++) {
-			if (streets[i].Body.LightUpState != 0) {
+			if (streets[i].Body.LightUpState != LightUpStates.OFF) {
 				continue;
 			}
 			if (!streets[i].WasUsedInSearchAlgorithm) {

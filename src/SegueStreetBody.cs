@@ -12,7 +12,7 @@ public class SegueStreetBody : StreetBody {
 
 	private bool IsBFCEndLitUp () {
 		for (int i = 0; i < streetRef.bestFitConnectionsEnd.Count; i++) {
-			if (streetRef.bestFitConnectionsEnd[i].OtherStreet.Body.LightUpState != 0) return true;
+			if (streetRef.bestFitConnectionsEnd[i].OtherStreet.Body.LightUpState != LightUpStates.OFF) return true;
 		}
 		return false;
 	}
@@ -27,13 +27,13 @@ public class SegueStreetBody : StreetBody {
 		GameObject subsequentContentSignPrefab = (GameObject)Resources.Load ("Prefabs/Effects/SubsequentContentSign");
 		subsequentContentSign = ((GameObject)Instantiate (subsequentContentSignPrefab)).GetComponent<SubsequentContentSign>();
 		subsequentContentSign.Initialize (transform.parent, signNumberToDisplay);
-		if (LightUpState == 0) subsequentContentSign.LightOff ();
+		if (LightUpState == LightUpStates.OFF) subsequentContentSign.LightOff ();
 	}
 
 	private void HandOffSubsequentContentSignToOtherSegueStreet () {
 		if (IsOtherStreetToHandSubsequentContentSignTo () && (streetRef as SegueStreet).GetOtherSegueStreet() != null){
 			SegueStreetBody otherBody = (streetRef as SegueStreet).GetOtherSegueStreet().Body as SegueStreetBody;
-			if (otherBody.LightUpState == 0){
+			if (otherBody.LightUpState == LightUpStates.OFF){
 				otherBody.SetMaxLightEndLoc (1f);
 				otherBody.SetMinLightEndLoc (1f);
 				otherBody.LightUpWithDelay(0,1,true);
@@ -121,22 +121,22 @@ public class SegueStreetBody : StreetBody {
 	}
 
 	protected override void SetLightUpState(int _lightUpState){
-		if (_lightUpState == 3 && subsequentContentSign != null && !IsOtherStreetToHandSubsequentContentSignTo ()) {
+		if (_lightUpState == LightUpStates.LIT_FULL && subsequentContentSign != null && !IsOtherStreetToHandSubsequentContentSignTo ()) {
 			// This prevents segues from lighting the next segue up when the light reaches the end if there's no other fully connected segue.
-			_lightUpState = 2;
+			_lightUpState = LightUpStates.LIGHTING_UP;
 			SetMaxLightEndLoc (0.95f);
 		}
 		
 		base.SetLightUpState (_lightUpState);
 		
-		if (LightUpState == 0) {
+		if (LightUpState == LightUpStates.OFF) {
 			if (subsequentContentSign != null) {
 				subsequentContentSign.LightOff ();
 			}
-		} else if (LightUpState == 3 && subsequentContentSign != null) { 
+		} else if (LightUpState == LightUpStates.LIT_FULL && subsequentContentSign != null) { 
 			HandOffSubsequentContentSignToOtherSegueStreet(); // When the light is full, hand off the SubsequentContentSign.
 		}
-		if (LightUpState != 0 && IsBFCEndLitUp ()) SetMaxLightEndLoc (1);
+		if (LightUpState != LightUpStates.OFF && IsBFCEndLitUp ()) SetMaxLightEndLoc (1);
 	}
 	
 	protected override void BeginLightingUp (float _lightingUpSourceLoc, bool _doLightConnectingStreets) {

@@ -29,7 +29,7 @@ public class StreetBody : MonoBehaviour
     protected Vector2 endPosDisplay;
     private float timeUntilBeginLightingUp = -1;
 
-    public bool IsPartiallyLit() { return lightUpState == 2 && (maxLightEndLoc < 1 || minLightEndLoc > 0); }
+    public bool IsPartiallyLit() { return lightUpState == LightUpStates.LIGHTING_UP && (maxLightEndLoc < 1 || minLightEndLoc > 0); }
 
     public Color BodyLineColor { get { return bodyLineColor; } }
     public int LightUpState { get { return lightUpState; } }
@@ -39,9 +39,9 @@ public class StreetBody : MonoBehaviour
 
     public bool CanLightUpWithDelay(float delay)
     {
-        if (LightUpState == 0) return true;
+        if (LightUpState == LightUpStates.OFF) return true;
         if (IsPartiallyLit()) return true;
-        if (LightUpState == 1 && delay < timeUntilBeginLightingUp) return true;
+        if (LightUpState == LightUpStates.DELAYED_LIGHT_UP && delay < timeUntilBeginLightingUp) return true;
         return false;
     }
 
@@ -65,11 +65,11 @@ public class StreetBody : MonoBehaviour
 
         if (streetRef.IsVirginSecretStreet())
         {
-            SetLightUpState(0);
+            SetLightUpState(LightUpStates.OFF);
         }
         else
         {
-            SetLightUpState(3);
+            SetLightUpState(LightUpStates.LIT_FULL);
         }
 
         AddEventListeners();
@@ -138,7 +138,7 @@ public class StreetBody : MonoBehaviour
 
     private void UpdateLightingUp()
     {
-        if (lightUpState == 2)
+        if (lightUpState == LightUpStates.LIGHTING_UP)
         {
             float lightingUpLocStart = GetLightingUpLocStart();
             float lightingUpLocEnd = GetLightingUpLocEnd();
@@ -165,9 +165,9 @@ public class StreetBody : MonoBehaviour
             if (lightUpGrindParticlesStart != null) lightUpGrindParticlesStart.transform.localPosition = startPosDisplay;
             if (lightUpGrindParticlesEnd != null) lightUpGrindParticlesEnd.transform.localPosition = endPosDisplay;
 
-            if (GetLightingUpLocStart() <= 0 && GetLightingUpLocEnd() >= 1) SetLightUpState(3);
+            if (GetLightingUpLocStart() <= 0 && GetLightingUpLocEnd() >= 1) SetLightUpState(LightUpStates.LIT_FULL);
         }
-        else if (lightUpState == 1)
+        else if (lightUpState == LightUpStates.DELAYED_LIGHT_UP)
         {
             if (timeUntilBeginLightingUp >= 0)
             {
@@ -183,7 +183,7 @@ public class StreetBody : MonoBehaviour
 
         maxLightEndLoc = _maxLightEndLoc;
 
-        if (maxLightEndLoc < 1 && lightUpState == 3) SetLightUpState(2);
+        if (maxLightEndLoc < 1 && lightUpState == LightUpStates.LIT_FULL) SetLightUpState(LightUpStates.LIGHTING_UP);
 
         UpdateStartEndPointsAndVectorLine();
     }
@@ -193,7 +193,7 @@ public class StreetBody : MonoBehaviour
       
         minLightEndLoc = _minLightEndLoc;
 
-        if (minLightEndLoc > 0 && lightUpState == 3) SetLightUpState(2);
+        if (minLightEndLoc > 0 && lightUpState == LightUpStates.LIT_FULL) SetLightUpState(LightUpStates.LIGHTING_UP);
 
         UpdateStartEndPointsAndVectorLine();
     }
@@ -207,7 +207,7 @@ public class StreetBody : MonoBehaviour
             lightingUpSpreadS = 0;
             lightingUpSpreadE = 0;
             doLightConnectingStreets = _doLightConnectingStreets;
-            SetLightUpState(1);
+            SetLightUpState(LightUpStates.DELAYED_LIGHT_UP);
 
             CreateLightUpGrindParticleSystems();
         }
@@ -218,7 +218,7 @@ public class StreetBody : MonoBehaviour
         lightingUpSourceLoc = _lightingUpSourceLoc;
         timeUntilBeginLightingUp = -1;
         doLightConnectingStreets = _doLightConnectingStreets;
-        SetLightUpState(2);
+        SetLightUpState(LightUpStates.LIGHTING_UP);
 
         UpdateStartEndPointsAndVectorLine();
 
@@ -229,21 +229,21 @@ public class StreetBody : MonoBehaviour
     {
         lightUpState = _lightUpState;
 
-        if (lightUpState == 0)
+        if (lightUpState == LightUpStates.OFF)
         {
             SetAllLinesActive(false);
             timeUntilBeginLightingUp = -1;
             DestroyLightUpGrindParticleSystems(0);
         }
-        else if (lightUpState == 1)
+        else if (lightUpState == LightUpStates.DELAYED_LIGHT_UP)
         {
             SetAllLinesActive(false);
         }
-        else if (lightUpState == 2)
+        else if (lightUpState == LightUpStates.LIGHTING_UP)
         {
             SetAllLinesActive(true);
         }
-        else if (lightUpState == 3)
+        else if (lightUpState == LightUpStates.LIT_FULL)
         {
             DestroyLightUpGrindParticleSystems(1);
 
@@ -256,7 +256,7 @@ public class StreetBody : MonoBehaviour
 
     public void SetLightUpStateToOff()
     {
-        SetLightUpState(0);
+        SetLightUpState(LightUpStates.OFF);
     }
 
     private IEnumerator EnableLightUpGrindParticlesEmissionCoroutine()
@@ -323,7 +323,7 @@ public class StreetBody : MonoBehaviour
 
     private void UpdateStartPosDisplay()
     {
-        if (lightUpState != 3)
+        if (lightUpState != LightUpStates.LIT_FULL)
         {
             startPosDisplay = streetRef.GetPosFromLoc(GetLightingUpLocStart());
         }
@@ -334,7 +334,7 @@ public class StreetBody : MonoBehaviour
     }
     private void UpdateEndPosDisplay()
     {
-        if (lightUpState != 3)
+        if (lightUpState != LightUpStates.LIT_FULL)
         {
             endPosDisplay = streetRef.GetPosFromLoc(GetLightingUpLocEnd());
         }
@@ -432,7 +432,7 @@ public class StreetBody : MonoBehaviour
 
     void OnEnable()
     {
-        if (lightUpState != 0 && lightUpState != 1)
+        if (lightUpState != LightUpStates.OFF && lightUpState != LightUpStates.DELAYED_LIGHT_UP)
         {
             SetAllLinesActive(true);
         }
@@ -452,7 +452,7 @@ public class StreetBody : MonoBehaviour
         {
             // Make sure vanilla streets look fine
             DestroyLightUpGrindParticleSystems(0);
-            SetLightUpState(3);
+            SetLightUpState(LightUpStates.LIT_FULL);
         }
     }
 

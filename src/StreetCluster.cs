@@ -57,7 +57,7 @@ public class StreetCluster
             return;
         }
 
-        if (!doAllowLitStreets && street.Body.LightUpState != 0) return;
+        if (!doAllowLitStreets && street.Body.LightUpState != LightUpStates.OFF) return;
 
         // Make sure it's the same secret type as whoevs here began this search
         if (firstStreetInCluster != null)

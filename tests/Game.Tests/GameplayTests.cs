@@ -47,7 +47,7 @@ namespace Game.Tests
 			play.Run("hold DownArrow", "wait 2", "release DownArrow", "hold RightArrow", "wait 3");
 			Assert.Equal("firstPadlock", Game().CurrentLevel.LevelKey);
 			Level firstCorner = Game().CurrentWorld.GetLevel("firstCorner");
-			Assert.True(firstCorner.GetComponentsInChildren<StreetBody>().Count(b => b.LightUpState == 3) >= 3);
+			Assert.True(firstCorner.GetComponentsInChildren<StreetBody>().Count(b => b.LightUpState == LightUpStates.LIT_FULL) >= 3);
 		}
 
 		[Fact]
