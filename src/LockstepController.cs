@@ -45,7 +45,7 @@ public class LockstepController : MonoBehaviour
             gameControllerRef.Player.Controller.IsLockstepAdvancing &&
             gameControllerRef.CurrentWorld.NumLockstepsActive > 0
         );
-        float maxClingSpeed = 5.4f;
+        float maxClingSpeed = Player.ESTIMATED_MAX_SPEED;
         if ( this.Player != null && this.Player.OneWayStreetOn != null ) {
             maxClingSpeed = Mathf.Min( maxClingSpeed, Mathf.Abs( this.Player.OneWayStreetOn.Speed ) );
         }

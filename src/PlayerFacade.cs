@@ -195,7 +195,7 @@ public class PlayerFacade : MonoBehaviour {
 		float breathSpeed = 0.018f;
 		breathCycle += breathSpeed;
 		breathCycleEffect = (Mathf.Cos(breathCycle) + 1) * 0.5f;
-		float breathCyclePow = breathCycle < Mathf.PI ? BODY_FLASH_AS_RED_DURATION : 1;
+		float breathCyclePow = breathCycle < Mathf.PI ? 1.7f : 1;
 		breathCycleEffect = Mathf.Pow(breathCycleEffect, breathCyclePow);
 	}
 
