@@ -590,7 +590,7 @@ public class Cart : Prop, ISerializableData<CartData>
                     Mathf.Min(0.99999f, Head.LocCenter));
 
                 int dir = GameMathUtils.Sign(headBestFitConnection.Loc - trueLocCenter, true);
-                float hipDirAngle = (((float)Head.Street.Angle) + (dir < 0 ? 180 : 0)) * LineUtils.RADS_PER_DEGREE;
+                float hipDirAngle = (Head.Street.Angle + (dir < 0 ? 180 : 0)) * LineUtils.RADS_PER_DEGREE;
 
                 appliedInputForce = LineUtils.GetVector2FromAngle_Radians(hipDirAngle);
                 appliedInputForce = Vector2.ClampMagnitude(appliedInputForce, 1.0f);
@@ -987,7 +987,7 @@ public class Cart : Prop, ISerializableData<CartData>
                         {
                             //This means that we can't pass through the adjacent intersection we just found. We should be able to treat it as if it were a locer now.
                             //Furthermore, we should use the newly introduced bounceAfterReachingLoc for the loc we bounce off of.
-                            HeadUnitBounceOffLocer(j, locer as Locer, -dirTowards);
+                            HeadUnitBounceOffLocer(j, locer, -dirTowards);
                             break;
                         }
                     }
@@ -1366,7 +1366,7 @@ public class Cart : Prop, ISerializableData<CartData>
                         {
                             //This means that we can't pass through the adjacent intersection we just found. We should be able to treat it as if it were a locer now.
                             //Furthermore, we should use the newly introduced bounceAfterReachingLoc for the loc we bounce off of.
-                            TailUnitBounceOffLocer(j, locer as Locer, -dirTowards);
+                            TailUnitBounceOffLocer(j, locer, -dirTowards);
                             break;
                         }
                     }

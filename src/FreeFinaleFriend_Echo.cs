@@ -147,8 +147,7 @@ public class FreeFinaleFriend_Echo : FreeFinaleFriend {
     #endregion
 
     public override void OnCollectFriendsStar() {
-        Cart cart = sourceCartRef as Cart;
-        cart.ReconsiderRecordingInputSnapshots();
+        sourceCartRef.ReconsiderRecordingInputSnapshots();
 
         fVel = 3.5f;
         StartUsingPath();

@@ -143,7 +143,7 @@ public class LevelTilePropIcons : MonoBehaviour {
 	// Helpers - - - - - - - - - -
 	private void AddIcon (Sprite sourceSprite, Color iconColor) {
 
-		SpriteRenderer iconSpriteRenderer = new GameObject().AddComponent<SpriteRenderer>() as SpriteRenderer;
+		SpriteRenderer iconSpriteRenderer = new GameObject().AddComponent<SpriteRenderer>();
 		// Count is read before Add, so the names run PropIcon0, PropIcon1, and so on; the list
 		// must already exist.
 		iconSpriteRenderer.name = "PropIcon" + iconSpriteRenderers.Count;
