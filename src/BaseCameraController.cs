@@ -34,13 +34,13 @@ public class BaseCameraController : MonoBehaviour
 		if (screenBrightness != _value)
 		{
 			screenBrightness = _value;
-			SaveStorage.SetFloat(SaveKeys.SCREEN_BRIGHTNESS, screenBrightness);
+			PlayerPrefs.SetFloat(SaveKeys.SCREEN_BRIGHTNESS, screenBrightness);
 		}
 	}
 
 	private void Awake ()
 	{
-		screenBrightness = SaveStorage.GetFloat(SaveKeys.SCREEN_BRIGHTNESS, GameVisualProperties.DefaultScreenBrightness);
+		screenBrightness = PlayerPrefs.GetFloat(SaveKeys.SCREEN_BRIGHTNESS, GameVisualProperties.DefaultScreenBrightness);
 		colorSaturation = COLOR_SATURATION_NORMAL;
 		// The red curve needs at least three keys, because index 1 and tangents 0 to 2 are used
 		// later.

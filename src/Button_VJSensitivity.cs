@@ -18,7 +18,7 @@ public class Button_VJSensitivity : MonoBehaviour {
 	}
 
 	private void UpdateText(){
-		int currSetting = SaveStorage.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY);
+		int currSetting = PlayerPrefs.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY);
 		string sensitivityLabel = "o";
 		switch(currSetting){
 			case 0:

@@ -1,7 +1,7 @@
 /*
  * Keeps challenge-mode records. Each ChallengeTrackSet describes one track (world, level keys,
  * start and end positions) and builds one Challenge per challenge type, each with its own target
- * table. A Challenge loads its best value from SaveStorage when it is built, works out its rank
+ * table. A Challenge loads its best value from PlayerPrefs when it is built, works out its rank
  * from that value, and writes the value back whenever BestValue is set. Only the value is stored,
  * and the rank is always recalculated. Lower is better: a value at or under targetValues[0] is
  * gold, then silver and bronze, and a value of zero or less counts as no result.
@@ -43,7 +43,7 @@ public class Challenge
 		type = _type;
 		targetValues = _targetValues;
 
-		bestValue = SaveStorage.GetFloat(SaveKeys.ChallengeModeBestValue(myTrack, type));
+		bestValue = PlayerPrefs.GetFloat(SaveKeys.ChallengeModeBestValue(myTrack, type));
 
 		// The saved value must be loaded first, because the rank is derived from it.
 		UpdateBestRanks();
@@ -209,7 +209,7 @@ public class Challenge
 			UpdateBestRanks();
 
 			// Save new value at our key
-			SaveStorage.SetFloat(SaveKeys.ChallengeModeBestValue(myTrack, type), bestValue);
+			PlayerPrefs.SetFloat(SaveKeys.ChallengeModeBestValue(myTrack, type), bestValue);
 		}
 	}
 

@@ -59,7 +59,7 @@ public static class Colors
 
 		if (_doSaveAndNotify)
 		{
-			SaveStorage.SetFloat(SaveKeys.STREET_OPACITY, streetOpacity);
+			PlayerPrefs.SetFloat(SaveKeys.STREET_OPACITY, streetOpacity);
 			GameManagers.Instance.EventManager.OnStreetOpacityChanged();
 		}
 	}

@@ -81,7 +81,7 @@ public class DataManager
 			if (debug_doShowStreetNames != value)
 			{
 				debug_doShowStreetNames = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_STREET_NAMES, debug_doShowStreetNames ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_STREET_NAMES, debug_doShowStreetNames ? 1 : 0);
 			}
 		}
 	}
@@ -98,7 +98,7 @@ public class DataManager
 			if (debug_doShowLevelTileDesignerFlags != value)
 			{
 				debug_doShowLevelTileDesignerFlags = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_DESIGNER_FLAGS, debug_doShowLevelTileDesignerFlags ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_DESIGNER_FLAGS, debug_doShowLevelTileDesignerFlags ? 1 : 0);
 			}
 		}
 	}
@@ -115,7 +115,7 @@ public class DataManager
 			if (debug_doShowLevelTileNames != value)
 			{
 				debug_doShowLevelTileNames = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_NAMES, debug_doShowLevelTileNames ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_NAMES, debug_doShowLevelTileNames ? 1 : 0);
 			}
 		}
 	}
@@ -132,7 +132,7 @@ public class DataManager
 			if (debug_doShowLevelTilePropIcons != value)
 			{
 				debug_doShowLevelTilePropIcons = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_PROP_ICONS, debug_doShowLevelTilePropIcons ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_PROP_ICONS, debug_doShowLevelTilePropIcons ? 1 : 0);
 			}
 		}
 	}
@@ -149,7 +149,7 @@ public class DataManager
 			if (debug_doShowLevelTileStars != value)
 			{
 				debug_doShowLevelTileStars = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STARS, debug_doShowLevelTileStars ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STARS, debug_doShowLevelTileStars ? 1 : 0);
 			}
 		}
 	}
@@ -166,7 +166,7 @@ public class DataManager
 			if (debug_doShowLevelTileStreets != value)
 			{
 				debug_doShowLevelTileStreets = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STREETS, debug_doShowLevelTileStreets ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STREETS, debug_doShowLevelTileStreets ? 1 : 0);
 			}
 		}
 	}
@@ -183,7 +183,7 @@ public class DataManager
 			if (debug_doShowMapEditorInstructions != value)
 			{
 				debug_doShowMapEditorInstructions = value;
-				SaveStorage.SetInt(SaveKeys.DEBUG_DO_SHOW_MAP_EDITOR_INSTRUCTIONS, debug_doShowMapEditorInstructions ? 1 : 0);
+				PlayerPrefs.SetInt(SaveKeys.DEBUG_DO_SHOW_MAP_EDITOR_INSTRUCTIONS, debug_doShowMapEditorInstructions ? 1 : 0);
 			}
 		}
 	}
@@ -229,7 +229,7 @@ public class DataManager
 	#region Public methods
 	public bool HasReleasedOneOffOtherPlayerNPC(int _ssi)
 	{
-		return (SaveStorage.GetInt(SaveKeys.HasFreedOneOffOtherPlayerNPC(_ssi)) == 1);
+		return (PlayerPrefs.GetInt(SaveKeys.HasFreedOneOffOtherPlayerNPC(_ssi)) == 1);
 	}
 
 	public bool IsBonusWorldAWaitingToBeUnveiled(int ssi)
@@ -239,8 +239,8 @@ public class DataManager
 			return false;
 		}
 
-		bool world8HasBeenUnveiled = (SaveStorage.GetInt(SaveKeys.HasUnveiledWorld(ssi, 8)) == 1);
-		bool hasCompletedFriendsVictorySequence = (SaveStorage.GetInt(SaveKeys.HasCompletedFriendsVictorySequence(ssi)) == 1);
+		bool world8HasBeenUnveiled = (PlayerPrefs.GetInt(SaveKeys.HasUnveiledWorld(ssi, 8)) == 1);
+		bool hasCompletedFriendsVictorySequence = (PlayerPrefs.GetInt(SaveKeys.HasCompletedFriendsVictorySequence(ssi)) == 1);
 		
 		return (!world8HasBeenUnveiled && hasCompletedFriendsVictorySequence);
 	}
@@ -261,26 +261,26 @@ public class DataManager
 	public void OnCompleteFriendsVictorySequence()
 	{
 		hasCompletedFriendsVictorySequence = true;
-		SaveStorage.SetInt(SaveKeys.HasCompletedFriendsVictorySequence(CurrentSaveSlotIndex), 1);
+		PlayerPrefs.SetInt(SaveKeys.HasCompletedFriendsVictorySequence(CurrentSaveSlotIndex), 1);
 	}
 
 	public void OnCompletePlayerVictorySequence()
 	{
 		hasCompletedPlayerVictorySequence = true;
-		SaveStorage.SetInt(SaveKeys.HasCompletedPlayerVictorySequence(CurrentSaveSlotIndex), 1);
+		PlayerPrefs.SetInt(SaveKeys.HasCompletedPlayerVictorySequence(CurrentSaveSlotIndex), 1);
 	}
 
 	public void OnReleasedOneOffOtherPlayerNPC(int _ssi)
 	{
-		SaveStorage.SetInt(SaveKeys.HasFreedOneOffOtherPlayerNPC(_ssi), 1);
+		PlayerPrefs.SetInt(SaveKeys.HasFreedOneOffOtherPlayerNPC(_ssi), 1);
 	}
 
 	public void OnPlayerReachWorldEnd(int _ssi, int _worldIndex)
 	{
-		SaveStorage.SetInt(SaveKeys.DidPlayerReachWorldEnd(_ssi, _worldIndex), 1);
+		PlayerPrefs.SetInt(SaveKeys.DidPlayerReachWorldEnd(_ssi, _worldIndex), 1);
 		
 		highestWorldEndEverReached = Mathf.Max(highestWorldEndEverReached, _worldIndex);
-		SaveStorage.SetInt(SaveKeys.HIGHEST_WORLD_END_EVER_REACHED, highestWorldEndEverReached);
+		PlayerPrefs.SetInt(SaveKeys.HIGHEST_WORLD_END_EVER_REACHED, highestWorldEndEverReached);
 	}
 
 	public void SetCurrentSaveSlotIndex(int _index)
@@ -288,7 +288,7 @@ public class DataManager
 		if (currentSaveSlotIndex != _index)
 		{
 			currentSaveSlotIndex = _index;
-			SaveStorage.SetInt(SaveKeys.CURRENT_SAVE_SLOT_INDEX, currentSaveSlotIndex);
+			PlayerPrefs.SetInt(SaveKeys.CURRENT_SAVE_SLOT_INDEX, currentSaveSlotIndex);
 
 			LoadSaveSlotValues();
 			ReloadWorldDatas();
@@ -304,16 +304,16 @@ public class DataManager
 		}
 		
 		worldIndexOnLoadGameScene = worldIndex;
-		SaveStorage.SetInt(SaveKeys.GetLastWorldPlayedIndex(currentSaveSlotIndex), worldIndexOnLoadGameScene);
+		PlayerPrefs.SetInt(SaveKeys.GetLastWorldPlayedIndex(currentSaveSlotIndex), worldIndexOnLoadGameScene);
 		if (!GameProperties.IsBonusWorldIndex(worldIndex))
-			SaveStorage.SetInt(SaveKeys.GetLastNonBonusWorldPlayedIndex(currentSaveSlotIndex), worldIndex);
+			PlayerPrefs.SetInt(SaveKeys.GetLastNonBonusWorldPlayedIndex(currentSaveSlotIndex), worldIndex);
 	}
 
 
 	public void CycleVJSensitivity()
 	{
-		int sensitivity = SaveStorage.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY);
-		SaveStorage.SetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, (sensitivity + 1) % 3);
+		int sensitivity = PlayerPrefs.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY);
+		PlayerPrefs.SetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, (sensitivity + 1) % 3);
 	}
 	#endregion
 
@@ -322,31 +322,31 @@ public class DataManager
 	void Initialize()
 	{
 		#region DEBUG VALUES
-		debug_doShowStreetNames = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_STREET_NAMES, 0) == 1);
-		debug_doShowLevelTileDesignerFlags = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_DESIGNER_FLAGS, 0) == 1);
-		debug_doShowLevelTileNames = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_NAMES, 0) == 1);
-		debug_doShowLevelTilePropIcons = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_PROP_ICONS, 0) == 1);
-		debug_doShowLevelTileStars = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STARS, 0) == 1);
-		debug_doShowLevelTileStreets = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STREETS, 1) == 1);
-		debug_doShowMapEditorInstructions = (SaveStorage.GetInt(SaveKeys.DEBUG_DO_SHOW_MAP_EDITOR_INSTRUCTIONS, 1) == 1);
+		debug_doShowStreetNames = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_STREET_NAMES, 0) == 1);
+		debug_doShowLevelTileDesignerFlags = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_DESIGNER_FLAGS, 0) == 1);
+		debug_doShowLevelTileNames = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_NAMES, 0) == 1);
+		debug_doShowLevelTilePropIcons = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_PROP_ICONS, 0) == 1);
+		debug_doShowLevelTileStars = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STARS, 0) == 1);
+		debug_doShowLevelTileStreets = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_LEVEL_TILE_STREETS, 1) == 1);
+		debug_doShowMapEditorInstructions = (PlayerPrefs.GetInt(SaveKeys.DEBUG_DO_SHOW_MAP_EDITOR_INSTRUCTIONS, 1) == 1);
 		#endregion
 		
-		Colors.SetStreetOpacity(SaveStorage.GetFloat(SaveKeys.STREET_OPACITY, GameVisualProperties.DefaultStreetBrightness), false);
+		Colors.SetStreetOpacity(PlayerPrefs.GetFloat(SaveKeys.STREET_OPACITY, GameVisualProperties.DefaultStreetBrightness), false);
 
-		highestWorldEndEverReached = SaveStorage.GetInt(SaveKeys.HIGHEST_WORLD_END_EVER_REACHED);
+		highestWorldEndEverReached = PlayerPrefs.GetInt(SaveKeys.HIGHEST_WORLD_END_EVER_REACHED);
 
 		starStatuses = new StarsStatuses(this);
 		
-		SetCurrentSaveSlotIndex(SaveStorage.GetInt(SaveKeys.CURRENT_SAVE_SLOT_INDEX, 0));
+		SetCurrentSaveSlotIndex(PlayerPrefs.GetInt(SaveKeys.CURRENT_SAVE_SLOT_INDEX, 0));
 	}
 
 	void LoadSaveSlotValues()
 	{
-		worldIndexOnLoadGameScene = SaveStorage.GetInt(SaveKeys.GetLastWorldPlayedIndex(currentSaveSlotIndex), 1);
+		worldIndexOnLoadGameScene = PlayerPrefs.GetInt(SaveKeys.GetLastWorldPlayedIndex(currentSaveSlotIndex), 1);
 		SetCurrentBGTheme(Colors.GetBGTheme(worldIndexOnLoadGameScene));
 		
-		hasCompletedFriendsVictorySequence = (SaveStorage.GetInt(SaveKeys.HasCompletedFriendsVictorySequence(CurrentSaveSlotIndex)) == 1);
-		hasCompletedPlayerVictorySequence = (SaveStorage.GetInt(SaveKeys.HasCompletedPlayerVictorySequence(CurrentSaveSlotIndex)) == 1);
+		hasCompletedFriendsVictorySequence = (PlayerPrefs.GetInt(SaveKeys.HasCompletedFriendsVictorySequence(CurrentSaveSlotIndex)) == 1);
+		hasCompletedPlayerVictorySequence = (PlayerPrefs.GetInt(SaveKeys.HasCompletedPlayerVictorySequence(CurrentSaveSlotIndex)) == 1);
 	}
 
 	public void ReloadWorldDatas()
@@ -373,42 +373,42 @@ public class DataManager
 		int previousCurrentSlotIndex = currentSaveSlotIndex;
 		currentSaveSlotIndex = slotIndex;
 		
-		SaveStorage.DeleteKey(SaveKeys.GetLastWorldPlayedIndex(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.GetLastNonBonusWorldPlayedIndex(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.HasCompletedFriendsVictorySequence(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.HasCompletedPlayerVictorySequence(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.HasFreedOneOffOtherPlayerNPC(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.GetLastWorldPlayedIndex(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.GetLastNonBonusWorldPlayedIndex(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.HasCompletedFriendsVictorySequence(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.HasCompletedPlayerVictorySequence(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.HasFreedOneOffOtherPlayerNPC(slotIndex));
 		
-		SaveStorage.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 0));
-		SaveStorage.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 1));
-		SaveStorage.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 2));
-		SaveStorage.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 3));
+		PlayerPrefs.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 0));
+		PlayerPrefs.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 1));
+		PlayerPrefs.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 2));
+		PlayerPrefs.DeleteKey(SaveKeys.IsFriendsStarCollected(slotIndex, 3));
 		
-		SaveStorage.DeleteKey(SaveKeys.IsGiantStarCollected(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.NumTimesShowedReloadFromAnyButtonText(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.IsGiantStarCollected(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.NumTimesShowedReloadFromAnyButtonText(slotIndex));
 		
-		SaveStorage.DeleteKey(SaveKeys.TotalStarsCollectedRegular(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.TotalStarsCollectedSecret(slotIndex));
-		SaveStorage.DeleteKey(SaveKeys.TotalStarsCollectedNotYours(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.TotalStarsCollectedRegular(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.TotalStarsCollectedSecret(slotIndex));
+		PlayerPrefs.DeleteKey(SaveKeys.TotalStarsCollectedNotYours(slotIndex));
 		
 		foreach (WorldData worldData in worldDatas)
 		{
 			int worldIndex = worldData.WorldIndex;
 			
-			SaveStorage.DeleteKey(SaveKeys.DidPlayerReachWorldEnd(slotIndex, worldIndex));
-			SaveStorage.DeleteKey(SaveKeys.HasUnveiledWorld(slotIndex, worldIndex));
-			SaveStorage.DeleteKey(SaveKeys.IsWorldUnlocked(slotIndex, worldIndex));
-			SaveStorage.DeleteKey(SaveKeys.SnapshotGameplayData(worldIndex));
-			SaveStorage.DeleteKey(SaveKeys.SnapshotPlayerData(worldIndex));
+			PlayerPrefs.DeleteKey(SaveKeys.DidPlayerReachWorldEnd(slotIndex, worldIndex));
+			PlayerPrefs.DeleteKey(SaveKeys.HasUnveiledWorld(slotIndex, worldIndex));
+			PlayerPrefs.DeleteKey(SaveKeys.IsWorldUnlocked(slotIndex, worldIndex));
+			PlayerPrefs.DeleteKey(SaveKeys.SnapshotGameplayData(worldIndex));
+			PlayerPrefs.DeleteKey(SaveKeys.SnapshotPlayerData(worldIndex));
 			
 			foreach (LevelData levelData in worldData.LevelDatas.Values)
 			{
 				string levelKey = levelData.LevelKey;
 				
-				SaveStorage.DeleteKey(SaveKeys.SerializedLevelDataSnapshot(worldIndex, levelKey));
+				PlayerPrefs.DeleteKey(SaveKeys.SerializedLevelDataSnapshot(worldIndex, levelKey));
 				for (int i = 0; i < levelData.starDatas.Count; i++)
 				{
-					SaveStorage.DeleteKey(SaveKeys.IsStarCollected(slotIndex, worldIndex, levelKey, i));
+					PlayerPrefs.DeleteKey(SaveKeys.IsStarCollected(slotIndex, worldIndex, levelKey, i));
 				}
 			}
 		}

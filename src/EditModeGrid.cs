@@ -46,8 +46,8 @@ public class EditModeGrid : MonoBehaviour
 	// AWAKE
 	private void Awake ()
 	{
-		gridSize						= SaveStorage.GetInt(SaveKeys.GRID_PIXELS_PER_SMALL_UNIT, 20);
-		numSmallUnitsPerLargeUnit	= SaveStorage.GetInt(SaveKeys.GRID_SMALL_UNITS_PER_LARGE_UNIT, 4);
+		gridSize						= PlayerPrefs.GetInt(SaveKeys.GRID_PIXELS_PER_SMALL_UNIT, 20);
+		numSmallUnitsPerLargeUnit	= PlayerPrefs.GetInt(SaveKeys.GRID_SMALL_UNITS_PER_LARGE_UNIT, 4);
 	}
 
 	//-----------------------------------------------------------------------------------------------------------------
@@ -205,8 +205,8 @@ public class EditModeGrid : MonoBehaviour
 		gridSize						= Mathf.Max (4, _gridSize);
 		numSmallUnitsPerLargeUnit	= Mathf.Max (2, _numSmallUnitsPerLargeUnit);
 
-		SaveStorage.SetInt(SaveKeys.GRID_PIXELS_PER_SMALL_UNIT, gridSize);
-		SaveStorage.SetInt(SaveKeys.GRID_SMALL_UNITS_PER_LARGE_UNIT, numSmallUnitsPerLargeUnit);
+		PlayerPrefs.SetInt(SaveKeys.GRID_PIXELS_PER_SMALL_UNIT, gridSize);
+		PlayerPrefs.SetInt(SaveKeys.GRID_SMALL_UNITS_PER_LARGE_UNIT, numSmallUnitsPerLargeUnit);
 		
 		// Recreate grid to match.
 		CreateGrid();

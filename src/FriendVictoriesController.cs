@@ -303,7 +303,7 @@ public class FriendVictoriesController : MonoBehaviour
 	{
 		currentStep = _step;
 		
-		gameControllerRef.UpdateCanSaveToSaveStorage();
+		gameControllerRef.UpdateCanSaveToPlayerPrefs();
 		
 		switch (currentStep)
 		{

@@ -58,7 +58,7 @@ public class FriendsStar : MonoBehaviour
 		friendsStarType = _friendsStarType;
 
 		int saveSlotIndex = GameManagers.Instance.DataManager.CurrentSaveSlotIndex;
-		isCollected = SaveStorage.GetInt(SaveKeys.IsFriendsStarCollected(saveSlotIndex, friendsStarType)) == 1;
+		isCollected = PlayerPrefs.GetInt(SaveKeys.IsFriendsStarCollected(saveSlotIndex, friendsStarType)) == 1;
 
 		transform.SetParent(levelRef.ContentsGO.transform);
 		transform.localScale = Vector3.one;
@@ -116,7 +116,7 @@ public class FriendsStar : MonoBehaviour
 
 		isCollected = true;
 		int saveSlotIndex = GameManagers.Instance.DataManager.CurrentSaveSlotIndex;
-		SaveStorage.SetInt(SaveKeys.IsFriendsStarCollected(saveSlotIndex, friendsStarType), 1);
+		PlayerPrefs.SetInt(SaveKeys.IsFriendsStarCollected(saveSlotIndex, friendsStarType), 1);
 
 		UpdateVisuals();
 		collectedParticleBurst.Emit(40);

@@ -230,7 +230,7 @@ public class GameController : MonoBehaviour
         CurrentWorld.OnSetAsCurrentWorld(playerData.currentLevelKey);
         ResetPlayer(playerData);
 
-        UpdateCanSaveToSaveStorage();
+        UpdateCanSaveToPlayerPrefs();
         cameraController.OnSetCurrentWorld(worldIndex);
         
         if (GameProperties.DoSaveSnapshotWhenSetCurrentWorld(currentLevel.LevelKey))
@@ -305,7 +305,7 @@ public class GameController : MonoBehaviour
 
         editModeController.OnStartedNewLevel(wasEditMode);
 
-        SaveStorage.Save();
+        PlayerPrefs.Save();
 
         pauseScreenRef.CloseCompletely();
         UpdateTimeScale();
@@ -346,7 +346,7 @@ public class GameController : MonoBehaviour
             && !ChallengeModeController.IsChallengeMode)
             GameManagers.Instance.DataManager.SetWorldIndexOnLoadGameScene(CurrentWorldIndex);
 
-        UpdateCanSaveToSaveStorage();
+        UpdateCanSaveToPlayerPrefs();
         GameManagers.Instance.EventManager.OnGameControllerSetCurrentLevel(currentLevel);
     }
 
@@ -735,7 +735,7 @@ public class GameController : MonoBehaviour
     {
         UpdateStarsCollectedTotals();
 
-        // Special case: 0.2f because using new UpdateCanSaveToSaveStorage() approach, OnPlayerLeaveLevel is no longer allowed to make a snapshot; so by the time the next level was loaded we would not have made the "level reward snapshot" savestate.
+        // Special case: 0.2f because using new UpdateCanSaveToPlayerPrefs() approach, OnPlayerLeaveLevel is no longer allowed to make a snapshot; so by the time the next level was loaded we would not have made the "level reward snapshot" savestate.
         if (starCollected.DoSaveSnapshotWhenCollected)
             SaveCurrentSnapshotInAMomentIfAllowed(.2f);
     }
@@ -755,12 +755,12 @@ public class GameController : MonoBehaviour
         GameplaySnapshotController.SetPlayerDataSnapshotInStartingLevelOfCompletedWorld(worldIndex);
     }
 
-    public void UpdateCanSaveToSaveStorage()
+    public void UpdateCanSaveToPlayerPrefs()
     {
         bool _areAnyCartsRecordingTheirInputSnapshot    = CurrentWorld.AreAnyCartsRecordingInputSnapshots();
         bool _isFinaleLevel                             = currentLevel != null && currentLevel.IsFinaleLevel;
 
-        snapshotController.CanSaveToSaveStorage         = !_areAnyCartsRecordingTheirInputSnapshot && !cannotSaveSnapshotsUntilReload && !_isFinaleLevel && !friendVictoriesControllerRef.IsSequenceActive() && !ChallengeModeController.IsChallengeMode;
+        snapshotController.CanSaveToPlayerPrefs         = !_areAnyCartsRecordingTheirInputSnapshot && !cannotSaveSnapshotsUntilReload && !_isFinaleLevel && !friendVictoriesControllerRef.IsSequenceActive() && !ChallengeModeController.IsChallengeMode;
     }
 
     void Update()
@@ -1030,7 +1030,7 @@ public class GameController : MonoBehaviour
         string playerLevelKey = playerData.currentLevelKey;
 
         DeleteLevelSnapshot(playerWorldIndex, playerLevelKey);
-        snapshotController.DeletePlayerDataSnapshotFromSaveStorageIfInLevel(playerWorldIndex, playerLevelKey);
+        snapshotController.DeletePlayerDataSnapshotFromPlayerPrefsIfInLevel(playerWorldIndex, playerLevelKey);
 
         ReloadGameFromPreviousSnapshot();
 
@@ -1039,7 +1039,7 @@ public class GameController : MonoBehaviour
 
     public void EraseSaveSlotAndRestartGame()
     {
-        snapshotController.CanSaveToSaveStorage = false;
+        snapshotController.CanSaveToPlayerPrefs = false;
         SetCurrentLevel(null);
         dataManager.EraseSaveSlot(dataManager.CurrentSaveSlotIndex);
         dataManager.ReloadWorldDatas();
@@ -1075,7 +1075,7 @@ public class GameController : MonoBehaviour
         cameraController.BlurScreenForLoading();
         yield return null;
 
-        SaveStorage.Save();
+        PlayerPrefs.Save();
         SceneManager.LoadScene(sceneName);
     }
 

@@ -9,19 +9,19 @@ public class GameplaySnapshotController : MonoBehaviour
     /// We should load this in piecemeal as each world is loaded so we don't have to deserialize a large amount at the start.
     /// </summary>
     private WorldSnapshotData[] snapshotDatas;
-    private Dictionary<string, LevelData> levelDatasWaitingToSaveToSaveStorage;
-    private PlayerData playerDataWaitingToSaveToSaveStorage;
+    private Dictionary<string, LevelData> levelDatasWaitingToSaveToPlayerPrefs;
+    private PlayerData playerDataWaitingToSaveToPlayerPrefs;
 
-    private bool canSaveToSaveStorage = true;
-    public bool CanSaveToSaveStorage {
+    private bool canSaveToPlayerPrefs = true;
+    public bool CanSaveToPlayerPrefs {
         get {
-            return this.canSaveToSaveStorage;
+            return this.canSaveToPlayerPrefs;
         }
         set {
-            if ( this.canSaveToSaveStorage != value ) {
-                this.canSaveToSaveStorage = value;
-                if ( this.canSaveToSaveStorage ) {
-                    this.SaveAllDatasWaitingToBeSavedToSaveStorage();
+            if ( this.canSaveToPlayerPrefs != value ) {
+                this.canSaveToPlayerPrefs = value;
+                if ( this.canSaveToPlayerPrefs ) {
+                    this.SaveAllDatasWaitingToBeSavedToPlayerPrefs();
                 }
             }
         }
@@ -37,10 +37,10 @@ public class GameplaySnapshotController : MonoBehaviour
 
     public void Initialize() {
         this.snapshotDatas = new WorldSnapshotData[ 12 ];
-        this.levelDatasWaitingToSaveToSaveStorage = new Dictionary<string, LevelData>();
-        this.playerDataWaitingToSaveToSaveStorage = null;
+        this.levelDatasWaitingToSaveToPlayerPrefs = new Dictionary<string, LevelData>();
+        this.playerDataWaitingToSaveToPlayerPrefs = null;
 
-        this.CanSaveToSaveStorage = true;
+        this.CanSaveToPlayerPrefs = true;
     }
 
     private void Update() {
@@ -52,11 +52,11 @@ public class GameplaySnapshotController : MonoBehaviour
         }
     }
 
-    private void SaveStorageSave() {
-        SaveStorage.Save();
+    private void PlayerPrefsSave() {
+        PlayerPrefs.Save();
     }
-    private void SaveStorageSaveWithSafeDelay() {
-        this.Invoke( "SaveStorageSave", timeUntilCanNextSave );
+    private void PlayerPrefsSaveWithSafeDelay() {
+        this.Invoke( "PlayerPrefsSave", timeUntilCanNextSave );
         this.timeUntilCanNextSave += 2;
     }
 
@@ -89,8 +89,8 @@ public class GameplaySnapshotController : MonoBehaviour
         }
 
         LevelData icedLevelData = null;
-        if ( SaveStorage.HasKey( serializedLevelDataSnapshotKey ) ) {
-            string json = SaveStorage.GetString( serializedLevelDataSnapshotKey );
+        if ( PlayerPrefs.HasKey( serializedLevelDataSnapshotKey ) ) {
+            string json = PlayerPrefs.GetString( serializedLevelDataSnapshotKey );
             icedLevelData = JsonUtility.FromJson<LevelData>( json );
         }
 
@@ -102,9 +102,9 @@ public class GameplaySnapshotController : MonoBehaviour
     }
 
     public PlayerData GetSnapshotPlayerData( int worldIndex, string levelKey = "" ) {
-        if ( this.playerDataWaitingToSaveToSaveStorage != null && playerDataWaitingToSaveToSaveStorage.currentWorldIndex == worldIndex ) {
-            if ( levelKey == string.Empty || playerDataWaitingToSaveToSaveStorage.currentLevelKey == levelKey ) {
-                return this.playerDataWaitingToSaveToSaveStorage;
+        if ( this.playerDataWaitingToSaveToPlayerPrefs != null && playerDataWaitingToSaveToPlayerPrefs.currentWorldIndex == worldIndex ) {
+            if ( levelKey == string.Empty || playerDataWaitingToSaveToPlayerPrefs.currentLevelKey == levelKey ) {
+                return this.playerDataWaitingToSaveToPlayerPrefs;
             }
         }
 
@@ -117,8 +117,8 @@ public class GameplaySnapshotController : MonoBehaviour
         }
 
         string serializedPlayerDataSnapshotKey = SaveKeys.SnapshotPlayerData( worldIndex );
-        if ( SaveStorage.HasKey( serializedPlayerDataSnapshotKey ) && !ChallengeModeController.IsChallengeMode ) {
-            string json = SaveStorage.GetString( serializedPlayerDataSnapshotKey );
+        if ( PlayerPrefs.HasKey( serializedPlayerDataSnapshotKey ) && !ChallengeModeController.IsChallengeMode ) {
+            string json = PlayerPrefs.GetString( serializedPlayerDataSnapshotKey );
             PlayerData playerData = JsonUtility.FromJson<PlayerData>( json );
             if ( playerData.currentWorldIndex == worldIndex ) {
                 if ( levelKey == string.Empty || playerData.currentLevelKey == levelKey ) {
@@ -182,10 +182,10 @@ public class GameplaySnapshotController : MonoBehaviour
         this.queuedSnapshotData = null;
     }
     public void OverwriteSnapshotOfLevelData( LevelData data ) {
-        if ( this.canSaveToSaveStorage ) {
-            this.SaveLevelDataSnapshot_ToSaveStorage( data );
+        if ( this.canSaveToPlayerPrefs ) {
+            this.SaveLevelDataSnapshot_ToPlayerPrefs( data );
         } else {
-            this.levelDatasWaitingToSaveToSaveStorage[data.LevelKey] = data;
+            this.levelDatasWaitingToSaveToPlayerPrefs[data.LevelKey] = data;
         }
     }
 
@@ -196,45 +196,45 @@ public class GameplaySnapshotController : MonoBehaviour
         snapshotData.levelDatas[ data.levelKey ] = data;
         snapshotData.worldTime = worldTime;
 
-        if ( this.canSaveToSaveStorage ) {
-            this.SaveLevelDataSnapshot_ToSaveStorage( data );
+        if ( this.canSaveToPlayerPrefs ) {
+            this.SaveLevelDataSnapshot_ToPlayerPrefs( data );
         } else {
-            this.levelDatasWaitingToSaveToSaveStorage[ data.LevelKey ] = data;
+            this.levelDatasWaitingToSaveToPlayerPrefs[ data.LevelKey ] = data;
         }
     }
-    private void SaveLevelDataSnapshot_ToSaveStorage( LevelData data) {
+    private void SaveLevelDataSnapshot_ToPlayerPrefs( LevelData data) {
         string json = JsonUtility.ToJson( data );
-        SaveStorage.SetString( SaveKeys.SerializedLevelDataSnapshot( data.worldIndex, data.levelKey ), json );
+        PlayerPrefs.SetString( SaveKeys.SerializedLevelDataSnapshot( data.worldIndex, data.levelKey ), json );
     }
 
     private void SavePlayerDataSnapshot( PlayerData data, int worldIndex ) {
         GetSnapshotData( worldIndex ).playerData = data;
 
-        if ( this.canSaveToSaveStorage ) {
-            this.SavePlayerDataSnapshot_ToSaveStorage( data );
+        if ( this.canSaveToPlayerPrefs ) {
+            this.SavePlayerDataSnapshot_ToPlayerPrefs( data );
         } else {
-            this.playerDataWaitingToSaveToSaveStorage = data;
+            this.playerDataWaitingToSaveToPlayerPrefs = data;
         }
     }
-    private void SavePlayerDataSnapshot_ToSaveStorage( PlayerData data ) {
-        GameplaySnapshotController.SavePlayerDataSnapshot_ToSaveStorage_Static( data );
-        this.SaveStorageSaveWithSafeDelay();
+    private void SavePlayerDataSnapshot_ToPlayerPrefs( PlayerData data ) {
+        GameplaySnapshotController.SavePlayerDataSnapshot_ToPlayerPrefs_Static( data );
+        this.PlayerPrefsSaveWithSafeDelay();
     }
-    private static void SavePlayerDataSnapshot_ToSaveStorage_Static( PlayerData data ) {
+    private static void SavePlayerDataSnapshot_ToPlayerPrefs_Static( PlayerData data ) {
         string json = JsonUtility.ToJson( data );
-        SaveStorage.SetString( SaveKeys.SnapshotPlayerData( data.currentWorldIndex ), json );
+        PlayerPrefs.SetString( SaveKeys.SnapshotPlayerData( data.currentWorldIndex ), json );
     }
 
-    private void SaveAllDatasWaitingToBeSavedToSaveStorage() {
-        foreach ( LevelData levelData in this.levelDatasWaitingToSaveToSaveStorage.Values ) {
-            this.SaveLevelDataSnapshot_ToSaveStorage( levelData );
+    private void SaveAllDatasWaitingToBeSavedToPlayerPrefs() {
+        foreach ( LevelData levelData in this.levelDatasWaitingToSaveToPlayerPrefs.Values ) {
+            this.SaveLevelDataSnapshot_ToPlayerPrefs( levelData );
         }
-        this.levelDatasWaitingToSaveToSaveStorage = new Dictionary<string, LevelData>();
-        if ( this.playerDataWaitingToSaveToSaveStorage != null ) {
-            this.SavePlayerDataSnapshot_ToSaveStorage( playerDataWaitingToSaveToSaveStorage );
+        this.levelDatasWaitingToSaveToPlayerPrefs = new Dictionary<string, LevelData>();
+        if ( this.playerDataWaitingToSaveToPlayerPrefs != null ) {
+            this.SavePlayerDataSnapshot_ToPlayerPrefs( playerDataWaitingToSaveToPlayerPrefs );
         }
-        this.playerDataWaitingToSaveToSaveStorage = null;
-        Debug.Log( Time.frameCount + "  Saved all datas waiting to be saved to SaveStorage to SaveStorage!" );
+        this.playerDataWaitingToSaveToPlayerPrefs = null;
+        Debug.Log( Time.frameCount + "  Saved all datas waiting to be saved to PlayerPrefs to PlayerPrefs!" );
     }
 
     public static void SetPlayerDataSnapshotInStartingLevelOfCompletedWorld( int worldIndex ) {
@@ -248,35 +248,35 @@ public class GameplaySnapshotController : MonoBehaviour
     }
     private static void OverwritePlayerDataSnapshot( int worldIndex, string levelKey ) {
         PlayerData playerData = GameplaySnapshotController.GetSnapshotPlayerDataStatic( worldIndex, levelKey );
-        SavePlayerDataSnapshot_ToSaveStorage_Static( playerData );
+        SavePlayerDataSnapshot_ToPlayerPrefs_Static( playerData );
     }
 
     public void DeleteLevelSnapshot( int worldIndex, string levelKey ) {
-         DeleteLevelSnapshotFromSaveStorage( worldIndex, levelKey );
+         DeleteLevelSnapshotFromPlayerPrefs( worldIndex, levelKey );
          this.GetSnapshotData( worldIndex ).levelDatas[levelKey] = GameManagers.Instance.DataManager.GetWorldData( worldIndex, false ).GetLevelData( levelKey, true );
-        if ( this.levelDatasWaitingToSaveToSaveStorage.ContainsKey( levelKey ) ) {
-            this.levelDatasWaitingToSaveToSaveStorage.Remove( levelKey );
+        if ( this.levelDatasWaitingToSaveToPlayerPrefs.ContainsKey( levelKey ) ) {
+            this.levelDatasWaitingToSaveToPlayerPrefs.Remove( levelKey );
         }
     }
-    public static void DeleteLevelSnapshotFromSaveStorage( int worldIndex, string levelKey ) {
-        SaveStorage.DeleteKey( SaveKeys.SerializedLevelDataSnapshot( worldIndex, levelKey ) );
+    public static void DeleteLevelSnapshotFromPlayerPrefs( int worldIndex, string levelKey ) {
+        PlayerPrefs.DeleteKey( SaveKeys.SerializedLevelDataSnapshot( worldIndex, levelKey ) );
     }
 
-    public void DeletePlayerDataSnapshotFromSaveStorageIfInLevel( int worldIndex, string levelKey ) {
+    public void DeletePlayerDataSnapshotFromPlayerPrefsIfInLevel( int worldIndex, string levelKey ) {
         PlayerData playerData = GetSnapshotPlayerData( worldIndex, levelKey );
         if ( playerData.currentWorldIndex == worldIndex && playerData.currentLevelKey == levelKey ) {
-            SaveStorage.DeleteKey( SaveKeys.SnapshotPlayerData( worldIndex ) );
-            this.playerDataWaitingToSaveToSaveStorage = null;
+            PlayerPrefs.DeleteKey( SaveKeys.SnapshotPlayerData( worldIndex ) );
+            this.playerDataWaitingToSaveToPlayerPrefs = null;
         }
     }
-    public static void DeletePlayerDataSnapshotFromSaveStorageIfInLevelStatic( int worldIndex, string levelKey ) {
+    public static void DeletePlayerDataSnapshotFromPlayerPrefsIfInLevelStatic( int worldIndex, string levelKey ) {
         PlayerData playerData = GameplaySnapshotController.GetSnapshotPlayerDataStatic( worldIndex, levelKey );
         if ( playerData.currentWorldIndex == worldIndex && playerData.currentLevelKey == levelKey ) {
             GameplaySnapshotController.DeletePlayerDataSnapshotStatic( worldIndex );
         }
     }
     public static void DeletePlayerDataSnapshotStatic( int worldIndex ) {
-        SaveStorage.DeleteKey( SaveKeys.SnapshotPlayerData( worldIndex ) );
+        PlayerPrefs.DeleteKey( SaveKeys.SnapshotPlayerData( worldIndex ) );
     }
 
     public void DeleteSaveDataOfAllFinaleLevelsInWorldAndReloadLevels( World world ) {

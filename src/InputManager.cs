@@ -204,8 +204,8 @@ public class InputManager
 	{
 		buttons = new GameButton[] { button_submit, button_cancel, button_pause, button_resetLevel, button_dropKey, button_pullObedients };
 
-		hasControllerTypeBeenSet = SaveStorage.HasKey(SaveKeys.CONTROLLER_TYPE);
-		controllerType = hasControllerTypeBeenSet ? (ControllerTypes)SaveStorage.GetInt(SaveKeys.CONTROLLER_TYPE) : GetDefaultControllerType();
+		hasControllerTypeBeenSet = PlayerPrefs.HasKey(SaveKeys.CONTROLLER_TYPE);
+		controllerType = hasControllerTypeBeenSet ? (ControllerTypes)PlayerPrefs.GetInt(SaveKeys.CONTROLLER_TYPE) : GetDefaultControllerType();
 	}
 
 	/// <summary>
@@ -353,14 +353,14 @@ public class InputManager
 	private void SetControllerType(ControllerTypes _controllerType)
 	{
 		hasControllerTypeBeenSet = true;
-		if (controllerType == _controllerType && SaveStorage.HasKey(SaveKeys.CONTROLLER_TYPE))
+		if (controllerType == _controllerType && PlayerPrefs.HasKey(SaveKeys.CONTROLLER_TYPE))
 		{
 			return;
 		}
 
 		controllerType = _controllerType;
-		SaveStorage.SetInt(SaveKeys.CONTROLLER_TYPE, (int)controllerType);
-		SaveStorage.Save();
+		PlayerPrefs.SetInt(SaveKeys.CONTROLLER_TYPE, (int)controllerType);
+		PlayerPrefs.Save();
 
 		GameManagers.Instance.EventManager.OnSetControllerType((int)controllerType);
 	}

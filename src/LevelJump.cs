@@ -105,7 +105,7 @@ public class LevelJump : MonoBehaviour
 			}
 		}
 
-		scrollLayerX = SaveStorage.GetFloat(SaveKeys.LEVEL_JUMP_SCROLL_LAYER_X, defaultValue: 0f);
+		scrollLayerX = PlayerPrefs.GetFloat(SaveKeys.LEVEL_JUMP_SCROLL_LAYER_X, defaultValue: 0f);
 
 		UpdateButtonPositions();
 	}
@@ -331,6 +331,6 @@ public class LevelJump : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		SaveStorage.SetFloat(SaveKeys.LEVEL_JUMP_SCROLL_LAYER_X, scrollLayerX);
+		PlayerPrefs.SetFloat(SaveKeys.LEVEL_JUMP_SCROLL_LAYER_X, scrollLayerX);
 	}
 }

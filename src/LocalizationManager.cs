@@ -29,7 +29,7 @@ public class LocalizationManager
 
 	public void SetCurrentLanguageFromSave()
 	{
-		SetCurrentLanguage(SaveStorage.GetString(SaveKeys.LANGUAGE, DEFAULT_LANGUAGE_KEY));
+		SetCurrentLanguage(PlayerPrefs.GetString(SaveKeys.LANGUAGE, DEFAULT_LANGUAGE_KEY));
 	}
 
 	/// <summary>
@@ -61,8 +61,8 @@ public class LocalizationManager
 		currentLanguageKey = _languageKey;
 		LanguageManager.Instance.ChangeLanguage(currentLanguageKey);
 
-		SaveStorage.SetString(SaveKeys.LANGUAGE, currentLanguageKey);
-		SaveStorage.Save();
+		PlayerPrefs.SetString(SaveKeys.LANGUAGE, currentLanguageKey);
+		PlayerPrefs.Save();
 	}
 
 	#endregion

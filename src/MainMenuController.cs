@@ -130,7 +130,7 @@ public class MainMenuController : BaseMenuController {
 			if (Input.GetKey(KeyCode.LeftControl)
             &&  Input.GetKey(KeyCode.LeftShift)
             &&  Input.GetKey(KeyCode.Delete)) {
-				Debug_ClearAllSaveStorage();
+				Debug_ClearAllPlayerPrefs();
 			}
 		}
 
@@ -156,9 +156,9 @@ public class MainMenuController : BaseMenuController {
 		PlaySaveSlot(saveSlotIndex);
 	}
 
-	void Debug_ClearAllSaveStorage() {
-		SaveStorage.DeleteAll();
-		Debug.Log("DELETED ALL SAVESTORAGE!");
+	void Debug_ClearAllPlayerPrefs() {
+		PlayerPrefs.DeleteAll();
+		Debug.Log("DELETED ALL PLAYERPREFS!");
 	}
 
 #endregion

@@ -166,7 +166,7 @@ public class MainMenu_SaveSlots_Mobile : MainMenu_SaveSlotsBase {
 		} else {
 			// If we can find the last played world in the save file, use that, otherwise play the provided index.
 			int currSS = GameManagers.Instance.DataManager.CurrentSaveSlotIndex;
-			int playWorldIndex = SaveStorage.GetInt(SaveKeys.GetLastNonBonusWorldPlayedIndex(currSS), firstWorldIndex);
+			int playWorldIndex = PlayerPrefs.GetInt(SaveKeys.GetLastNonBonusWorldPlayedIndex(currSS), firstWorldIndex);
 			StartGameAtWorld(playWorldIndex);
 		}
 	}

@@ -100,8 +100,8 @@ public class MapEditor : MonoBehaviour
 
 		mapEditorCamera.SetBackgroundColor(worldIndex);
 		mapEditorCamera.ResetPos();
-		mapEditorCamera.transform.localPosition += new Vector3(SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X), SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y), 0f);
-		mapScale = SaveStorage.GetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
+		mapEditorCamera.transform.localPosition += new Vector3(PlayerPrefs.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X), PlayerPrefs.GetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y), 0f);
+		mapScale = PlayerPrefs.GetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		mapEditorCamera.SetScale(mapScale);
 
 		Debug.Log("Map editor: world " + worldIndex + ", " + worldDataRef.LevelDatas.Count + " levels, " + worldDataRef.LevelLinkDatas.Count + " links.");
@@ -473,21 +473,21 @@ public class MapEditor : MonoBehaviour
 			Vector2 panWorld = panDir * CAMERA_PAN_SPEED / mapScale * MAP_LAYER_SCALE * Time.deltaTime;
 			camPos += new Vector3(panWorld.x, panWorld.y, 0f);
 			mapEditorCamera.transform.localPosition = camPos;
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X, camPos.x);
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y, camPos.y);
+			PlayerPrefs.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_X, camPos.x);
+			PlayerPrefs.SetFloat(SaveKeys.MAP_EDITOR_CAMERA_POS_Y, camPos.y);
 		}
 
 		if (Input.GetKeyDown(KeyCode.Equals) || Input.GetKeyDown(KeyCode.KeypadPlus))
 		{
 			mapScale = Mathf.Min(MAP_SCALE_MAX, mapScale * 1.25f);
 			mapEditorCamera.SetScale(mapScale);
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
+			PlayerPrefs.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		}
 		else if (Input.GetKeyDown(KeyCode.Minus) || Input.GetKeyDown(KeyCode.KeypadMinus))
 		{
 			mapScale = Mathf.Max(MAP_SCALE_MIN, mapScale / 1.25f);
 			mapEditorCamera.SetScale(mapScale);
-			SaveStorage.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
+			PlayerPrefs.SetFloat(SaveKeys.MAP_EDITOR_MAP_SCALE, mapScale);
 		}
 
 		// The mouse in map coordinates: the camera's position in map units and the map's zoom.

@@ -50,27 +50,27 @@ public class QualityManager
 
 	public QualityManager()
 	{
-		if (SaveStorage.HasKey(SaveKeys.QUALITY_LEVEL))
+		if (PlayerPrefs.HasKey(SaveKeys.QUALITY_LEVEL))
 		{
-			QualitySettings.SetQualityLevel(SaveStorage.GetInt(SaveKeys.QUALITY_LEVEL), true);
+			QualitySettings.SetQualityLevel(PlayerPrefs.GetInt(SaveKeys.QUALITY_LEVEL), true);
 		}
 
-		isMobileConserveBattery = SaveStorage.GetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, 0) == 1;
+		isMobileConserveBattery = PlayerPrefs.GetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, 0) == 1;
 		ApplyFrameRate();
 	}
 
 	public void SetQualityLevel(int _qualityLevel)
 	{
 		QualitySettings.SetQualityLevel(_qualityLevel, true);
-		SaveStorage.SetInt(SaveKeys.QUALITY_LEVEL, QualitySettings.GetQualityLevel());
-		SaveStorage.Save();
+		PlayerPrefs.SetInt(SaveKeys.QUALITY_LEVEL, QualitySettings.GetQualityLevel());
+		PlayerPrefs.Save();
 	}
 
 	public void ToggleMobileConserveBattery()
 	{
 		isMobileConserveBattery = !isMobileConserveBattery;
-		SaveStorage.SetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, isMobileConserveBattery ? 1 : 0);
-		SaveStorage.Save();
+		PlayerPrefs.SetInt(SaveKeys.MOBILE_CONSERVE_BATTERY, isMobileConserveBattery ? 1 : 0);
+		PlayerPrefs.Save();
 		ApplyFrameRate();
 	}
 

@@ -21,7 +21,7 @@ public class SaveSlotPlayButton : MonoBehaviour {
 	public void UpdateVisuals(int saveSlotIndex){
 		if(GameProperties.IsBonusWorldIndex(firstWorldIndex)){
 			bool unlocked = true;
-			int currentStars = SaveStorage.GetInt(SaveKeys.TotalStarsCollectedRegular(saveSlotIndex));
+			int currentStars = PlayerPrefs.GetInt(SaveKeys.TotalStarsCollectedRegular(saveSlotIndex));
 			if(firstWorldIndex == 8)
 				unlocked &= currentStars >= NUM_STARS_TO_UNLOCK_BONUS_WORLD_A;
 			else // second world

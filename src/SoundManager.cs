@@ -36,15 +36,15 @@ public class SoundManager
 
 	public SoundManager()
 	{
-		volume_music = Mathf.Clamp01(SaveStorage.GetFloat(SaveKeys.VOLUME_MUSIC, DEFAULT_VOLUME));
-		volume_sfx = Mathf.Clamp01(SaveStorage.GetFloat(SaveKeys.VOLUME_SFX, DEFAULT_VOLUME));
+		volume_music = Mathf.Clamp01(PlayerPrefs.GetFloat(SaveKeys.VOLUME_MUSIC, DEFAULT_VOLUME));
+		volume_sfx = Mathf.Clamp01(PlayerPrefs.GetFloat(SaveKeys.VOLUME_SFX, DEFAULT_VOLUME));
 	}
 
 	public void SetVolume_Music(float _volume)
 	{
 		volume_music = Mathf.Clamp01(_volume);
-		SaveStorage.SetFloat(SaveKeys.VOLUME_MUSIC, volume_music);
-		SaveStorage.Save();
+		PlayerPrefs.SetFloat(SaveKeys.VOLUME_MUSIC, volume_music);
+		PlayerPrefs.Save();
 
 		if (SetMusicVolumeEvent != null)
 		{
@@ -55,8 +55,8 @@ public class SoundManager
 	public void SetVolume_Sfx(float _volume)
 	{
 		volume_sfx = Mathf.Clamp01(_volume);
-		SaveStorage.SetFloat(SaveKeys.VOLUME_SFX, volume_sfx);
-		SaveStorage.Save();
+		PlayerPrefs.SetFloat(SaveKeys.VOLUME_SFX, volume_sfx);
+		PlayerPrefs.Save();
 	}
 
 	#endregion

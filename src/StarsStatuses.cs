@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Used to track total starts.
@@ -33,32 +34,32 @@ public class StarsStatuses
 
     public static int GetTotalStarsCollectedRegular(int _ssi)
     {
-        return SaveStorage.GetInt(SaveKeys.TotalStarsCollectedRegular(_ssi));
+        return PlayerPrefs.GetInt(SaveKeys.TotalStarsCollectedRegular(_ssi));
     }
 
     public static int GetTotalStarsCollectedSecret(int _ssi)
     {
-        return SaveStorage.GetInt(SaveKeys.TotalStarsCollectedSecret(_ssi));
+        return PlayerPrefs.GetInt(SaveKeys.TotalStarsCollectedSecret(_ssi));
     }
 
     public static int GetTotalStarsCollectedNotYours(int _ssi)
     {
-        return SaveStorage.GetInt(SaveKeys.TotalStarsCollectedNotYours(_ssi));
+        return PlayerPrefs.GetInt(SaveKeys.TotalStarsCollectedNotYours(_ssi));
     }
 
     public static void SetTotalStarsCollectedRegular(int _ssi, int _value)
     {
-        SaveStorage.SetInt(SaveKeys.TotalStarsCollectedRegular(_ssi), _value);
+        PlayerPrefs.SetInt(SaveKeys.TotalStarsCollectedRegular(_ssi), _value);
     }
 
     public static void SetTotalStarsCollectedSecret(int _ssi, int _value)
     {
-        SaveStorage.SetInt(SaveKeys.TotalStarsCollectedSecret(_ssi), _value);
+        PlayerPrefs.SetInt(SaveKeys.TotalStarsCollectedSecret(_ssi), _value);
     }
 
     public static void SetTotalStarsCollectedNotYours(int _ssi, int _value)
     {
-        SaveStorage.SetInt(SaveKeys.TotalStarsCollectedNotYours(_ssi), _value);
+        PlayerPrefs.SetInt(SaveKeys.TotalStarsCollectedNotYours(_ssi), _value);
     }
 
     private string StarDictionaryKey(int worldIndex, string levelKey, int starIndex)
@@ -97,7 +98,7 @@ public class StarsStatuses
         else
         {
             isCollected_standardGame[key] = isCollected;
-            SaveStorage.SetInt(SaveKeys.IsStarCollected(ssi, worldIndex, levelKey, starIndex), isCollected ? 1 : 0);
+            PlayerPrefs.SetInt(SaveKeys.IsStarCollected(ssi, worldIndex, levelKey, starIndex), isCollected ? 1 : 0);
         }
     }
 
@@ -111,20 +112,20 @@ public class StarsStatuses
         {
             // writes to disk every time! getter reads from memory
             isGiantStarCollected = value;
-            SaveStorage.SetInt(SaveKeys.IsGiantStarCollected(GameManagers.Instance.DataManager.CurrentSaveSlotIndex), value ? 1 : 0);
+            PlayerPrefs.SetInt(SaveKeys.IsGiantStarCollected(GameManagers.Instance.DataManager.CurrentSaveSlotIndex), value ? 1 : 0);
         }
     }
 
     public void SetSaveSlotIndex(int _ssi)
     {
         ssi = _ssi;
-        ReloadAllValuesFromSaveStorage();
+        ReloadAllValuesFromPlayerPrefs();
     }
 
-    private void ReloadAllValuesFromSaveStorage()
+    private void ReloadAllValuesFromPlayerPrefs()
     {
         // giant star, byfar easiestAll Star in the game :)
-        isGiantStarCollected = SaveStorage.GetInt(SaveKeys.IsGiantStarCollected(ssi)) == 1;
+        isGiantStarCollected = PlayerPrefs.GetInt(SaveKeys.IsGiantStarCollected(ssi)) == 1;
 
         // loop through all levels connected to start and init dictionary for quick read and write collected state access
         isCollected_standardGame = new Dictionary<string, bool>();
@@ -138,7 +139,7 @@ public class StarsStatuses
 
                 for (int j = 0; j < levelData.starDatas.Count; j++)
                 {
-                    bool isCollected = SaveStorage.GetInt(SaveKeys.IsStarCollected(ssi, worldData.worldIndex, levelData.levelKey, j)) == 1;
+                    bool isCollected = PlayerPrefs.GetInt(SaveKeys.IsStarCollected(ssi, worldData.worldIndex, levelData.levelKey, j)) == 1;
                     isCollected_standardGame[StarDictionaryKey(worldData.worldIndex, levelData.levelKey, j)] = isCollected;
                 }
             }

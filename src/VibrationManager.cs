@@ -25,7 +25,7 @@ public class VibrationManager
 
 	public VibrationManager()
 	{
-		isVibrationEnabled = SaveStorage.GetInt(SaveKeys.IS_VIBRATION_ENABLED, 1) == 1;
+		isVibrationEnabled = PlayerPrefs.GetInt(SaveKeys.IS_VIBRATION_ENABLED, 1) == 1;
 	}
 
 	public void Vibrate(float _duration)
@@ -44,8 +44,8 @@ public class VibrationManager
 	public void ToggleVibrationWithImmediateFeedback()
 	{
 		isVibrationEnabled = !isVibrationEnabled;
-		SaveStorage.SetInt(SaveKeys.IS_VIBRATION_ENABLED, isVibrationEnabled ? 1 : 0);
-		SaveStorage.Save();
+		PlayerPrefs.SetInt(SaveKeys.IS_VIBRATION_ENABLED, isVibrationEnabled ? 1 : 0);
+		PlayerPrefs.Save();
 
 		if (isVibrationEnabled)
 		{

@@ -89,7 +89,7 @@ public class VirtualJoystick
     public bool IsDown { get { return isDown; } }
     public bool IsObedientPullDown { get { return isObedientPullDown; } }
     public static bool IsEnabled { get { return isEnabled; } }
-    public float JoystickRadius { get { return JOYSTICK_RADIUS * SENSITIVITY_RADIUS_SCALES[SaveStorage.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY)]; } }
+    public float JoystickRadius { get { return JOYSTICK_RADIUS * SENSITIVITY_RADIUS_SCALES[PlayerPrefs.GetInt(SaveKeys.VIRTUAL_JOYSTICK_SENSITIVITY, GameProperties.DEFAULT_VIRTUAL_JOYSTICK_SENSITIVITY)]; } }
     public Vector2 JoystickAxes { get { return joystickAxes; } }
     public Vector2 JoystickAxesRaw { get { return joystickAxesRaw; } }
     /// <summary>

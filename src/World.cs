@@ -757,7 +757,7 @@ public class World : MonoBehaviour
     {
         if ( _worldIndex == WorldIndex )
         {
-            gameControllerRef.UpdateCanSaveToSaveStorage();
+            gameControllerRef.UpdateCanSaveToPlayerPrefs();
         }
     }
 
@@ -765,7 +765,7 @@ public class World : MonoBehaviour
     {
         if ( _worldIndex == WorldIndex )
         {
-            gameControllerRef.UpdateCanSaveToSaveStorage();
+            gameControllerRef.UpdateCanSaveToPlayerPrefs();
         }
     }
 

@@ -48,7 +48,7 @@ public class WorldData
 	{
 		get
 		{
-			return SaveStorage.GetInt(SaveKeys.IsWorldUnlocked(saveSlotIndex, worldIndex)) == 1;
+			return PlayerPrefs.GetInt(SaveKeys.IsWorldUnlocked(saveSlotIndex, worldIndex)) == 1;
 		}
 	}
 
@@ -56,7 +56,7 @@ public class WorldData
 	{
 		get
 		{
-			return SaveStorage.GetInt(SaveKeys.HasUnveiledWorld(saveSlotIndex, worldIndex)) == 1;
+			return PlayerPrefs.GetInt(SaveKeys.HasUnveiledWorld(saveSlotIndex, worldIndex)) == 1;
 		}
 		set
 		{
@@ -64,7 +64,7 @@ public class WorldData
 			{
 				return;
 			}
-			SaveStorage.SetInt(SaveKeys.HasUnveiledWorld(saveSlotIndex, worldIndex), value ? 1 : 0);
+			PlayerPrefs.SetInt(SaveKeys.HasUnveiledWorld(saveSlotIndex, worldIndex), value ? 1 : 0);
 		}
 	}
 	#endregion
@@ -137,13 +137,13 @@ public class WorldData
 		// The key of this WorldData's save slot: the DataManager that names the current slot is
 		// still being built when it first loads the worlds.
 		string snapshotKey = SaveKeys.SerializedLevelDataSnapshot(saveSlotIndex, worldIndex, _levelData.LevelKey);
-		if (!SaveStorage.HasKey(snapshotKey))
+		if (!PlayerPrefs.HasKey(snapshotKey))
 		{
 			return;
 		}
 
 		LevelData savedLevelData = new LevelData(worldIndex, _levelData.LevelKey);
-		JsonUtility.FromJsonOverwrite(SaveStorage.GetString(snapshotKey), savedLevelData);
+		JsonUtility.FromJsonOverwrite(PlayerPrefs.GetString(snapshotKey), savedLevelData);
 
 		_levelData.hasPlayerBeenHere = savedLevelData.hasPlayerBeenHere;
 		_levelData.hasPlayerPassedThroughMe = savedLevelData.hasPlayerPassedThroughMe;
@@ -398,7 +398,7 @@ public class WorldData
 			return;
 		}
 
-		SaveStorage.SetInt(SaveKeys.IsWorldUnlocked(saveSlotIndex, worldIndex), 1);
+		PlayerPrefs.SetInt(SaveKeys.IsWorldUnlocked(saveSlotIndex, worldIndex), 1);
 		GameManagers.Instance.AnalyticsManager.OnFirstEnteredWorld(worldIndex);
 	}
 

@@ -153,8 +153,8 @@ namespace Game.Tests
 			dm.SetWorldIndexOnLoadGameScene(2);
 			dm.GetWorldData(2).HasUnveiledWorld = true;
 			StarsStatuses.SetTotalStarsCollectedRegular(1, 4);
-			SaveStorage.SetString(SaveKeys.SerializedLevelDataSnapshot(1, "introGame"), "{}");
-			SaveStorage.SetString(SaveKeys.SnapshotPlayerData(2), "{}");
+			PlayerPrefs.SetString(SaveKeys.SerializedLevelDataSnapshot(1, "introGame"), "{}");
+			PlayerPrefs.SetString(SaveKeys.SnapshotPlayerData(2), "{}");
 			string[] slot1Keys =
 			{
 				SaveKeys.IsStarCollected(1, 1, "firstCorner", 1), SaveKeys.DidPlayerReachWorldEnd(1, 1),
@@ -162,19 +162,19 @@ namespace Game.Tests
 				SaveKeys.GetLastNonBonusWorldPlayedIndex(1), SaveKeys.HasUnveiledWorld(1, 2),
 				SaveKeys.TotalStarsCollectedRegular(1), SaveKeys.SerializedLevelDataSnapshot(1, "introGame"), SaveKeys.SnapshotPlayerData(2)
 			};
-			Assert.All(slot1Keys, k => Assert.True(SaveStorage.HasKey(k), k));
+			Assert.All(slot1Keys, k => Assert.True(PlayerPrefs.HasKey(k), k));
 
 			dm.SetCurrentSaveSlotIndex(0);
 			dm.starStatuses.SetIsCollected(1, "firstCorner", 1, true);
-			SaveStorage.SetString(SaveKeys.SerializedLevelDataSnapshot(1, "introGame"), "{}");
+			PlayerPrefs.SetString(SaveKeys.SerializedLevelDataSnapshot(1, "introGame"), "{}");
 
 			dm.EraseSaveSlot(1);
 
-			Assert.All(slot1Keys, k => Assert.False(SaveStorage.HasKey(k), k));
+			Assert.All(slot1Keys, k => Assert.False(PlayerPrefs.HasKey(k), k));
 			Assert.Equal(0, dm.CurrentSaveSlotIndex);
 			// Other slots and what belongs to no slot stay.
 			Assert.True(dm.starStatuses.GetIsCollected(1, "firstCorner", 1) && dm.HasEverReachedWorldEnd(1)
-				&& SaveStorage.HasKey("slot0_serializedLevelDataSnapshot_World1_introGame"));
+				&& PlayerPrefs.HasKey("slot0_serializedLevelDataSnapshot_World1_introGame"));
 			Assert.Equal(9f, RulesChallenges.Track(1, "erase").GetChallenge(Vanilla_Time).BestValue);
 
 			dm.SetCurrentSaveSlotIndex(1);
@@ -248,17 +248,17 @@ namespace Game.Tests
 		public void SnapshotsWaitWhileSavingIsHeldAndAreWrittenWhenItResumes()
 		{
 			string key = SaveKeys.SerializedLevelDataSnapshot(1, "firstWarp");
-			snapshots.CanSaveToSaveStorage = false;
+			snapshots.CanSaveToPlayerPrefs = false;
 			LevelData warp = dm.GetWorldData(1).GetLevelData("firstWarp", true);
 			warp.timeSpentInLevel = 3f;
 			snapshots.OverwriteSnapshotOfLevelData(warp);
-			Assert.False(SaveStorage.HasKey(key));
+			Assert.False(PlayerPrefs.HasKey(key));
 
-			snapshots.CanSaveToSaveStorage = true;
-			Assert.Equal(3f, JsonUtility.FromJson<LevelData>(SaveStorage.GetString(key)).timeSpentInLevel);
+			snapshots.CanSaveToPlayerPrefs = true;
+			Assert.Equal(3f, JsonUtility.FromJson<LevelData>(PlayerPrefs.GetString(key)).timeSpentInLevel);
 
 			snapshots.DeleteLevelSnapshot(1, "firstWarp");
-			Assert.False(SaveStorage.HasKey(key));
+			Assert.False(PlayerPrefs.HasKey(key));
 			Assert.Equal(0f, snapshots.GetSnapshotData(1).levelDatas["firstWarp"].timeSpentInLevel);
 		}
 
@@ -281,8 +281,8 @@ namespace Game.Tests
 			AssertVec(0f, 0f, nowhere.pos);
 			Assert.Equal(0f, nowhere.length);
 
-			GameplaySnapshotController.DeletePlayerDataSnapshotFromSaveStorageIfInLevelStatic(2, "secondPadlock");
-			Assert.False(SaveStorage.HasKey(SaveKeys.SnapshotPlayerData(2)));
+			GameplaySnapshotController.DeletePlayerDataSnapshotFromPlayerPrefsIfInLevelStatic(2, "secondPadlock");
+			Assert.False(PlayerPrefs.HasKey(SaveKeys.SnapshotPlayerData(2)));
 		}
 	}
 
@@ -427,7 +427,7 @@ namespace Game.Tests
 				AssertVec(100f, -32f, back.AbsolutePos);
 				AssertVec(300f, 20f, back.streetDatas.Single().endPos);
 				// No link from the world's first level reaches it: its stars are not counted.
-				SaveStorage.SetInt(SaveKeys.IsStarCollected(0, 1, "savedRoom", 0), 1);
+				PlayerPrefs.SetInt(SaveKeys.IsStarCollected(0, 1, "savedRoom", 0), 1);
 				Assert.False(new DataManager().starStatuses.GetIsCollected(1, "savedRoom", 0));
 			}
 			finally
@@ -524,7 +524,7 @@ namespace Game.Tests
 			foreach (var star in new[] { ("introGame", 0), ("firstWarp", 0), ("firstCorner", 0), ("firstCorner", 1) })
 				dm.starStatuses.SetIsCollected(1, star.Item1, star.Item2, true);
 			dm.starStatuses.IsGiantStarCollected = true;
-			SaveStorage.Save();
+			PlayerPrefs.Save();
 
 			Play play = new Play("GameScene", save);
 			play.Run("wait 1");
