@@ -31,23 +31,23 @@ public class WorldChallenges
                 // read each line
                 string thisName = fileLines[++i];
                 string[] thisLevelKeys = fileLines[++i].Split(',');
-                string[] bgLevelNames = fileLines[++i].Split(';');
+                string[] bgLevelPosStrings = fileLines[++i].Split(';');
 
-                Vector2 bgLevelPosStart = TextUtils.GetVector2FromString(bgLevelNames[0]);
-                Vector2 bgLevelPosEnd = TextUtils.GetVector2FromString(bgLevelNames[1]);
+                Vector2 bgLevelPosStart = TextUtils.GetVector2FromString(bgLevelPosStrings[0]);
+                Vector2 bgLevelPosEnd = TextUtils.GetVector2FromString(bgLevelPosStrings[1]);
 
-                float[] legionAmounts = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
-                float[] rhinoAmounts = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
-                float[] gooseAmounts = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
+                float[] targetsVanillaTime = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
+                float[] targetsVanillaDistance = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
+                float[] targetsLavaboardTime = TextUtils.GetFloatArrayFromString(fileLines[++i], ',');
 
                 // create and save the challenge
                 ChallengeTrackSet challenge = new ChallengeTrackSet(
                     worldIndex,
                     trackChallenges.Count, thisName, thisLevelKeys,
                     bgLevelPosStart, bgLevelPosEnd,
-                    legionAmounts,
-                    rhinoAmounts,
-                    gooseAmounts);
+                    targetsVanillaTime,
+                    targetsVanillaDistance,
+                    targetsLavaboardTime);
 
                 trackChallenges.Add(challenge);
             }
@@ -84,16 +84,16 @@ public class WorldChallenges
         Vector2 posStart = firstChallenge.PosStart;
         Vector2 posEnd = lastChallenge.PosEnd;
 
-        float[] legionAmounts = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
-        float[] rhinoAmounts = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
-        float[] gooseAmounts = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
+        float[] targetsVanillaTime = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
+        float[] targetsVanillaDistance = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
+        float[] targetsLavaboardTime = TextUtils.GetFloatArrayFromString(fileLines[++lineIndex], ',');
 
 
         ChallengeTrackSet wholeWorldChallenge = new ChallengeTrackSet(worldIndex, trackChallenges.Count, challengeName, allLevelKeys.ToArray(),
                                                                       posStart, posEnd,
-                                                                      legionAmounts,
-                                                                      rhinoAmounts,
-                                                                      gooseAmounts);
+                                                                      targetsVanillaTime,
+                                                                      targetsVanillaDistance,
+                                                                      targetsLavaboardTime);
 
         trackChallenges.Add(wholeWorldChallenge);
     }
