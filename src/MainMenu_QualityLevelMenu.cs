@@ -26,9 +26,9 @@ public class MainMenu_QualityLevelMenu : BaseMenu_MainMenu
     {
         base.Open();
 
-        GameObject buttonForCurrentLanguage = GetCurrentQualityButtonGO();
-        if ( buttonForCurrentLanguage != null )
-        	SetSelectedGameObject ( buttonForCurrentLanguage );
+        GameObject buttonForCurrentQualityLevel = GetCurrentQualityButtonGO();
+        if ( buttonForCurrentQualityLevel != null )
+        	SetSelectedGameObject ( buttonForCurrentQualityLevel );
     }
 	
 	
