@@ -415,11 +415,11 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 			return;
 		}
 		if (Time.timeScale > 0.1f) {
-			float num = Mathf.Min(1f, Time.unscaledDeltaTime);
-			timeSpentAsCurrentLevel += num;
-			levelDataRef.timeSpentInLevel += num;
+			float frameTime = Mathf.Min(1f, Time.unscaledDeltaTime);
+			timeSpentAsCurrentLevel += frameTime;
+			levelDataRef.timeSpentInLevel += frameTime;
 			if (isAnyUncollectedStar) {
-				levelDataRef.timeSpentInLevelBeforeCollectedStar += num;
+				levelDataRef.timeSpentInLevelBeforeCollectedStar += frameTime;
 			}
 		}
 	}
@@ -1423,15 +1423,15 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 			sfxControllerRef.PlaySound(lightUpLevelSfx, 0.08f, 0f, UnityEngine.Random.Range(0.75f, 1.3f), 0f, false);			
 		}
 		sourceStreet.LightUpWithDelay(0f, this, sourceLoc, LightUpSourceTypes.CART_ENTRY_DIRECT, false);
-		Vector2 loopPosSourceStreet = sourceStreet.GetPosFromLoc(sourceLoc);
+		Vector2 sourcePos = sourceStreet.GetPosFromLoc(sourceLoc);
 		List<StreetCluster> clusters = GetNonLitStreetClustersInThisLevel();
 		for (int i = 0; i < clusters.Count; i++) {
 			if (!clusters[i].Streets.Contains(sourceStreet)) {
-				Street streetWithinClosestToLoopPoss = clusters[i].GetStreetWithinLevelClosestToPoint(loopPosSourceStreet);
-				float cClosestToVpLoc = streetWithinClosestToLoopPoss.GetLocFromPos(loopPosSourceStreet);
-				Vector2 positionInCluster = streetWithinClosestToLoopPoss.GetPosFromLoc(cClosestToVpLoc);
-				float delay = Vector2.Distance(loopPosSourceStreet, positionInCluster) * 0.02f / GameProperties.LevelLightUpSpeed;
-				streetWithinClosestToLoopPoss.LightUpWithDelay(delay, this, cClosestToVpLoc, LightUpSourceTypes.CART_ENTRY_INDIRECT, false);
+				Street clusterStreetClosestToSource = clusters[i].GetStreetWithinLevelClosestToPoint(sourcePos);
+				float closestLoc = clusterStreetClosestToSource.GetLocFromPos(sourcePos);
+				Vector2 positionInCluster = clusterStreetClosestToSource.GetPosFromLoc(closestLoc);
+				float delay = Vector2.Distance(sourcePos, positionInCluster) * 0.02f / GameProperties.LevelLightUpSpeed;
+				clusterStreetClosestToSource.LightUpWithDelay(delay, this, closestLoc, LightUpSourceTypes.CART_ENTRY_INDIRECT, false);
 			}
 		}
 	}
