@@ -16,7 +16,7 @@ public class EditModeController : MonoBehaviour
 	[SerializeField] private EditModeUI	editModeUI;
     [SerializeField] private StreetEndSelectionRect streetEndSelectionRect;
 	private bool			isEditMode				= false;
-	private int				clickMode				= 0;
+	private int				clickMode				= CLICK_MODE_SELECT;
 	public bool				IsEditMode				{ get { return this.isEditMode; } }
 	[SerializeField] private	GameController	gameControllerRef;
 

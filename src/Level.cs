@@ -643,13 +643,13 @@ public class Level : MonoBehaviour, ISerializableData<LevelData> {
 				AddEchoFinaleFriend(echoPos);
 			} else {
 				if (LevelKey == "friendVictoryRegular") {
-					AddFriendsStar(0);
+					AddFriendsStar(FinaleFriendTypes.REGULAR);
 				} else if (LevelKey == "friendVictoryLockstep") {
-					AddFriendsStar(1);
+					AddFriendsStar(FinaleFriendTypes.LOCKSTEP);
 				} else if (LevelKey == "friendVictoryObedient") {
-					AddFriendsStar(2);
+					AddFriendsStar(FinaleFriendTypes.OBEDIENT);
 				} else if (LevelKey == "friendVictoryEcho") {
-					AddFriendsStar(3);
+					AddFriendsStar(FinaleFriendTypes.ECHO);
 				}
 			}
 
