@@ -97,8 +97,7 @@ namespace GameHostNS
 					graphic.raycastTarget = false; // the tile and its medal only draw
 				}
 				// The tile's button over it takes the touch, and its click calls the tile; keys and pads navigate the tiles themselves.
-				GameObject button = SceneKit.Ui("Button", go.transform, typeof(Image), typeof(Button));
-				button.GetComponent<RectTransform>().sizeDelta = new Vector2(24f, 24f);
+				GameObject button = SceneKit.Fill(SceneKit.Ui("Button", go.transform, typeof(Image), typeof(Button)));
 				button.GetComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.None };
 				button.GetComponent<Button>().onClick.AddListener(tile.OnClicked);
 				return go;
