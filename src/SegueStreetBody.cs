@@ -31,8 +31,9 @@ public class SegueStreetBody : StreetBody {
 	}
 
 	private void HandOffSubsequentContentSignToOtherSegueStreet () {
-		if (IsOtherStreetToHandSubsequentContentSignTo () && (streetRef as SegueStreet).GetOtherSegueStreet() != null){
-			SegueStreetBody otherBody = (streetRef as SegueStreet).GetOtherSegueStreet().Body as SegueStreetBody;
+		SegueStreet otherSegueStreet = (streetRef as SegueStreet).GetOtherSegueStreet();
+		if (IsOtherStreetToHandSubsequentContentSignTo () && otherSegueStreet != null){
+			SegueStreetBody otherBody = otherSegueStreet.Body as SegueStreetBody;
 			if (otherBody.LightUpState == LightUpStates.OFF){
 				otherBody.SetMaxLightEndLoc (1f);
 				otherBody.SetMinLightEndLoc (1f);
