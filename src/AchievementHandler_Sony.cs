@@ -1,10 +1,9 @@
 /*
  * Drives trophies through the Sony NP toolkit: Update pumps the plugin every frame, then waits
  * until NP is ready and trophies are available before requesting trophy info, progress and group
- * info once. When trophy info arrives, cached unlock states are copied by position onto the
- * manager's achievement array, so that array's order must follow trophy order. Awarding passes the
- * achievement ID to the toolkit as the trophy number and marks the achievement achieved only on
- * NoError.
+ * info once. When trophy info arrives, each cached unlock state is copied onto the achievement
+ * whose ID is the trophy's number. Awarding passes the achievement ID to the toolkit as the trophy
+ * number and marks the achievement achieved only on NoError.
  */
 using Sony.NP;
 using System;
@@ -57,11 +56,11 @@ public class AchievementHandler_Sony : BaseAchievementHandler
 		Trophies.TrophyData[] td = Trophies.GetCachedTrophyData();
 		Trophies.TrophyDetails[] tdd = Trophies.GetCachedTrophyDetails();
 
-		// Trophy i maps to local achievement i; a trophy past the end of the local array gets null
-		// back and is logged with its name and description.
+		// Trophy i maps to the local achievement whose ID is i, as AwardAchievement awards it; a trophy
+		// with no local achievement gets null back and is logged with its name and description.
 		for (int i = 0; i < td.Length; i++)
 		{
-			Achievement achievement = achievementManagerRef.GetAchievementByIndex(i);
+			Achievement achievement = achievementManagerRef.GetAchievementByID((Achievement.ID)i);
 			if (achievement != null)
 			{
 				achievement.m_bAchieved = td[i].unlocked;

@@ -12,10 +12,6 @@ public class AchievementManager : MonoBehaviour
 {
 	private BaseAchievementHandler achievementHandler;
 
-	/// <summary>
-	/// Position matters as well as ID: the Sony handler copies trophy unlock state by index into
-	/// this array, so inserting or reordering entries shifts which achievement each trophy updates.
-	/// </summary>
 	private Achievement[] m_achievements = new Achievement[]
 	{
 		// These achievement id's match their platform-specific counterparts; please keep them that way!

@@ -51,9 +51,9 @@ public class LevelFacade : MonoBehaviour
 				bool isCollected = GameManagers.Instance.DataManager.starStatuses.GetIsCollected(levelRef.WorldIndex, levelRef.LevelKey, starIndex);
 				AddStarFacade(ld.starDatas[i], isCollected);
 			}
-		}
 
-		didInitializeProps = true;
+			didInitializeProps = true;
+		}
 	}
 
 	void InitializeStreets()

@@ -127,8 +127,8 @@ public class LevelSelectController : MonoBehaviour
     private void OnSetCurrentLevel( Level _currentLevel ) {
         if ( this.currentWorld != _currentLevel.WorldRef ) {
             this.currentWorld = _currentLevel.WorldRef;
-            this.RemakeSelectableLevelOverlays();
         }
+        this.RemakeSelectableLevelOverlays();
     }
 
     private void RemakeSelectableLevelOverlays() {

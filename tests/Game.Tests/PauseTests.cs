@@ -35,7 +35,10 @@ namespace Game.Tests
 			Play play = new Play(SceneNames.GAMEPLAY);
 			play.Run("wait 4", "press RightArrow", "wait 4", "hold RightArrow", "wait 6", "release RightArrow");
 			Assert.Equal("firstCorner", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
-			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press Submit", "wait 1", "press Submit", "wait 3");
+			play.Run("press Escape", "wait 0.5", "press DownArrow", "wait 0.3", "press Submit", "wait 1");
+			// firstCorner, entered since the world began, has its own overlay too, and it is the one nearest the player.
+			Assert.Equal(2, UnityEngine.Object.FindObjectOfType<LevelSelectController>().GetNumSelectableLevels());
+			play.Run("press LeftArrow", "wait 0.3", "press Submit", "wait 3");
 			Assert.Equal("introGame", UnityEngine.Object.FindObjectOfType<GameController>().CurrentLevel.LevelKey);
 		}
 
