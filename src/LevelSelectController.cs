@@ -125,9 +125,7 @@ public class LevelSelectController : MonoBehaviour
     }
 
     private void OnSetCurrentLevel( Level _currentLevel ) {
-        if ( this.currentWorld != _currentLevel.WorldRef ) {
-            this.currentWorld = _currentLevel.WorldRef;
-        }
+        this.currentWorld = _currentLevel.WorldRef;
         this.RemakeSelectableLevelOverlays();
     }
 
